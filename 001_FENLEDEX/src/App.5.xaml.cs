@@ -1,0 +1,98 @@
+using System.Runtime.CompilerServices;
+using FENLEDEX.DataIO;
+using FENLEDEX.DataIO.DataProviders;
+using FENLEDEX.DataIO.SimpleDB;
+using FENLEDEX.Views.Controls;
+using FENLEDEX.Views.Effects;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FENLEDEX
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+
+	public partial class App : Application
+    {
+
+        public App ()
+		{
+		    InitializeComponent();
+            // The server must exist before ServerCheck below, which is given Global.Server.
+            Global.Server = new WebServer(Global.IP);
+
+            Global.DsConfigSimpleDB = new DsConfigSimpleDB();
+            Global.DsGlobalSimpleDB = new DsGlobalSimpleDB(); //이거 먼저 해서 config의 테이블 생성!!
+            // DpConfig is created only after both SimpleDB stores, so their tables are already in
+            // place.
+            Global.DpConfig = new DpConfig();
+            Global.DsConfigSimpleDB.ServerCheck(Global.Server);
+
+            // The main page is set last, so it starts with Global's server and stores already
+            // filled in.
+            Current.MainPage = new MainPage();
+        }
+
+        /// <summary>
+        /// Each row binds to the item's Title, IsOn and AutomationId. Every resource key used here
+        /// must exist in the app resources, or the lookup throws when a row is built.
+        /// </summary>
+        private DataTemplate CreateSwitchCellTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var cell = new ViewCellEx
+                {
+                    NomalCellColor = (Color)Resources["ListViewNomalCellColor"],
+                    PressedCellColor = (Color)Resources["ListViewPressedCellColor"]
+                };
+
+                var layout = new StackLayout
+                {
+                    Style = (Style)Resources["ViewCellStackLayoutStyle"]
+                };
+
+                var title = new Label
+                {
+                    Style = (Style)Resources["ViewCellTitleStyle"]
+                };
+                title.SetBinding(Automation.IdProperty, "AutomationId");
+                title.SetBinding(Label.TextProperty, "Title");
+                title.Margin = (Thickness)Resources["TextViewCellMargin"];
+                layout.Children.Add(title);
+
+                var toggle = new Switch
+                {
+                    HorizontalOptions = LayoutOptions.End,
+                    VerticalOptions = LayoutOptions.Center,
+                    Margin = (Thickness)Resources["ContentsEndMargin"]
+                };
+                // IsToggled binds two-way by default, so flipping the switch writes back to IsOn.
+                toggle.SetBinding(Switch.IsToggledProperty, "IsOn");
+                layout.Children.Add(toggle);
+
+                cell.View = layout;
+                return cell;
+            });
+        }
+
+        protected override void OnStart ()
+		{
+			// Handle when your app starts
+		}
+
+		/// <summary>
+		/// This only sets the flag. Background refresh pauses only where that flag is read.
+		/// </summary>
+		protected override void OnSleep ()
+		{
+            // Handle when your app sleeps
+            Global.stopTimer = true;
+        }
+
+		protected override void OnResume ()
+		{
+            // Handle when your app resumes
+            Global.stopTimer = false;
+        }
+	}
+}

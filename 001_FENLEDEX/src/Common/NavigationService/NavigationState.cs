@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace FENLEDEX.Common.NavigationService
+{
+    /// <summary>
+    /// Push and Modal match the two kinds of navigation the service offers. None is the default
+    /// value, 0.
+    /// </summary>
+    public enum NavigationState
+    {
+        None,
+        Push,
+        Modal
+    }
+}

@@ -1,0 +1,18 @@
+namespace FENLEDEX.Models.Network
+{
+    /// <summary>
+    /// 暗号化方式
+    /// </summary>
+    public enum SecurityType
+    {
+        /// <summary>
+        /// WPA2
+        /// </summary>
+        WPA2 = 0,
+
+        /// <summary>
+        /// WPA3
+        /// </summary>
+        WPA3 = 1
+    }
+}

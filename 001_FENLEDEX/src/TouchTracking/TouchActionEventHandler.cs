@@ -1,0 +1,7 @@
+namespace TouchTracking
+{
+    /// <summary>
+    /// タッチ操作イベントを処理するハンドラ
+    /// </summary>
+    public delegate void TouchActionEventHandler(object sender, TouchActionEventArgs args);
+}

@@ -1,0 +1,401 @@
+namespace FENLEDEX.Views.Controls.Decoration {
+	using System;
+	using Xamarin.Forms;
+	using FFImageLoading.Forms;
+	using ZXing.Net.Mobile;
+	using CarouselView.FormsPlugin.Abstractions;
+	using SkiaSharp.Views.Forms;
+	using Rg.Plugins.Popup.Animations;
+	using Newtonsoft.Json;
+	using Newtonsoft.Json.Linq;
+	using System.Linq.Expressions;
+	using Rg.Plugins.Popup.Popups;
+	using Rg.Plugins.Popup.Animations.Base;
+	using System.Runtime.CompilerServices;
+	using System.CodeDom.Compiler;
+	using Xamarin.Forms.Xaml;
+
+	public partial class DecorationItemTemplate : global::Xamarin.Forms.ResourceDictionary {
+		/// <summary>
+		/// Template lambdas look up handle styles by key only when instantiated, so styles may be
+		/// added later; selectors must follow their templates.
+		/// </summary>
+		private void InitializeComponent() {
+			FENLEDEX.Views.Converter.ImageSourceConverter imageSourceConverter = new global::FENLEDEX.Views.Converter.ImageSourceConverter();
+			FENLEDEX.Views.Converter.IsGteaterThanConverter isGteaterThan = new global::FENLEDEX.Views.Converter.IsGteaterThanConverter();
+			FENLEDEX.Views.Converter.MultiplierConverter doubleMultiplier = new global::FENLEDEX.Views.Converter.MultiplierConverter();
+			Add("imageSourceConverter", imageSourceConverter);
+			Add("isGteaterThan", isGteaterThan);
+			Add("doubleMultiplier", doubleMultiplier);
+			global::Xamarin.Forms.DataTemplate StampItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				return image;
+			});
+			Add("StampItemTemplate", StampItemTemplate);
+			global::Xamarin.Forms.DataTemplate TextItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.Label label = new global::Xamarin.Forms.Label();
+				label.SetAppThemeColor(global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.Black, global::Xamarin.Forms.Color.White);
+				label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("Text"));
+				label.SetBinding(global::Xamarin.Forms.Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.Binding("HorizontalTextAlignment"));
+				return label;
+			});
+			Add("TextItemTemplate", TextItemTemplate);
+			global::Xamarin.Forms.DataTemplate LayoutPhotoItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				return image;
+			});
+			Add("LayoutPhotoItemTemplate", LayoutPhotoItemTemplate);
+			global::Xamarin.Forms.DataTemplate PaintItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				return image;
+			});
+			Add("PaintItemTemplate", PaintItemTemplate);
+			global::Xamarin.Forms.DataTemplate StaticItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				return image;
+			});
+			Add("StaticItemTemplate", StaticItemTemplate);
+			global::Xamarin.Forms.DataTemplate DateItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.Label label = new global::Xamarin.Forms.Label();
+				label.SetAppThemeColor(global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.Black, global::Xamarin.Forms.Color.White);
+				label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("DateTimeString"));
+				label.SetBinding(global::Xamarin.Forms.Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.Binding("HorizontalTextAlignment"));
+				label.SetBinding(global::Xamarin.Forms.Label.FontAttributesProperty, new global::Xamarin.Forms.Binding("FontAttributes"));
+				return label;
+			});
+			Add("DateItemTemplate", DateItemTemplate);
+			global::Xamarin.Forms.DataTemplate QrCodeItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				return image;
+			});
+			Add("QrCodeItemTemplate", QrCodeItemTemplate);
+			global::Xamarin.Forms.DataTemplate CornerItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				return image;
+			});
+			Add("CornerItemTemplate", CornerItemTemplate);
+			global::FENLEDEX.Views.Controls.Decoration.DecorationItemTemplateSelector DecorationItemTemplateSelector = new global::FENLEDEX.Views.Controls.Decoration.DecorationItemTemplateSelector {StampItemTemplate = StampItemTemplate, TextItemTemplate = TextItemTemplate, LayoutPhotoItemTemplate = LayoutPhotoItemTemplate, PaintItemTemplate = PaintItemTemplate, StaticItemTemplate = StaticItemTemplate, DateItemTemplate = DateItemTemplate, QrCodeItemTemplate = QrCodeItemTemplate, CornerItemTemplate = CornerItemTemplate};
+			Add("DecorationItemTemplateSelector", DecorationItemTemplateSelector);
+			global::Xamarin.Forms.DataTemplate DragViewTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.AbsoluteLayout layout = new global::Xamarin.Forms.AbsoluteLayout();
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+				layout.SetDynamicResource(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, "VisibleRevIsVisible");
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 0, 0.25, 0.25));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 2);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::Xamarin.Forms.Label label = new global::Xamarin.Forms.Label();
+					label.SetAppThemeColor(global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.Black, global::Xamarin.Forms.Color.White);
+					label.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+					label.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+					label.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("Text"));
+					label.SetBinding(global::Xamarin.Forms.Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.Binding("HorizontalTextAlignment"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 2);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						label.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(label);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 1, 0.25, 0.25));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 2);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 1, 0.25, 0.25));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 2);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				return layout;
+			});
+			Add("DragViewTemplate", DragViewTemplate);
+			global::Xamarin.Forms.DataTemplate LongDragViewTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.AbsoluteLayout layout = new global::Xamarin.Forms.AbsoluteLayout();
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+				layout.SetDynamicResource(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, "VisibleRevIsVisible");
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetValue(global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Fill);
+					image.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Fill);
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 0, 0.25, 0.25));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 2);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 1, 0.25, 0.25));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 2);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				return layout;
+			});
+			Add("LongDragViewTemplate", LongDragViewTemplate);
+			global::Xamarin.Forms.DataTemplate NotTouchItemOperationTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.AbsoluteLayout layout = new global::Xamarin.Forms.AbsoluteLayout();
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+				layout.SetDynamicResource(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, "VisibleRevIsVisible");
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationDeleteHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 0, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.WidthProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 1, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.HeightProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				return layout;
+			});
+			Add("NotTouchItemOperationTemplate", NotTouchItemOperationTemplate);
+			global::FENLEDEX.Views.Controls.Decoration.DecorationItemTemplateSelector DragViewTemplateSelector = new global::FENLEDEX.Views.Controls.Decoration.DecorationItemTemplateSelector {StampItemTemplate = DragViewTemplate, TextItemTemplate = DragViewTemplate, LayoutPhotoItemTemplate = LongDragViewTemplate, PaintItemTemplate = NotTouchItemOperationTemplate, StaticItemTemplate = NotTouchItemOperationTemplate, DateItemTemplate = NotTouchItemOperationTemplate, QrCodeItemTemplate = DragViewTemplate, CornerItemTemplate = NotTouchItemOperationTemplate};
+			Add("DragViewTemplateSelector", DragViewTemplateSelector);
+			global::Xamarin.Forms.Style DecorationHandleImageStyle = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Image)) {Setters = {new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.View.HorizontalOptionsProperty, Value = global::Xamarin.Forms.LayoutOptions.Center}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.View.VerticalOptionsProperty, Value = global::Xamarin.Forms.LayoutOptions.Center}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.WidthRequestProperty, Value = 32.0}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.HeightRequestProperty, Value = 32.0}}};
+			Add("DecorationHandleImageStyle", DecorationHandleImageStyle);
+			global::Xamarin.Forms.Style DecorationDeleteHandleImageStyle = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Image)) {BasedOn = DecorationHandleImageStyle, Setters = {new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.Image.SourceProperty, Value = (global::Xamarin.Forms.ImageSource)(new global::Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString("ic_preview_operation_del.png"))}}};
+			Add("DecorationDeleteHandleImageStyle", DecorationDeleteHandleImageStyle);
+			global::Xamarin.Forms.Style DecorationRotateHandleImageStyle = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Image)) {BasedOn = DecorationHandleImageStyle, Setters = {new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.Image.SourceProperty, Value = (global::Xamarin.Forms.ImageSource)(new global::Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString("ic_preview_operation_rotate.png"))}}};
+			Add("DecorationRotateHandleImageStyle", DecorationRotateHandleImageStyle);
+			global::Xamarin.Forms.Style DecorationDeleteHandleStyle = new global::Xamarin.Forms.Style(typeof(CustomVisualButton)) {Setters = {new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.IsVisibleProperty, Value = new global::Xamarin.Forms.VisualElement.VisibilityConverter().ConvertFromInvariantString("False")}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.View.HorizontalOptionsProperty, Value = global::Xamarin.Forms.LayoutOptions.End}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.View.VerticalOptionsProperty, Value = global::Xamarin.Forms.LayoutOptions.Start}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.BackgroundColorProperty, Value = global::Xamarin.Forms.Color.Transparent}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.WidthRequestProperty, Value = 32.0}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.HeightRequestProperty, Value = 32.0}}};
+			Add("DecorationDeleteHandleStyle", DecorationDeleteHandleStyle);
+			global::Xamarin.Forms.Style DecorationRotateHandleStyle = new global::Xamarin.Forms.Style(typeof(CustomVisualButton)) {Setters = {new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.IsVisibleProperty, Value = new global::Xamarin.Forms.VisualElement.VisibilityConverter().ConvertFromInvariantString("False")}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.View.HorizontalOptionsProperty, Value = global::Xamarin.Forms.LayoutOptions.Start}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.View.VerticalOptionsProperty, Value = global::Xamarin.Forms.LayoutOptions.End}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.BackgroundColorProperty, Value = global::Xamarin.Forms.Color.Transparent}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.WidthRequestProperty, Value = 32.0}, new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.HeightRequestProperty, Value = 32.0}}};
+			Add("DecorationRotateHandleStyle", DecorationRotateHandleStyle);
+			global::Xamarin.Forms.DataTemplate DecorationItemOperationTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.AbsoluteLayout layout = new global::Xamarin.Forms.AbsoluteLayout();
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+				layout.SetDynamicResource(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, "VisibleRevIsVisible");
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationDeleteHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 0, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.WidthProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("OperationItemVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationDeleteHandleStyle"]);
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 1, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.HeightProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("OperationItemVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleStyle"]);
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				return layout;
+			});
+			Add("DecorationItemOperationTemplate", DecorationItemOperationTemplate);
+			global::Xamarin.Forms.DataTemplate QrCodeItemOperationTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.AbsoluteLayout layout = new global::Xamarin.Forms.AbsoluteLayout();
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+				layout.SetDynamicResource(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, "VisibleRevIsVisible");
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationDeleteHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 0, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.WidthProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 1, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.HeightProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				return layout;
+			});
+			Add("QrCodeItemOperationTemplate", QrCodeItemOperationTemplate);
+			global::Xamarin.Forms.DataTemplate LayoutPhotoItemOperationTemplate = new global::Xamarin.Forms.DataTemplate(() => {
+				global::Xamarin.Forms.AbsoluteLayout layout = new global::Xamarin.Forms.AbsoluteLayout();
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.SizeProportional);
+				layout.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 0, 1, 1));
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(0, 1, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.HeightProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				{
+					global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleImageStyle"]);
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutBoundsProperty, new global::Xamarin.Forms.Rectangle(1, 1, 40, 40));
+					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.HeightProportional);
+					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
+					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("NotTouchItemOperationTemplateIsVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+					image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath"));
+					{
+						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+						tap.SetValue(global::Xamarin.Forms.TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
+						image.GestureRecognizers.Add(tap);
+					}
+					((global::Xamarin.Forms.Layout<global::Xamarin.Forms.View>)(layout)).Children.Add(image);
+				}
+				return layout;
+			});
+			Add("LayoutPhotoItemOperationTemplate", LayoutPhotoItemOperationTemplate);
+			global::FENLEDEX.Views.Controls.Decoration.DecorationItemTemplateSelector DecorationItemOperationTemplateSelector = new global::FENLEDEX.Views.Controls.Decoration.DecorationItemTemplateSelector {StampItemTemplate = DecorationItemOperationTemplate, TextItemTemplate = DecorationItemOperationTemplate, LayoutPhotoItemTemplate = LayoutPhotoItemOperationTemplate, PaintItemTemplate = NotTouchItemOperationTemplate, StaticItemTemplate = NotTouchItemOperationTemplate, DateItemTemplate = NotTouchItemOperationTemplate, QrCodeItemTemplate = QrCodeItemOperationTemplate, CornerItemTemplate = NotTouchItemOperationTemplate};
+			Add("DecorationItemOperationTemplateSelector", DecorationItemOperationTemplateSelector);
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using Android.Animation;
+using Android.Graphics.Drawables;
+using Android.Content.Res;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+using FENLEDEX.Android.Common;
+using FENLEDEX.Android.Common.Log;
+
+namespace FENLEDEX.Android.Views.Controls
+{
+    /// <summary>
+    /// Adds nothing to ButtonRenderer; it keeps the stock button shadow and behaviour.
+    /// </summary>
+    public class NoShadowButtonRenderer : ButtonRenderer
+    {
+        public NoShadowButtonRenderer(global::Android.Content.Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
+        {
+            base.OnElementChanged(e);
+        }
+    }
+}
