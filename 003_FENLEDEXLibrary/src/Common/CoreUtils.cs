@@ -44,7 +44,7 @@ namespace FENLEDEX.Library.Common
         /// </summary>
         /// <param name="value">浮動小数点数</param>
         /// <returns>整数値</returns>
-        public static int ToRound(float value)
+        public static int ToRound(this float value)
         {
             int ret = 0;
 
@@ -73,7 +73,7 @@ namespace FENLEDEX.Library.Common
         /// </summary>
         /// <param name="value">浮動小数点数</param>
         /// <returns>整数値</returns>
-        public static int ToFloor(float value)
+        public static int ToFloor(this float value)
         {
             int ret = 0;
 

@@ -8,7 +8,7 @@ using FENLEDEX.Library.ImageFilter;
 using FENLEDEX.Library.Layout.Layouter;
 using FENLEDEX.Library.Layout.Information;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Library.Constants.PrinterTypeConstans;
+using static FENLEDEX.Library.Constants.PrinterTypeConstans;
 using FENLEDEX.Library.PrintCapabilities;
 
 namespace FENLEDEX.Library.Layout

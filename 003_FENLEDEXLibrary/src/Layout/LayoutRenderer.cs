@@ -7,6 +7,7 @@ using System.Threading;
 
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.ImageFilter;
+using ImageFilterType = FENLEDEX.Library.ImageFilter.ImageFilter;
 using FENLEDEX.Library.Layout.Information;
 using FENLEDEX.Library.Layout.Layouter;
 using FENLEDEX.Library.Log;

@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using FENLEDEX.Library.Attributes;
-using FENLEDEX.Library.IO;
 using FENLEDEX.Library.Layout.Information;
 using FENLEDEX.Library.Log;
 using System;

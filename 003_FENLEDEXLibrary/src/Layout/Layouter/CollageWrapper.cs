@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using CommonSources;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.PrintCapabilities;

@@ -1,0 +1,81 @@
+namespace FENLEDEX.Library.PrintCapabilities
+{
+    /// <summary>
+    /// レイアウトカテゴリ
+    /// </summary>
+    /// <remarks>
+    /// A LayoutType belongs to the category named by the part of its name before the first '_'
+    /// (see AttributesExt.ToLayoutCategory). The members after WithCaption are other spellings
+    /// used by callers, each the same value as the category it names.
+    /// </remarks>
+    public enum LayoutCategory
+    {
+        NONE = None,
+        None = 0,
+        Single = 1,
+        NUp = Nup,
+        Nup = 2,
+        BookmarkLayout = Bookmark,
+        Bookmark = 3,
+        ShuffleLayout = Shuffle,
+        LayoutShuffle = Shuffle,
+        Shuffle = 4,
+        CombinationLayout = Combination,
+        LayoutCombination = Combination,
+        Combination = 5,
+        IdPhotoLayout = IdPhoto,
+        LayoutID = IdPhoto,
+        CP_ID_PHOTO = IdPhoto,
+        IdPhoto = 6,
+        SealPrintLayout = Seal,
+        Seal = 7,
+        SquareSingle = 8,
+        SquareNupLayout = SquareNup,
+        SquareNup = 9,
+        ZeroMargin = 10,
+        Album = 11,
+        Book = 12,
+        Calendar = 13,
+        Collage = 14,
+        Commodity = 15,
+        Document = 16,
+        HomeMade = 17,
+        Layout1 = 18,
+        Layout2 = 19,
+        Layout3 = 20,
+        Layout4 = 21,
+        Layout5 = 22,
+        Layout6 = 23,
+        Layout7 = 24,
+        Layout8 = 25,
+        MiniPhoto = 26,
+        Motif = 27,
+        NormalLayout = 28,
+        Photo = 29,
+        PhotoPrintStickers = 30,
+        Poster = 31,
+        RackBook = 32,
+        RandomChef = 33,
+        SameIdImage = 34,
+        IdPhotoRepeat = 35,
+        IdPhotoTakeOver = 36,
+        Stamp = 37,
+        StampOnly = 38,
+        CP_PANO_SINGLE = 39,
+        WithCaption = 40,
+
+        Undefined = None,
+        SingleLayout = Single,
+        LayoutFixed = Single,
+        NupLayout = Nup,
+        LayoutNup = Nup,
+        LayoutBookmark = Bookmark,
+        Shuffling = Shuffle,
+        LayoutSquareLabel = Seal,
+        SquareSingleLayout = SquareSingle,
+        LayoutFixed_QX10 = SquareSingle,
+        QX10_SINGLE = SquareSingle,
+        LayoutNup_QX10 = SquareNup,
+        QX10_NUP = SquareNup,
+    }
+}

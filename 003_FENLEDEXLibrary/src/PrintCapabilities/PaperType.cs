@@ -1,0 +1,88 @@
+namespace FENLEDEX.Library.PrintCapabilities
+{
+    /// <summary>
+    /// 用紙タイプ
+    /// </summary>
+    /// <remarks>
+    /// Names are stored and parsed as text (paper and layout files, print settings). The members
+    /// after KgWide are other spellings used by callers, each the same value as the paper it
+    /// names.
+    /// </remarks>
+    public enum PaperType
+    {
+        Unknown = None,
+        None = 0,
+        Post = P,
+        Postcard = P,
+        PostCardPaper = P,
+        PaperSizePostcard = P,
+        HAGAKI = P,
+        /// <summary>
+        /// ポストカード
+        /// </summary>
+        P = 1,
+        L_Paper = L,
+        L = 2,
+        Card = C,
+        /// <summary>
+        /// カード
+        /// </summary>
+        C = 3,
+        S = 4,
+        H = 5,
+        LH = 6,
+        SL = 7,
+        Kg = KG,
+        KG = 8,
+        BottomTabPaper = SB,
+        /// <summary>
+        /// Square paper with the tab at the bottom.
+        /// </summary>
+        SB = 9,
+        P_Landscape = 10,
+        L_Landscape = 11,
+        L_Padding = 12,
+        L_Padding_Landscape = 13,
+        TopTabPaper = 14,
+        LeftTabPaper = 15,
+        RightTabPaper = 16,
+        PostLargePrintableArea = 17,
+        LLargePrintableArea = 18,
+        TwoL = 19,
+        HAGAKI_WITH_LEFT_BINDING = 20,
+        HAGAKI_WITH_TOP_BINDING = 21,
+        HAGAKI_WITH_BUTTOM_BINDING = 22,
+        HAGAKI_ROTATED = 23,
+        HAGAKI_ORIENTATION_BOTTOM = 24,
+        HAGAKI_ORIENTATION_TOP = 25,
+        HAGAKI_ORIENTATION_RIGHT = 26,
+        HAGAKI_ORIENTATION_LEFT = 27,
+        KG_Borderless_P = 28,
+        KG_Borderless_L = 29,
+        Letter20_Borderless_P = 30,
+        Letter20_Borderless_L = 31,
+        S_Borderless_C = 32,
+        PaperSize2Inch = 33,
+        PaperSize3Inch = 34,
+        CC1_4 = 35,
+        CC2 = 36,
+        CC2_2 = 37,
+        CC2_3 = 38,
+        CC3_3 = 39,
+        PC = 40,
+        LC = 41,
+        ColorPapers = 42,
+        StandardSize = 43,
+        A4 = 44,
+        Wide = 45,
+        HalfWide = 46,
+        KgWide = 47,
+        TypeA = 48,
+        TypeB = 49,
+        H_80 = 50,
+        HerinoriA = 51,
+        HerinoriB = 52,
+        HerinoriL = 53,
+        HerinoriKG = 54,
+    }
+}

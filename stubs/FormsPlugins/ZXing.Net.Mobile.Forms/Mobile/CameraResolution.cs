@@ -1,0 +1,10 @@
+// Stand-in for ZXing.Mobile.CameraResolution (ZXing.Net.Mobile package).
+namespace ZXing.Mobile
+{
+    public class CameraResolution
+    {
+        public int Width { get; set; }
+
+        public int Height { get; set; }
+    }
+}
