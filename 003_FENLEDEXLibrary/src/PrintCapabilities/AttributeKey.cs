@@ -4,67 +4,71 @@ namespace FENLEDEX.Library.PrintCapabilities
     /// 印刷属性のキー
     /// </summary>
     /// <remarks>
-    /// The members after Unsupported are other spellings used by callers; each is the same value
-    /// as the key it names, so a dictionary entry is found under either spelling.
+    /// Names are used as preference keys. A member with a number is a name of its own; a member set
+    /// to another member (A = B) is another spelling that callers use for B. ToString() picks among
+    /// the names of one number by searching a sorted table, so which name it returns depends on the
+    /// order of all members: the order below is chosen so that it returns the numbered name. Adding
+    /// or moving members can change that, so check ToString() of every numbered member after a
+    /// change.
     /// </remarks>
     public enum AttributeKey
     {
-        NULL = None,
-        Invalid = None,
-        None = 0,
+        Undefined = None,
         LayoutCategory = 1,
-        LayoutCategoryType = LayoutType,
         Layout = LayoutType,
-        LayoutType = 2,
         PAPER_TYPE = PaperType,
-        PaperType = 3,
-        MediaSource = PaperTypeLandscape,
         PaperTypeLandscape = 4,
-        Borderless = 5,
-        BorderWidthType = 6,
+        BORDERLESS = Borderless,
+        BORDER_WIDTH = BorderWidthType,
         LayoutOrientation = 7,
         FittingMethod = 8,
         FillDots = 9,
         BorderColor = 10,
-        FrameType = 11,
+        ImageRectNumber = FrameType,
         ImageFilter = FilterType,
-        FilterType = 12,
         Overcoat = OvercoatType,
-        OvercoatPrintingType = OvercoatType,
-        OvercoatType = 13,
-        OvercoatPrintingColor = OvercoatColorType,
         OvercoatColorType = 14,
         DateType = 15,
-        PrintFinishType = 16,
-        CurrentPrinterType = PrinterType,
+        FinishGloss = PrintFinishType,
         PrinterType = 17,
-        AutoCorrection = AutoCorrectionOnPrinterSide,
-        AutoCorrectionOnPrinterSide = 18,
-        BorderlessPrintingCornerType = CornerRadius,
+        FaceBrighten = AutoCorrectionOnPrinterSide,
         CornerRadius = 19,
-        TabInformation = TabOrientation,
         TabOrientation = 20,
         /// <summary>
         /// Not tied to any print attribute.
         /// </summary>
         Unsupported = 21,
 
-        Undefined = None,
+        NULL = None,
+        Invalid = None,
+        None = 0,
         Unknown = None,
+        LayoutCategoryType = LayoutType,
+        LayoutType = 2,
         PageLayout = LayoutType,
         PrintLayout = LayoutType,
+        PaperType = 3,
         PAPER_SIZE = PaperType,
         PaperSize = PaperType,
         PaperTypeLU = PaperType,
         Media = PaperType,
         MediaType = PaperType,
-        BORDERLESS = Borderless,
-        BORDER_WIDTH = BorderWidthType,
+        MediaSource = PaperTypeLandscape,
+        Borderless = 5,
+        BorderWidthType = 6,
         BorderWidth = BorderWidthType,
-        ImageRectNumber = FrameType,
+        FrameType = 11,
+        FilterType = 12,
+        OvercoatType = 13,
+        OvercoatPrintingType = OvercoatType,
+        OvercoatPrintingColor = OvercoatColorType,
         PrintFinish = PrintFinishType,
         FinishingType = PrintFinishType,
-        FinishGloss = PrintFinishType,
-        FaceBrighten = AutoCorrectionOnPrinterSide,
+        PrintFinishType = 16,
+        CurrentPrinterType = PrinterType,
+        AutoCorrection = AutoCorrectionOnPrinterSide,
+        AutoCorrectionOnPrinterSide = 18,
+        BorderlessPrintingCornerType = CornerRadius,
+        TabInformation = TabOrientation,
     }
 }

@@ -4,34 +4,26 @@ namespace FENLEDEX.Library.PrintCapabilities
     /// レイアウトカテゴリ
     /// </summary>
     /// <remarks>
-    /// A LayoutType belongs to the category named by the part of its name before the first '_'
-    /// (see AttributesExt.ToLayoutCategory). The members after WithCaption are other spellings
-    /// used by callers, each the same value as the category it names.
+    /// A LayoutType belongs to the category named by the part of its name before the first '_' (see
+    /// AttributesExt.ToLayoutCategory), and names are compared with the text of the paper setting
+    /// files. A member with a number is a name of its own; a member set to another member (A = B)
+    /// is another spelling that callers use for B. ToString() picks among the names of one number
+    /// by searching a sorted table, so which name it returns depends on the order of all members:
+    /// the order below is chosen so that it returns the numbered name. Adding or moving members can
+    /// change that, so check ToString() of every numbered member after a change.
     /// </remarks>
     public enum LayoutCategory
     {
-        NONE = None,
-        None = 0,
+        Undefined = None,
         Single = 1,
         NUp = Nup,
-        Nup = 2,
-        BookmarkLayout = Bookmark,
-        Bookmark = 3,
-        ShuffleLayout = Shuffle,
-        LayoutShuffle = Shuffle,
-        Shuffle = 4,
+        LayoutBookmark = Bookmark,
+        Shuffling = Shuffle,
         CombinationLayout = Combination,
-        LayoutCombination = Combination,
-        Combination = 5,
-        IdPhotoLayout = IdPhoto,
-        LayoutID = IdPhoto,
         CP_ID_PHOTO = IdPhoto,
-        IdPhoto = 6,
-        SealPrintLayout = Seal,
-        Seal = 7,
-        SquareSingle = 8,
-        SquareNupLayout = SquareNup,
-        SquareNup = 9,
+        LayoutSquareLabel = Seal,
+        SquareSingleLayout = SquareSingle,
+        QX10_NUP = SquareNup,
         ZeroMargin = 10,
         Album = 11,
         Book = 12,
@@ -64,18 +56,30 @@ namespace FENLEDEX.Library.PrintCapabilities
         CP_PANO_SINGLE = 39,
         WithCaption = 40,
 
-        Undefined = None,
+        NONE = None,
+        None = 0,
         SingleLayout = Single,
         LayoutFixed = Single,
+        Nup = 2,
         NupLayout = Nup,
         LayoutNup = Nup,
-        LayoutBookmark = Bookmark,
-        Shuffling = Shuffle,
-        LayoutSquareLabel = Seal,
-        SquareSingleLayout = SquareSingle,
+        BookmarkLayout = Bookmark,
+        Bookmark = 3,
+        ShuffleLayout = Shuffle,
+        LayoutShuffle = Shuffle,
+        Shuffle = 4,
+        Combination = 5,
+        LayoutCombination = Combination,
+        IdPhotoLayout = IdPhoto,
+        LayoutID = IdPhoto,
+        IdPhoto = 6,
+        SealPrintLayout = Seal,
+        Seal = 7,
+        SquareSingle = 8,
         LayoutFixed_QX10 = SquareSingle,
         QX10_SINGLE = SquareSingle,
+        SquareNupLayout = SquareNup,
         LayoutNup_QX10 = SquareNup,
-        QX10_NUP = SquareNup,
+        SquareNup = 9,
     }
 }

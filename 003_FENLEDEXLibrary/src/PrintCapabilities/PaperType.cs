@@ -4,37 +4,24 @@ namespace FENLEDEX.Library.PrintCapabilities
     /// 用紙タイプ
     /// </summary>
     /// <remarks>
-    /// Names are stored and parsed as text (paper and layout files, print settings). The members
-    /// after KgWide are other spellings used by callers, each the same value as the paper it
-    /// names.
+    /// Names are stored and parsed as text (paper and layout files, print settings). A member with
+    /// a number is a name of its own; a member set to another member (A = B) is another spelling
+    /// that callers use for B. ToString() picks among the names of one number by searching a sorted
+    /// table, so which name it returns depends on the order of all members: the order below is
+    /// chosen so that it returns the numbered name. Adding or moving members can change that, so
+    /// check ToString() of every numbered member after a change.
     /// </remarks>
     public enum PaperType
     {
         Unknown = None,
-        None = 0,
         Post = P,
-        Postcard = P,
-        PostCardPaper = P,
-        PaperSizePostcard = P,
-        HAGAKI = P,
-        /// <summary>
-        /// ポストカード
-        /// </summary>
-        P = 1,
         L_Paper = L,
-        L = 2,
         Card = C,
-        /// <summary>
-        /// カード
-        /// </summary>
-        C = 3,
         S = 4,
         H = 5,
         LH = 6,
         SL = 7,
         Kg = KG,
-        KG = 8,
-        BottomTabPaper = SB,
         /// <summary>
         /// Square paper with the tab at the bottom.
         /// </summary>
@@ -84,5 +71,22 @@ namespace FENLEDEX.Library.PrintCapabilities
         HerinoriB = 52,
         HerinoriL = 53,
         HerinoriKG = 54,
+
+        None = 0,
+        /// <summary>
+        /// ポストカード
+        /// </summary>
+        P = 1,
+        Postcard = P,
+        PostCardPaper = P,
+        PaperSizePostcard = P,
+        HAGAKI = P,
+        L = 2,
+        /// <summary>
+        /// カード
+        /// </summary>
+        C = 3,
+        KG = 8,
+        BottomTabPaper = SB,
     }
 }
