@@ -59,16 +59,18 @@ namespace FENLEDEX.Library.Layout.Information
         public PaperInfo Get(PaperType paperType)
         {
             // This lazy load is outside the Instance lock, so two threads making the first call at
-            // the same time can both read and fill the dictionary.
+            // the same time can both read the file; each fills its own dictionary, and the field
+            // is set only once that dictionary is complete.
             if (_paperInfos == null)
             {
                 var paperInfoFile = JSonUtils.DeserializeFromResourceFile<PaperInfoFile>("FENLEDEX.Library.Resources.Papers.paper.json");
-                _paperInfos = new Dictionary<PaperType, PaperInfo>();
+                var paperInfos = new Dictionary<PaperType, PaperInfo>();
                 foreach (var paperInfo in paperInfoFile.Papers)
                 {
                     // A duplicate paper_type in the file makes Add throw, which breaks every Get.
-                    _paperInfos.Add(paperInfo.PaperType, paperInfo);
+                    paperInfos.Add(paperInfo.PaperType, paperInfo);
                 }
+                _paperInfos = paperInfos;
             }
             // The indexer throws KeyNotFoundException for a paper type that is not in the file;
             // unlike LayoutInfoGetterService.Get, this never returns null.
