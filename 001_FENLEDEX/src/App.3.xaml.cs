@@ -9,7 +9,6 @@ using FENLEDEX.Models;
 using FENLEDEX.Views;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using FENLEDEX.Models.SceneItems;
 using FFImageLoading.Forms.Platform;
 using FFImageLoading.Forms;
 

@@ -1,15 +1,6 @@
-using FENLEDEX.Library.Server;
 using FENLEDEX.Models;
-using FENLEDEX.Services;
-using FENLEDEX.Services.Background;
-using FENLEDEX.Services.Settings.Core;
-using FENLEDEX.Services.Settings.Themes;
-using FENLEDEX.Services.Utility;
-using FENLEDEX.Utility;
 using FENLEDEX.ViewModels;
-using FENLEDEX.ViewModels.Menu;
 using FENLEDEX.ViewModels.Pages;
-using FENLEDEX.Views.Menu;
 using FENLEDEX.Views.Pages;
 using FENLEDEX.Views.Controls;
 using FENLEDEX.Views.Effects;
@@ -84,7 +75,11 @@ namespace FENLEDEX
             Normal,
             NewInstall,
             UnknownRecentLaunch,
-            AppHibernation
+            AppHibernation,
+            FirstLaunch,
+            AppUpdated,
+            Error,
+            NeedCallPermissionNetworkStatus
         }
     }
 }

@@ -91,6 +91,8 @@ namespace FENLEDEX
                     Current.Resources.Add(res.Key, res.Value);
                 }
             }
+            // デコレーションのテンプレート (プレビュー画面が StaticResource で引く)
+            Current.Resources.MergedDictionaries.Add(new Views.Controls.Decoration.DecorationItemTemplate());
 
             // Initialize the analytic settings
             AnalystLogger.LoadAnalystAvailable();

@@ -445,12 +445,14 @@ __ResourcesPage.Add("CheckCellDataTemplate", CheckCellDataTemplate);
 __ResourcesPage.Add("FontListCheckCellDataTemplate", FontListCheckCellDataTemplate);
 
             global::FENLEDEX.Models.CellItem.CellItemDataTemplateSelector CellItemDataTemplateSelector = new global::FENLEDEX.Models.CellItem.CellItemDataTemplateSelector ();
-            CellItemDataTemplateSelector.TextCellTemplate = (global::Xamarin.Forms.DataTemplate)__ResourcesPage["TextCellDataTemplate"];
+            // The list cells of CellItem rows (Title, AutomationId, FontFamily, IsOn) are built by
+            // the cell builders of App.2, App.4 and App.7; App.3's template is set once Resources exist.
+            CellItemDataTemplateSelector.TextCellTemplate = new global::Xamarin.Forms.DataTemplate(LoadViewCellTemplate);
             CellItemDataTemplateSelector.TextDisclosureNextCellTemplate = (global::Xamarin.Forms.DataTemplate)__ResourcesPage["TextDisclosureNextCellDataTemplate"];
-            CellItemDataTemplateSelector.TextDisclosureExternalLinkCellTemplate = (global::Xamarin.Forms.DataTemplate)__ResourcesPage["TextDisclosureExternalLinkCellDataTemplate"];
+            CellItemDataTemplateSelector.TextDisclosureExternalLinkCellTemplate = new global::Xamarin.Forms.DataTemplate(LoadDataTemplate);
             CellItemDataTemplateSelector.SwitchCellTemplate = (global::Xamarin.Forms.DataTemplate)__ResourcesPage["SwitchCellDataTemplate"];
-            CellItemDataTemplateSelector.CheckCellTemplate = (global::Xamarin.Forms.DataTemplate)__ResourcesPage["CheckCellDataTemplate"];
-            CellItemDataTemplateSelector.FontListCheckCellTemplate = (global::Xamarin.Forms.DataTemplate)__ResourcesPage["FontListCheckCellDataTemplate"];
+            CellItemDataTemplateSelector.CheckCellTemplate = new global::Xamarin.Forms.DataTemplate(new CheckItemCellTemplate().LoadDataTemplate);
+            CellItemDataTemplateSelector.FontListCheckCellTemplate = new global::Xamarin.Forms.DataTemplate(new CheckItemCellTemplate().LoadDataTemplate);
 __ResourcesPage.Add("CellItemDataTemplateSelector", CellItemDataTemplateSelector);
 
             global::Xamarin.Forms.Style LisenceTextViewStyle = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label));
@@ -547,6 +549,13 @@ __ResourcesPage.Add("DialogFooterHeight", DialogFooterHeight);
             DialogFooterButtonStyle.Setters.Add(DialogFooterButtonStyle3);
 __ResourcesPage.Add("DialogFooterButtonStyle", DialogFooterButtonStyle);
             this.Resources = __ResourcesPage;
+            _ = LoadDataTemplate(this);
+            CellItemDataTemplateSelector.TextDisclosureNextCellTemplate = (global::Xamarin.Forms.DataTemplate)this.Resources["CustomTemplateInformationCell"];
+        }
+
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private void __InitComponentRuntime() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(App));
         }
     }
 }

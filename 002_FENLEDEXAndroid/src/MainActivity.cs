@@ -25,7 +25,6 @@ using FENLEDEX.Models.ApplicationLink;
 using FENLEDEX.Models.FileAccess;
 using FENLEDEX.Models.Photo;
 using FENLEDEX.Resources.Localize;
-using FENLEDEX.Services;
 using FENLEDEX.ViewModels.Pages;
 using FENLEDEX.Views.Pages;
 using FENLEDEX.Views.Pages.Base;
@@ -72,7 +71,7 @@ namespace FENLEDEX.Android
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             Popup.Init(this);
             ToolbarResource = Resource.Layout.toolbar;
-            if (UIUtils.IsTablet())
+            if (Common.UIUtils.IsTablet())
             {
                 RequestedOrientation = ScreenOrientation.Portrait;
                 NavigationService.Instance.Register(typeof(LayoutPreviewViewModel), typeof(LayoutPreviewPage_Tablet));
@@ -310,6 +309,15 @@ namespace FENLEDEX.Android
             public BackPressedCallback(MainActivity mainActivity) : base(true)
             {
                 this.mainActivity = mainActivity;
+            }
+
+            // A swipe back reaches only the dispatcher: it takes the activity's own Back (popups and
+            // Forms pages first), with this callback stepped aside meanwhile.
+            public override void HandleOnBackPressed()
+            {
+                Enabled = false;
+                mainActivity.OnBackPressed();
+                Enabled = true;
             }
         }
 

@@ -2,11 +2,29 @@ namespace FENLEDEX.Constants
 {
     public static class PrinterConstants
     {
-        public const string PrinterIPAddress = "192.168.0.1";
+        public static readonly string PrinterIPAddress = AddressSettings.Get("FENLEDEX_PRINTER_ADDRESS", "192.168.0.1");
+
+        /// <summary>
+        /// Connectionless printer status byte (CPNPConnectless.PrinterStatus).
+        /// </summary>
+        public enum PrinterStatus
+        {
+            Online = 0x01,
+            Printing = 0x02,
+        }
+
+        /// <summary>
+        /// Power source of the printer, as PrinterData.PowerInfo holds it.
+        /// </summary>
+        public static class PrinterPower
+        {
+            public const PowerInfoType External = PowerInfoType.AdapterPowered;
+        }
 
         public enum PrintResultType
         {
             Success,                            // サーバーから終了の折り返しがきたとき
+            Continue = Success,                 // 印刷中（まだ終了していない）
             LocalNetworkDenied,
             Disconnected,                       // 通信が切れたとき
             ConnectToWifiFailed,                // Wifi接続に失敗したとき
@@ -51,6 +69,8 @@ namespace FENLEDEX.Constants
         public enum PowerInfoType
         {
             AdapterPowered,
+            Adapter = AdapterPowered,
+            AcAdapter = AdapterPowered,
             BatteryPowered, // from battery
             VBUSPPowered,
         };
@@ -69,6 +89,7 @@ namespace FENLEDEX.Constants
         public enum FirmupResultType
         {
             Success,                // サーバーから終了の折り返しがきたとき
+            Ok = Success,
             LocalNetworkDenied,
             Disconnected,           // 通信が切れたとき
             Cancel,                 // アップデート画面でキャンセルしたとき

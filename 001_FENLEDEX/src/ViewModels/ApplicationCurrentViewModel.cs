@@ -1,4 +1,3 @@
-using FENLEDEX.Services.Impl;
 using FENLEDEX.ViewModels.ModelBase;
 using FENLEDEX.ViewModels.Shared;
 using Xamarin.Forms;

@@ -161,6 +161,11 @@ namespace FENLEDEX.Android.Common
             return CreateImageStream(source, matrix, filter, cancelToken, Bitmap.CompressFormat.Png);
         }
 
+        public static MemoryStream CreatePNGStream(Bitmap source)
+        {
+            return CreatePNGStream(source, null, false, CancellationToken.None);
+        }
+
         public static Bitmap DecodeFile(string pathName, Options options, CancellationToken cancelToken)
         {
             return RetryOutOfMemory(() =>

@@ -2,6 +2,8 @@ using Android.Content.Res;
 
 using FENLEDEX.Common;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Common.UIInfo))]
+
 namespace FENLEDEX.Android.Common
 {
     /// <summary>
@@ -21,7 +23,7 @@ namespace FENLEDEX.Android.Common
 
         public float ScreenScale()
         {
-            return Resources.System.DisplayMetrics.Density;
+            return global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
         }
 
         /// <summary>
@@ -29,7 +31,7 @@ namespace FENLEDEX.Android.Common
         /// </summary>
         public float ScreenWidth()
         {
-            return Resources.System.DisplayMetrics.WidthPixels;
+            return global::Android.Content.Res.Resources.System.DisplayMetrics.WidthPixels;
         }
 
         public string SansSarifFontName { get { return SansSarif; } }

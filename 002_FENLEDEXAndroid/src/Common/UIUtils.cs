@@ -20,14 +20,14 @@ namespace FENLEDEX.Android.Common
 
         public static int DpToPixels(double dp)
         {
-            DisplayMetrics metrics = Resources.System.DisplayMetrics;
+            DisplayMetrics metrics = global::Android.Content.Res.Resources.System.DisplayMetrics;
             // Rounds half up; for example 1 dp at density 2.25 gives floor(2.75) = 3 pixels.
             return (int)System.Math.Floor(dp * metrics.Density + 0.5);
         }
 
         public static double PixelsToDp(int px)
         {
-            var metrics = Resources.System.DisplayMetrics;
+            var metrics = global::Android.Content.Res.Resources.System.DisplayMetrics;
             return px / metrics.Density;
         }
 
@@ -49,7 +49,7 @@ namespace FENLEDEX.Android.Common
         /// <summary>
         /// Alignment values not listed here fall back to Left and Top.
         /// </summary>
-        public static GravityFlags ConvertAlignmentToGravity(TextAlignment horizontalTextAlignment, TextAlignment verticalTextAlignment)
+        public static GravityFlags ConvertAlignmentToGravity(this TextAlignment horizontalTextAlignment, TextAlignment verticalTextAlignment)
         {
             var result = GravityFlags.NoGravity;
             switch (horizontalTextAlignment)

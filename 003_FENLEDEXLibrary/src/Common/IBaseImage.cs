@@ -18,7 +18,13 @@ namespace FENLEDEX.Library.Common
         Transpose,
         Rotate90,
         Transverse,
-        Rotate270
+        Rotate270,
+
+        UnDetermined = Undefined,
+        None = Undefined,
+        Normal0 = Normal,
+        NORMAL = Normal,
+        TopLeft = Normal,
     }
 
     /// <summary>

@@ -55,10 +55,22 @@ namespace FENLEDEX.Library.Constants
         public enum FirmupStatus
         {
             Unknown,
+            NG_None = Unknown,
+            None = Unknown,
             UpdateAvailable,
+            LatestDownloaded = UpdateAvailable,
+            NeedsFirmup = UpdateAvailable,
+            Old = UpdateAvailable,
+            OK_NeedsFirmup = UpdateAvailable,
             NoUpdate,
+            Latest = NoUpdate,
+            NoNeedsFirmup = NoUpdate,
+            LatestNotDownloaded = NoUpdate,
+            OK_NotRequired = NoUpdate,
             NotSupported,
-            Error
+            CannotJudge = NotSupported,
+            Error,
+            ConnectionError = Error,
         }
 
         /// <summary>
@@ -68,18 +80,30 @@ namespace FENLEDEX.Library.Constants
         public enum FirmupDownloadStatus
         {
             Unknown,
+            None = Unknown,
             OK,
+            Ok = OK,
+            Success = OK,
             Accepted,
             Redirect,
+            ReDirect = Redirect,
             InvalidParameter,
+            ParameterError = InvalidParameter,
             Unauthorized,
+            Authentication = Unauthorized,
             Forbidden,
+            PermissionNeeded = Forbidden,
             Error,
+            Ng = Error,
             RequestTimeout,
+            ServerNoResponse = RequestTimeout,
             NotFound,
+            WrongFileOrUrl = NotFound,
             GatewayTimeout,
             InternalServerError,
-            Canceled
+            ServerHttpError = InternalServerError,
+            Canceled,
+            Cancel = Canceled,
         }
 
         // 対象プリンターの USBID を指定

@@ -11,5 +11,10 @@ namespace FENLEDEX.Library.Layout
         SaveImage = 1,
         /// <summary>プリント用紙作成用</summary>
         PaperImage = 2,
+        /// <summary>プレビュー表示用 (近似的な拡大縮小): プリント画像表示と同じ描き方</summary>
+        Approximate = PrintImage,
+        /// <summary>プリント画像作成用</summary>
+        Print = PrintImage,
+        P = PrintImage,
     }
 }

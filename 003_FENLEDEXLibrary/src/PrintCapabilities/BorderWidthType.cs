@@ -10,5 +10,8 @@ namespace FENLEDEX.Library.PrintCapabilities
         Narrow,
         Normal,
         Wide,
+        NARROW = Narrow,
+        NORMAL = Normal,
+        WIDE = Wide,
     }
 }

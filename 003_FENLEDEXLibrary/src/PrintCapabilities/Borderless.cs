@@ -11,5 +11,10 @@ namespace FENLEDEX.Library.PrintCapabilities
         None,
         False,
         True,
+        On = True,
+        ON = True,
+        OFF = False,
+        YES = True,
+        NO = False,
     }
 }

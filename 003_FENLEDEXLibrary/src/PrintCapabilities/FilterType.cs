@@ -15,5 +15,6 @@ namespace FENLEDEX.Library.PrintCapabilities
         Sepia,
         Crossprocess,
         PopArt,
+        FilterNone = None,
     }
 }

@@ -21,5 +21,6 @@ namespace FENLEDEX.Library.PrintCapabilities
         B2BFrame_3,
         B2BFrame_4,
         B2BFrame_5,
+        FrameNone = None,
     }
 }

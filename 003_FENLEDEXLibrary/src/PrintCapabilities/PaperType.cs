@@ -49,6 +49,10 @@ namespace FENLEDEX.Library.PrintCapabilities
         Letter20_Borderless_P = 30,
         Letter20_Borderless_L = 31,
         S_Borderless_C = 32,
+        /// <summary>
+        /// FrameList offers built-in frames for Paper100_2L through Paper500_7L, compared by number.
+        /// </summary>
+        Paper100_2L = 55,
         PaperSize2Inch = 33,
         PaperSize3Inch = 34,
         CC1_4 = 35,
@@ -88,5 +92,6 @@ namespace FENLEDEX.Library.PrintCapabilities
         C = 3,
         KG = 8,
         BottomTabPaper = SB,
+        Paper500_7L = 56,
     }
 }

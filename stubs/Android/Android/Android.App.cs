@@ -339,11 +339,15 @@ namespace Android.App
             }
         }
 
+        /// <summary>Raised when the dialog is cancelled (Back), not when a button closes it.</summary>
+        public event EventHandler CancelEvent;
+
         public void Cancel()
         {
             if (IsShowing)
             {
                 Dismiss();
+                CancelEvent?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -440,6 +444,13 @@ namespace Android.App
             {
                 ItemTexts = items?.ToList();
                 ItemHandler = handler;
+                return this;
+            }
+
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
+            {
+                ButtonList.RemoveAll(b => b.which == (int)DialogButtonType.Positive);
+                ButtonList.Add(((int)DialogButtonType.Positive, text, handler));
                 return this;
             }
 

@@ -2,7 +2,9 @@
 // application. It makes the application current, puts the toolbar layout (ToolbarResource) in its
 // window, tells the application it starts, sleeps and resumes as the activity does (Android's order),
 // puts the shown page on the platform (its views measure through the platform services) laid out to the
-// screen, sends Appearing/Disappearing to the pages as they come into and leave view (main page,
+// screen, makes the renderers of the main page and the modal pages (their elements' renderers follow)
+// in its content before they appear and disposes them when they go, shows Forms alerts as dialogs,
+// sends Appearing/Disappearing to the pages as they come into and leave view (main page,
 // navigation stacks, modal pages), and takes Back to the shown page (a popup first, then the top modal
 // page or the main page) before the activity's own Back.
 using System;
@@ -62,8 +64,10 @@ namespace Xamarin.Forms.Platform.Android
                 content.AddView(LayoutInflater.Inflate(ToolbarResource, null));
             }
             SetContentView(content);
+            PopupManager.Unsubscribe(this);
+            PopupManager.Subscribe(this);
             _visibility?.Dispose();
-            _visibility = new PageVisibility(application);
+            _visibility = new PageVisibility(application, content);
             // The first page appears once the window shows, after the activity has started.
             MainThread.Post(_visibility.Refresh, 0, null);
         }
@@ -120,6 +124,7 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void OnDestroy()
         {
+            PopupManager.Unsubscribe(this);
             _visibility?.Dispose();
             _visibility = null;
             base.OnDestroy();
@@ -163,17 +168,21 @@ namespace Xamarin.Forms.Platform.Android
     /// navigation pages, tabbed pages and flyouts, the page each shows. The outermost one is on the
     /// platform with all its elements and is laid out to the screen (below the status bar). Pages that
     /// leave view get Disappearing (innermost first), pages that come into view get Appearing
-    /// (outermost first).</summary>
+    /// (outermost first). The main page and the modal pages have their renderers in the content view
+    /// while they are the application's.</summary>
     internal sealed class PageVisibility : IDisposable
     {
         private readonly XApplication _application;
+        private readonly ViewGroup _content;
+        private readonly Dictionary<Page, IVisualElementRenderer> _hosted = new Dictionary<Page, IVisualElementRenderer>();
         private List<Page> _visible = new List<Page>();
         private readonly List<Page> _watched = new List<Page>();
         private Page _root;
 
-        public PageVisibility(XApplication application)
+        public PageVisibility(XApplication application, ViewGroup content)
         {
             _application = application;
+            _content = content;
             _application.PropertyChanged += OnApplicationPropertyChanged;
             _application.ModalPushed += OnChanged;
             _application.ModalPopped += OnChanged;
@@ -186,6 +195,25 @@ namespace Xamarin.Forms.Platform.Android
             _application.ModalPopped -= OnChanged;
             Watch(new List<Page>());
             SetRoot(null);
+            Host(new List<Page>());
+        }
+
+        /// <summary>Disposes the renderers of pages no longer hosted and makes those of new ones.</summary>
+        private void Host(List<Page> pages)
+        {
+            foreach (var page in _hosted.Keys.Where(p => !pages.Contains(p)).ToList())
+            {
+                var renderer = _hosted[page];
+                _hosted.Remove(page);
+                _content.RemoveView(renderer.View);
+                renderer.Dispose();
+            }
+            foreach (var page in pages.Where(p => !_hosted.ContainsKey(p)))
+            {
+                var renderer = Platform.CreateRendererWithContext(page, _content.Context);
+                _hosted[page] = renderer;
+                _content.AddView(renderer.View);
+            }
         }
 
         private const double StatusBarHeight = 24;
@@ -257,6 +285,7 @@ namespace Xamarin.Forms.Platform.Android
         public void Refresh()
         {
             var chain = Chain();
+            Host(new[] { _application.MainPage }.Concat(_application.NavigationProxy.ModalStack).Where(p => p != null).Distinct().ToList());
             var leaving = _visible.Where(p => !chain.Contains(p)).Reverse().ToList();
             var coming = chain.Where(p => !_visible.Contains(p)).ToList();
             _visible = chain;

@@ -1,9 +1,13 @@
 // Stand-in for Xamarin.Forms.Platform.Android's renderer and effect bases: a renderer is a view group
 // that follows its Forms element (ElementChanged, property changes, effects attached to its native
-// control); the button, image, editor and web view renderers make their native control and keep its
-// text in step; the colour and font conversions.
+// control, its bounds as the view's place in its parent) and holds the renderers of the element's
+// children, made as children come and disposed as they go; Platform makes the renderer registered
+// for an element (ExportRenderer) or a default one; the button, image, editor and web view renderers
+// make their native control and keep its text in step; the colour and font conversions.
 using System;
 using System.ComponentModel;
+using System.Linq;
+using Android;
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
@@ -41,7 +45,51 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public abstract class VisualElementRenderer<TElement> : ViewGroup, IEffectControlProvider, IRegisterable where TElement : VisualElement
+    public interface IVisualElementRenderer : IRegisterable, IDisposable
+    {
+        VisualElement Element { get; }
+
+        AView View { get; }
+
+        void SetElement(VisualElement element);
+    }
+
+    /// <summary>Renderers of elements: made through the Registrar, kept on the element.</summary>
+    public static class Platform
+    {
+        internal static readonly BindableProperty RendererProperty =
+            BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), null);
+
+        public static IVisualElementRenderer GetRenderer(VisualElement bindable) => (IVisualElementRenderer)bindable.GetValue(RendererProperty);
+
+        public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
+        {
+            bindable.SetValue(RendererProperty, value);
+            if (value != null)
+            {
+                bindable.IsPlatformEnabled = true;
+            }
+        }
+
+        /// <summary>The renderer registered for the element's type (or a base type), else a default one,
+        /// following the element.</summary>
+        public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
+        {
+            var renderer = Internals.Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, context) ?? new DefaultRenderer(context);
+            SetRenderer(element, renderer);
+            renderer.SetElement(element);
+            return renderer;
+        }
+    }
+
+    public class DefaultRenderer : VisualElementRenderer<VisualElement>
+    {
+        public DefaultRenderer(Context context) : base(context)
+        {
+        }
+    }
+
+    public abstract class VisualElementRenderer<TElement> : ViewGroup, IVisualElementRenderer, IEffectControlProvider, IRegisterable where TElement : VisualElement
     {
         protected VisualElementRenderer(Context context) : base(context)
         {
@@ -50,6 +98,12 @@ namespace Xamarin.Forms.Platform.Android
         public TElement Element { get; private set; }
 
         public event EventHandler<ElementChangedEventArgs<TElement>> ElementChanged;
+
+        VisualElement IVisualElementRenderer.Element => Element;
+
+        AView IVisualElementRenderer.View => this;
+
+        void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
 
         /// <summary>The view an effect works on.</summary>
         internal virtual AView EffectControl => this;
@@ -62,21 +116,87 @@ namespace Xamarin.Forms.Platform.Android
             if (old != null)
             {
                 old.PropertyChanged -= OnElementPropertyChangedHandler;
+                Unpackage(old);
                 if (old.EffectControlProvider == this)
                 {
                     old.EffectControlProvider = null;
                 }
             }
             Element = element;
+            if (element != null)
+            {
+                foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                {
+                    OnChildAdded(element, new ElementEventArgs(child));
+                }
+                element.ChildAdded += OnChildAdded;
+                element.ChildRemoved += OnChildRemoved;
+            }
             OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
             if (element != null)
             {
                 element.PropertyChanged += OnElementPropertyChangedHandler;
                 element.EffectControlProvider = this;
+                UpdateLayout();
             }
         }
 
-        private void OnElementPropertyChangedHandler(object sender, PropertyChangedEventArgs e) => OnElementPropertyChanged(sender, e);
+        private void OnElementPropertyChangedHandler(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "X" || e.PropertyName == "Y" || e.PropertyName == "Width" || e.PropertyName == "Height")
+            {
+                UpdateLayout();
+            }
+            OnElementPropertyChanged(sender, e);
+        }
+
+        /// <summary>Places this view in its parent at the element's bounds (in pixels).</summary>
+        private void UpdateLayout()
+        {
+            var e = Element;
+            var d = (double)StubHost.Density;
+            if (e != null && e.Width >= 0 && e.Height >= 0)
+            {
+                Layout((int)(e.X * d), (int)(e.Y * d), (int)((e.X + e.Width) * d), (int)((e.Y + e.Height) * d));
+            }
+        }
+
+        private void OnChildAdded(object sender, ElementEventArgs e)
+        {
+            if (e.Element is VisualElement child && Platform.GetRenderer(child) == null)
+            {
+                AddView(Platform.CreateRendererWithContext(child, Context).View);
+            }
+        }
+
+        private void OnChildRemoved(object sender, ElementEventArgs e)
+        {
+            if (e.Element is VisualElement child)
+            {
+                DisposeRenderer(child);
+            }
+        }
+
+        private void DisposeRenderer(VisualElement child)
+        {
+            var renderer = Platform.GetRenderer(child);
+            if (renderer != null)
+            {
+                RemoveView(renderer.View);
+                renderer.Dispose();
+                Platform.SetRenderer(child, null);
+            }
+        }
+
+        private void Unpackage(TElement element)
+        {
+            element.ChildAdded -= OnChildAdded;
+            element.ChildRemoved -= OnChildRemoved;
+            foreach (var child in ((IElementController)element).LogicalChildren.OfType<VisualElement>().ToList())
+            {
+                DisposeRenderer(child);
+            }
+        }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) => ElementChanged?.Invoke(this, e);
 
@@ -98,6 +218,15 @@ namespace Xamarin.Forms.Platform.Android
             if (disposing && Element != null)
             {
                 Element.PropertyChanged -= OnElementPropertyChangedHandler;
+                Unpackage(Element);
+                if (Element.EffectControlProvider == this)
+                {
+                    Element.EffectControlProvider = null;
+                }
+                if (Platform.GetRenderer(Element) == this)
+                {
+                    Platform.SetRenderer(Element, null);
+                }
             }
             base.Dispose(disposing);
         }
@@ -122,8 +251,15 @@ namespace Xamarin.Forms.Platform.Android
             Control = control;
             if (control != null)
             {
-                AddView(control);
+                AddView(control, 0);
+                control.Layout(0, 0, Width, Height);
             }
+        }
+
+        /// <summary>The native control fills the renderer.</summary>
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+            Control?.Layout(0, 0, right - left, bottom - top);
         }
     }
 

@@ -1,11 +1,20 @@
 // Stand-in for the Android part of Rg.Plugins.Popup: its start-up call, Back on a shown popup (the page
-// may keep it, otherwise it closes) and the popup page renderer base class.
+// may keep it, otherwise it closes), the popup platform (a popup's renderer goes over the activity's
+// window, the page laid out to the screen) and the popup page renderer base class.
 using System;
 using System.Linq;
+using System.Threading.Tasks;
+using Android;
+using Android.App;
 using Android.Content;
+using Android.Views;
+using Rg.Plugins.Popup.Contracts;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: Dependency(typeof(Rg.Plugins.Popup.Droid.Impl.PopupPlatformDroid))]
 
 namespace Rg.Plugins.Popup
 {
@@ -35,6 +44,32 @@ namespace Rg.Plugins.Popup
             }
             backPressedHandler?.Invoke();
             return false;
+        }
+    }
+}
+
+namespace Rg.Plugins.Popup.Droid.Impl
+{
+    internal sealed class PopupPlatformDroid : IPopupPlatform
+    {
+        public Task AddAsync(PopupPage page)
+        {
+            var decorView = (ViewGroup)((Activity)(Popup.Context ?? Forms.Context)).Window.DecorView;
+            decorView.AddView(Platform.CreateRendererWithContext(page, decorView.Context).View);
+            var d = (double)StubHost.Density;
+            page.Layout(new Rectangle(0, 0, StubHost.ScreenWidthPixels / d, StubHost.ScreenHeightPixels / d));
+            return Task.CompletedTask;
+        }
+
+        public Task RemoveAsync(PopupPage page)
+        {
+            var renderer = Platform.GetRenderer(page);
+            if (renderer != null)
+            {
+                (renderer.View.Parent as ViewGroup)?.RemoveView(renderer.View);
+                renderer.Dispose();
+            }
+            return Task.CompletedTask;
         }
     }
 }

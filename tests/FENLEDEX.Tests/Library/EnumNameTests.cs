@@ -26,6 +26,14 @@ namespace FENLEDEX.Tests.Library
         [InlineData("PrintCapabilities/OvercoatType.cs", typeof(OvercoatType))]
         [InlineData("PrintCapabilities/OvercoatColorType.cs", typeof(OvercoatColorType))]
         [InlineData("PrintCapabilities/PaperTypeLandscape.cs", typeof(PaperTypeLandscape))]
+        [InlineData("Layout/RenderPageType.cs", typeof(FENLEDEX.Library.Layout.RenderPageType))]
+        [InlineData("Common/IBaseImage.cs", typeof(FENLEDEX.Library.Common.ExifOrientation))]
+        [InlineData("PrintCapabilities/Borderless.cs", typeof(Borderless))]
+        [InlineData("PrintCapabilities/BorderWidthType.cs", typeof(BorderWidthType))]
+        [InlineData("PrintCapabilities/FrameType.cs", typeof(FrameType))]
+        [InlineData("PrintCapabilities/FilterType.cs", typeof(FilterType))]
+        [InlineData("Constants/PrinterFirmupServiceConstants.cs", typeof(FENLEDEX.Library.Constants.PrinterFirmupServiceConstants.FirmupStatus))]
+        [InlineData("Constants/PrinterFirmupServiceConstants.cs", typeof(FENLEDEX.Library.Constants.PrinterFirmupServiceConstants.FirmupDownloadStatus))]
         public void MainNamesSurviveToString(string file, Type enumType)
         {
             var text = File.ReadAllText(Path.Combine(LibrarySource(), file));

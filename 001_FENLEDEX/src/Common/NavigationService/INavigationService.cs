@@ -88,7 +88,7 @@ namespace FENLEDEX.Common.NavigationService
         Task<bool> DisplayAlertAsync(string message, string accepButton, string cancelButton);
 
         Task ShowProgressDialog(Views.CustomDialog.ProgressDialog.ProgressDialogType progressDialogType, string message, Action cancelDelegate, bool animated = false);
-        Task ShowProgressDialog(string message, Action cancelDelegate, bool animated = false);
+        Task ShowProgressDialog(string message = null, Action cancelDelegate = null, bool animated = false);
 
         Task DissmissProgressDialog(bool animated = false);
 

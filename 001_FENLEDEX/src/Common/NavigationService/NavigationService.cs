@@ -1,6 +1,3 @@
-using FENLEDEX.Enum.Language;
-using FENLEDEX.Enum.Operation;
-using FENLEDEX.Helpers.Extensions;
 using FENLEDEX.Views.CustomDialog.Base;
 using FENLEDEX.Views.Pages;
 using System;
@@ -10,7 +7,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using FENLEDEX.Helpers;
 using FENLEDEX.Views.CustomDialog;
 using FENLEDEX.Views.Pages.Base;
 using Xamarin.Essentials;
@@ -590,8 +586,8 @@ namespace FENLEDEX.Common.NavigationService
         }
 
         public async Task ShowProgressDialog(
-            string message,
-            Action cancelDelegate,
+            string message = null,
+            Action cancelDelegate = null,
             bool animated = false)
         {
             ProgressDialog.ProgressDialogType dialogType;

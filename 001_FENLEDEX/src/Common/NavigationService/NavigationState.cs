@@ -9,6 +9,8 @@ namespace FENLEDEX.Common.NavigationService
     public enum NavigationState
     {
         None,
+        // Pages shown as the navigation root (first page, ReplaceRoot) keep the default value.
+        Root = None,
         Push,
         Modal
     }

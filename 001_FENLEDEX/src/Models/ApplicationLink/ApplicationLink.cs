@@ -5,28 +5,17 @@ using FENLEDEX.Resources.Localize;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Printer;
-using FENLEDEX.Models.Folio;
 using FENLEDEX.Views.Pages;
 using FENLEDEX.Views.Pages.Base;
 using System.IO;
 using System.Threading;
-using FENLEDEX.Common.Popup;
 using FENLEDEX.Models.Photo;
 using FENLEDEX.Library.Constants;
 using FENLEDEX.Models.PrintHistory;
-using FENLEDEX.Models.CanvasLink;
-using FENLEDEX.Models.Sheet;
-using FENLEDEX.Common.Scale;
 using System.Collections.ObjectModel;
-using FENLEDEX.Models.TipsData;
-using FENLEDEX.Models.CameraService;
 using FENLEDEX.Models.Preference;
-using FENLEDEX.Models.AudioRecorderService;
-using FENLEDEX.Models.Notification;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library;
-using FENLEDEX.Models.Photo.FilterEffect;
-using FENLEDEX.Views.Popup;
 
 namespace FENLEDEX.Models.ApplicationLink
 {

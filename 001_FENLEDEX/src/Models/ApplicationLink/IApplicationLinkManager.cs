@@ -9,6 +9,10 @@ namespace FENLEDEX.Models.ApplicationLink
         Unknown,
         OpenPossible,
         OldVersionOrNotInstalled,
+
+        // Other spellings used by the platform code
+        True = OpenPossible,
+        Error = OldVersionOrNotInstalled,
     }
 
     public enum LinkApplication
@@ -16,7 +20,10 @@ namespace FENLEDEX.Models.ApplicationLink
         None,
         CPIS,
         FENLEDEX,
-        FirmupDummy
+        FirmupDummy,
+
+        // Other spelling used by the platform code
+        FENLEDEXDummy = FirmupDummy
     }
     public enum OpenOSSettingMessageType
     {

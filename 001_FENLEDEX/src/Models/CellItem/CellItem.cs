@@ -3,7 +3,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using FENLEDEX.Common.Binding;
 using FENLEDEX.Models.Printer;
-using FENLEDEX.Common.Behaviors;
 
 namespace FENLEDEX.Models.CellItem
 {

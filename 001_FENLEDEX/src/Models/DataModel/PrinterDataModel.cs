@@ -1,12 +1,6 @@
 using FENLEDEX.Library.Constants;
-using FENLEDEX.Models.Folio;
-using FENLEDEX.Models.LifeCycle.Service;
-using FENLEDEX.Models.MachineStatus;
 using FENLEDEX.Models.PrintHistory;
 using FENLEDEX.Models.Printer;
-using FENLEDEX.Models.Service;
-using FENLEDEX.Models.Sheet.A6;
-using PrinterUtil = FENLEDEX.Models.Printer.Utility;
 
 namespace FENLEDEX.Models.DataModel
 {

@@ -20,5 +20,24 @@ namespace FENLEDEX.Models.FileAccess
         ExternalPrimaryStorage,
         PrinterLog,
         TmpVoiceInteraction,
+
+        // Other spellings of the directories above, used by the platform code.
+        Documents = MyDocuments,
+        Print = PrintHistory,
+        PrintHistoryCP = PrintHistory,
+        TmpPrintHistory = TmpHistory,
+        PrinterCp = PrinterCP,
+        CloudLinkService = CloudLinkServices,
+        CloudLinkDownloadImage = CloudLinkDownloadImages,
+        ExternalPrimary = ExternalPrimaryStorage,
+
+        DownloadImage = TmpVoiceInteraction + 1,
+        MediaStorageRoot,
+        ExternalSecondary,
+        PlaceOnCommand,
+        ScopedInternalStrage,
+        OpenFromOtherApp,
+        Camera,
+        EXPORT,
     }
 }

@@ -9,5 +9,17 @@ namespace FENLEDEX.Models.FileAccess
         CreationTimeDesc,
         FileNameAsc,
         FileNameDesc,
+
+        // Other spellings of the orders above, used by the platform code.
+        CreateTimeAsc = CreationTimeAsc,
+        CreateTimeDesc = CreationTimeDesc,
+        NameAscending = FileNameAsc,
+        NameDescending = FileNameDesc,
+
+        AccessTimeAsc = FileNameDesc + 1,
+        AccessTimeDesc,
+        DateTakenAscending,
+        DateTakenDescending,
+        BY_DATE_DESC = DateTakenDescending,
     }
 }

@@ -2,7 +2,6 @@ using FENLEDEX.Library.Log;
 using System;
 using System.IO;
 using Xamarin.Forms;
-using FENLEDEX.Models.Folio;
 using System.Resources;
 using FENLEDEX.Resources.Localize;
 

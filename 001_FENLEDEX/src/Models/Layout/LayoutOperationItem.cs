@@ -2,7 +2,6 @@ using FENLEDEX.Common.Binding;
 using System.Collections.Generic;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Layout.Information;
-using FENLEDEX.Library.PreDefinedFrame;
 using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.PrintSettings;

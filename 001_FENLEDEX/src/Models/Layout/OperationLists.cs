@@ -8,8 +8,6 @@ using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Library.PrintSettings;
 using FENLEDEX.Resources;
 using FENLEDEX.Resources.Overcoat;
-using FENLEDEX.Resources.PrintCapabilities;
-using FENLEDEX.Resources.PrintDetailSetting;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -220,6 +220,16 @@ namespace FENLEDEX.Models.Layout
 
 
         /// <summary>
+        /// 最後に追加された線（"AddPaintItem" の通知で参照する）
+        /// </summary>
+        public object AddPaintItem { get; private set; }
+
+        /// <summary>
+        /// 最後に削除された線（"RemovePaintItem" の通知で参照する）
+        /// </summary>
+        public object RemovePaintItem { get; private set; }
+
+        /// <summary>
         /// お絵描き情報に変更があった際に通知を受け取るハンドラです。
         /// </summary>
         /// <param name="sender">送信オブジェクト</param>
@@ -231,10 +241,12 @@ namespace FENLEDEX.Models.Layout
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
+                    AddPaintItem = e.NewItems?[0];
                     this.RaisePropertyChanged("AddPaintItem");
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
+                    RemovePaintItem = e.OldItems?[0];
                     this.RaisePropertyChanged("RemovePaintItem");
                     break;
             }

@@ -1,12 +1,11 @@
 using FENLEDEX.Library.Preference;
 using FENLEDEX.Library.PrintCapabilities;
-using FENLEDEX.Views.Resources;
 using Xamarin.Forms;
 
-using PreferenceKey = System.String;
+using PreferenceKeyString = System.String;
 using PreferenceValue = System.String;
 
-namespace FENLEDEX.Models.Layout
+namespace FENLEDEX.Models.Preference
 {
     /// <summary>
     /// Print settings saved through the platform IPreference service, keyed by attribute name.
@@ -18,21 +17,21 @@ namespace FENLEDEX.Models.Layout
         /// </summary>
         public static PreferenceValue Get(LayoutCategory layoutCategory, AttributeKey attributeKey,PreferenceValue defaultValue=null)
         {
-            PreferenceKey key = GetPrefarenceKey(layoutCategory, attributeKey);
+            PreferenceKeyString key = GetPrefarenceKey(layoutCategory, attributeKey);
             return DependencyService.Get<IPreference>().GetString(key, defaultValue ?? string.Empty);
         }
         public static void Set(LayoutCategory layoutCategory, AttributeKey attributeKey, PreferenceValue value)
         {
-            PreferenceKey key = GetPrefarenceKey(layoutCategory, attributeKey);
+            PreferenceKeyString key = GetPrefarenceKey(layoutCategory, attributeKey);
             DependencyService.Get<IPreference>().SetString(key, value);
         }
 
-        private static PreferenceKey GetPrefarenceKey(LayoutCategory layoutCategory, AttributeKey attributeKey)
+        private static PreferenceKeyString GetPrefarenceKey(LayoutCategory layoutCategory, AttributeKey attributeKey)
         {
             // Only LayoutType is saved once per category; every other attribute is shared across
             // categories, e.g. LayoutType with a category appends that category name to the key.
             bool isCategorySeparateMode = (attributeKey == AttributeKey.LayoutType);
-            PreferenceKey key = attributeKey.ToString();
+            PreferenceKeyString key = attributeKey.ToString();
             if (isCategorySeparateMode)
             {
                 key += layoutCategory.ToString();
@@ -52,7 +51,7 @@ namespace FENLEDEX.Models.Layout
                 // Unknown and Unsupported never carry a saved value, so they are skipped.
                 if (item == AttributeKey.Unknown || item == AttributeKey.Unsupported)
                     continue;
-                PreferenceKey key = item.ToString();
+                PreferenceKeyString key = item.ToString();
                 p.RemoveObject(key);
             }
         }

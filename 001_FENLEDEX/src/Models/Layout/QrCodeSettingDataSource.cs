@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using FENLEDEX.Common.Binding;
 using FENLEDEX.Common.NavigationService;
-using FENLEDEX.Common.Utils;
 using FENLEDEX.Library.Constants;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Log;

@@ -23,7 +23,7 @@ namespace FENLEDEX.Models.Layout
             set { SetProperty(ref _isSeleted, value); }
         }
 
-        public SelectableItem(T item, bool isSelected)
+        public SelectableItem(T item, bool isSelected = false)
         {
             Item = item;
             IsSelected = isSelected;

@@ -15,12 +15,12 @@ namespace FENLEDEX.Models.Layout
 
     public class TextSettingDataSource : BindableBase
     {
-        private DecorationItem.TextItem _textItem;
+        private Decoration.TextItem _textItem;
         /// <summary>
 		/// daaにtextItemのセット
 		/// </summary>
 		/// <value>The text item.</value>
-		public DecorationItem.TextItem TextItem
+		public Decoration.TextItem TextItem
         {
             get { return _textItem; }
             set

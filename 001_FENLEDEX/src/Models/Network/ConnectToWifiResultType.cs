@@ -12,5 +12,6 @@ namespace FENLEDEX.Models.Network
         /// Kept apart from Faild: the OS refused local network access.
         /// </summary>
         LocalNetworkDenied = 3,
+        CanNotConnectToPrinter = 4,
     }
 }

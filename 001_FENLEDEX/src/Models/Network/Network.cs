@@ -102,7 +102,7 @@ namespace FENLEDEX.Models.Network
         /// <param name="securityType">認証方式</param>
         /// <param name="bssidName">接続BSSID名</param>
         /// <returns>接続成否</returns>
-        public async Task<ConnectToWifiResultType> ConnectToWifiAsync(string ssidName, string passPhrase, SecurityType securityType, string bssidName)
+        public async Task<ConnectToWifiResultType> ConnectToWifiAsync(string ssidName, string passPhrase, SecurityType securityType, string bssidName = null)
         {
             // The BSSID is passed on only when UseBssidForConnectPrinter allows it; otherwise null
             // goes down so the platform matches by SSID alone.

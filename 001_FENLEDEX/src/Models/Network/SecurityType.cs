@@ -13,6 +13,12 @@ namespace FENLEDEX.Models.Network
         /// <summary>
         /// WPA3
         /// </summary>
-        WPA3 = 1
+        WPA3 = 1,
+
+        SecurityNone = 2,
+
+        // Other spellings used by the platform code
+        Wpa2Personal = WPA2,
+        Wpa3Personal = WPA3,
     }
 }

@@ -1,6 +1,4 @@
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Grids;
-using FENLEDEX.Library.Grids.Rects;
 using FENLEDEX.Library.PrintCapabilities;
 using System;
 using System.Drawing;

@@ -910,11 +910,11 @@ namespace FENLEDEX.Models.Photo
         private void CheckCloudLinkConnection()
         {
             // auto kind authentication URL
-            var uri = new Uri("https://auth.cloudlink.example/auth/");
+            var uri = new Uri(CloudLinkService.AuthUrl);
             Dns.GetHostAddresses(uri.DnsSafeHost); // May generate SocketException
 
             // CloudLink API URL
-            var uri_api = new Uri("https://api.cloudlink.example/api");
+            var uri_api = new Uri(CloudLinkService.ApiUrl);
             Dns.GetHostAddresses(uri_api.DnsSafeHost); // May generate SocketException
         }
 

@@ -9,7 +9,7 @@ namespace FENLEDEX.Models.Photo
     /// <summary>
     /// 印刷対象画像のインターフェース
     /// </summary>
-    public interface IPhoto : ICloudPhoto, IEquatable<IPhoto>
+    public interface IPhoto : ICloudPhoto, IBaseImage, IEquatable<IPhoto>
     {
         /// <summary>
         /// 写真のロケーションID
@@ -61,15 +61,15 @@ namespace FENLEDEX.Models.Photo
         /// </summary>
         void UpdateProperty(string id,
                             string path,
-                            string width,
-                            string height,
-                            ExifOrientation orientation,
-                            string locationId,
-                            string albumId,
-                            string name,
-                            string mimeType,
-                            DateTime? dateTime,
-                            string thumbnailURL);
+                            string width = null,
+                            string height = null,
+                            ExifOrientation orientation = default(ExifOrientation),
+                            string locationId = null,
+                            string albumId = null,
+                            string name = null,
+                            string mimeType = null,
+                            DateTime? dateTime = null,
+                            string thumbnailURL = null);
 
         /// <summary>
         /// 写真が存在しているか確認する

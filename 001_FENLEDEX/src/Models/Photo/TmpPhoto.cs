@@ -14,7 +14,7 @@ namespace FENLEDEX.Models.Photo
     /// Placeholder photo with a fixed 120x160 size, normal orientation and no path. It loads its
     /// image from an embedded resource named by Id.
     /// </summary>
-    public class TmpPhoto
+    public class TmpPhoto : IBaseImage
     {
         public string           Path            { get { return null; } }
         public int              Width           { get { return   120; } }

@@ -6,15 +6,13 @@ using Newtonsoft.Json;
 using SkiaSharp;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Constants;
-using FENLEDEX.Library.Drawing.Avalon.V1;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Library.PrintCapabilities;
-using FENLEDEX.Models.Config;
 using FENLEDEX.Models.FileAccess;
 
 
 namespace FENLEDEX.Models.PrintHistory {
-	public class HistoryImage {
+	public class HistoryImage : IBaseImage {
 		public const int ThumbnailSize = 200;
 
 		/// <summary>

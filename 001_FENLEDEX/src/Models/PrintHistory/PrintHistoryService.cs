@@ -1,7 +1,6 @@
 using FENLEDEX.Library;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Layout;
-using FENLEDEX.Library.Print;
 using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.FileAccess;
@@ -253,7 +252,7 @@ namespace FENLEDEX.Models.PrintHistory
         /// <summary>
         /// 登録している全イベントハンドラに通知を送信します。
         /// </summary>
-        public void NotifyAll(object arg)
+        public void NotifyAll(object arg = null)
         {
             _messaging.Notify(arg, view => true);
         }

@@ -9,7 +9,7 @@ using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Log;
 using static FENLEDEX.Constants.PrinterConstatns;
 using FENLEDEX.Models.AppInfo;
-using FENLEDEX.Models.Printer.CPNP;
+using FENLEDEX.Models.Printer.PrinterProtocol.CPNP;
 
 namespace FENLEDEX.Models.Printer
 {

@@ -17,7 +17,7 @@ namespace FENLEDEX.Models.Printer
         /// <summary>
         /// サーバURL
         /// </summary>
-        public const string ServerUrl = "https://printerlog.example/pesp";
+        public static readonly string ServerUrl = FENLEDEX.Constants.AddressSettings.Get("FENLEDEX_PRINTERLOG_PESP_URL", "https://printerlog.example/pesp");
 
         /// <summary>
         /// 開く処理の送信先URL

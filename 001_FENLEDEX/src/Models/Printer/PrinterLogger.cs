@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Common.HTTP;
@@ -95,7 +96,7 @@ namespace FENLEDEX.Models.Printer
             {
                 var token = cancellationTokenSource?.Token ?? CancellationToken.None;
                 var uriString = PrinterApiProtcol +
-                                "192.168.0.1" +
+                                FENLEDEX.Constants.PrinterConstants.PrinterIPAddress +
                                 PrinterApiPort +
                                 PrinterApiPath;
 
@@ -277,7 +278,7 @@ namespace FENLEDEX.Models.Printer
                         PrinterLogger.WriteXmlElements(writer, deviceInfo, appInfo);
                         writer.Close();
 
-                        if (PrinterLogger.PostToServer("https://logserver.example/pesp", builder.ToString()))
+                        if (PrinterLogger.PostToServer(FENLEDEX.Constants.AddressSettings.Get("FENLEDEX_PRINTERLOG_URL", "https://logserver.example/pesp"), builder.ToString()))
                         {
                             // The file is deleted only after the server confirms RETURN_CODE 0. On
                             // any failure it stays for the next attempt.

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using FENLEDEX.Constants;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Models.Printer.CPNP;
+using FENLEDEX.Models.Printer.PrinterProtocol.CPNP;
 using static FENLEDEX.Models.Printer.PrinterStatus;
 namespace FENLEDEX.Models.Printer
 {

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using FENLEDEX.Constants;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Models.Printer.CPNP;
+using FENLEDEX.Models.Printer.PrinterProtocol.CPNP;
 
 namespace FENLEDEX.Models.Printer
 {

@@ -103,7 +103,7 @@ namespace FENLEDEX.Models.Printer
             try
             {
                 string ip = printer.IpAddress;
-                Models.Printer.CPNP.CPNPConnectless connectless = _trans.GetConnectlessInfo(ip);
+                Models.Printer.PrinterProtocol.CPNP.CPNPConnectless connectless = _trans.GetConnectlessInfo(ip);
                 if (connectless == null)
                 {
                     throw new QX10Exception("Start Printing Disconnect");
@@ -176,7 +176,7 @@ namespace FENLEDEX.Models.Printer
         private PrinterConstatns.FirmupResultType FirmupLooper(CancellationToken cancelToken)
         {
             DebugLog.Start(this);
-            CPNP.CPNPConnected cpnpConnected = null;
+            PrinterProtocol.CPNP.CPNPConnected cpnpConnected = null;
             PrinterConstatns.FirmupResultType ret = PrinterConstatns.FirmupResultType.Success;
             const int sleepLoopCount = 5;
             const int sleepTime = 100;
@@ -410,6 +410,6 @@ namespace FENLEDEX.Models.Printer
         /// One transfer object per instance. Firmup and FirmupLooper share it for the socket, the
         /// file and the status requests.
         /// </summary>
-        CPNP.CPNPTransFirmup _trans = new CPNP.CPNPTransFirmup();
+        PrinterProtocol.CPNP.CPNPTransFirmup _trans = new PrinterProtocol.CPNP.CPNPTransFirmup();
     }
 }

@@ -3,8 +3,8 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using FENLEDEX.Constants;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Models.Printer.CPNP;
-using FENLEDEX.Models.Printer.CPNP.Sockets;
+using FENLEDEX.Models.Printer.PrinterProtocol.CPNP;
+using FENLEDEX.Models.Printer.PrinterProtocol.Socket;
 using Xamarin.Forms;
 
 namespace FENLEDEX.Models.Printer

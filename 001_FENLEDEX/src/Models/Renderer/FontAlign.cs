@@ -10,6 +10,11 @@ namespace FENLEDEX.Models.Renderer
         /// </summary>
         AlignLeft,      // 左揃え
         AlignCenter,    // 中央揃え
-        AlignRight      // 右揃え
+        AlignRight,     // 右揃え
+
+        // Other spellings used by the platform renderer
+        Left = AlignLeft,
+        Center = AlignCenter,
+        Right = AlignRight,
     }
 }

@@ -12,5 +12,9 @@ namespace FENLEDEX.Models.Renderer
         /// Verdana names a specific typeface, while the others name generic families.
         /// </summary>
         Verdana,
+
+        // Other spellings used by the platform renderer
+        SansSerif = Sanserif,
+        Fantasy = Verdana,
     }
 }

@@ -12,5 +12,8 @@ namespace FENLEDEX.Models.Renderer
         Bold,           //太字
         Italic,         // 斜体
         BoldItalic,     // 太字斜体
+
+        // Other spelling used by the platform renderer
+        Bolditalic = BoldItalic,
     }
 }

@@ -47,7 +47,7 @@ namespace FENLEDEX.Models.Renderer {
 				var tmpOption = CreateQrCodeEncodingOptions(null);
 				// Encodes with the same hints as rendering so the module count matches; content
 				// too long for any version makes the encoder throw.
-				dimensionForVersion = Encoder.encode(content, (ErrorCorrectionLevel)tmpOption.Hints[ZXing.EncodeHintType.ERROR_CORRECTION], tmpOption.Hints).Version.DimensionForVersion;
+				dimensionForVersion = ZXing.QrCode.Internal.Encoder.encode(content, (ErrorCorrectionLevel)tmpOption.Hints[ZXing.EncodeHintType.ERROR_CORRECTION], tmpOption.Hints).Version.DimensionForVersion;
 			}
 
 			return dimensionForVersion;

@@ -34,6 +34,9 @@ namespace FENLEDEX.Models.VoiceInteraction
 
         /// <summary>説明書表示</summary>
         OpenPrinterManual = 3,
+
+        /// <summary>写真印刷（プラットフォーム側の別名）</summary>
+        PrintPage = PrintPhotos,
     }
 
 }

@@ -6,13 +6,8 @@ using FENLEDEX.Models.Preference;
 using FENLEDEX.Library.PrintSettings;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Common.NavigationService;
-using FENLEDEX.Library.Exception;
-using FENLEDEX.Library.Util;
 using FENLEDEX.Models.Photo;
 using FENLEDEX.Resources.Localize;
-using FENLEDEX.Models.FileImport;
-using FENLEDEX.Models.DeviceStorage.iOS;
-using FENLEDEX.Models.DeviceStorage;
 using FENLEDEX.iOS.Models.Photo;
 
 namespace FENLEDEX.ViewModels.ModelBase

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENLEDEX.iOS.Models.SiriShortcuts;
 using FENLEDEX.Models.VoiceInteraction;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Models.Preference;
 using FENLEDEX.iOS.Models.Photo;
-using FENLEDEX.Models.CommonData;
 using FENLEDEX.ViewModels.Pages.Information;
 using FENLEDEX.Models.FileAccess;
 using FENLEDEX.Models.Photo;

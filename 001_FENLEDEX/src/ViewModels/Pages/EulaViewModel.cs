@@ -14,6 +14,7 @@ using System.Linq;
 using Xamarin.Forms;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Models.Photo;
+using FENLEDEX.Library.CloudLinkService;
 using FENLEDEX.Resources.Eula;
 using FENLEDEX.Common;
 

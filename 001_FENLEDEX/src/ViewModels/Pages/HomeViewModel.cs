@@ -15,32 +15,21 @@ using FENLEDEX.Models.Preference;
 using FENLEDEX.Common;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Emoji;
 using FENLEDEX.Models;
 using FENLEDEX.Models.Analyst;
 using FENLEDEX.Models.ApplicationLink;
-using FENLEDEX.Models.AppIntroduction;
-using FENLEDEX.Models.Common;
-using FENLEDEX.Models.CustomRendererData;
 using FENLEDEX.Models.DataModel;
 using FENLEDEX.Models.FileAccess;
 using FENLEDEX.Models.Layout.LayoutSettingItem;
 using FENLEDEX.Models.Network;
 using FENLEDEX.Models.NavigationItem;
 using FENLEDEX.Models.Photo;
-using FENLEDEX.Models.PhotoTile;
-using FENLEDEX.Models.ThemeSettingItem;
 using FENLEDEX.Models.VoiceInteraction;
 using FENLEDEX.Library.Constants;
-using FENLEDEX.Library.Interfaces;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Library.PhotoTile;
 using FENLEDEX.Library.PrintCapabilities;
-using FENLEDEX.Library.Popup;
 using FENLEDEX.Library.PrintSettings;
 using FENLEDEX.Library.Permission;
-using FENLEDEX.Library.RotationChange;
-using FENLEDEX.Library.StatusBar;
 using FENLEDEX.Models.Printer;
 using FENLEDEX.Models.Printer.PrinterSpec;
 using FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup;
@@ -732,7 +721,7 @@ namespace FENLEDEX.ViewModels.Pages
                     }
                     else
                     {
-                        var result = await NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Firmup_Canceled + Environment.NewLine + LocalizeStrings.ms_Firmup_Canceled_Auto_Update, LocalizeStrings.gl_OK);
+                        await NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Firmup_Canceled + Environment.NewLine + LocalizeStrings.ms_Firmup_Canceled_Auto_Update, LocalizeStrings.gl_OK);
                     }
 
                     IsFirmUpMessageShowing = false;

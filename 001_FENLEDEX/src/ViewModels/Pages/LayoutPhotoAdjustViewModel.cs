@@ -36,6 +36,7 @@ namespace FENLEDEX.ViewModels.Pages
 		private int _saturationValue;
 		private Rectangle _imageRect;
 		private Rectangle _clipRect;
+		private ImageForm _baseImageForm;
 
 		private bool _isEnabledBrightnessSlider;
 		private bool _isEnabledContrastSlider;

@@ -10,27 +10,17 @@ using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Constants;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Library.Photo;
 using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Library.PrintSettings;
-using FENLEDEX.Models.Crop;
 using FENLEDEX.Models.Layout;
-using FENLEDEX.Models.Layout.Corner;
-using FENLEDEX.Models.Layout.Date;
 using FENLEDEX.Models.Layout.Decoration;
-using FENLEDEX.Models.Layout.Decoration.Base;
 using FENLEDEX.Models.Layout.DecorationItem;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
-using FENLEDEX.Models.Layout.Overcoat;
-using FENLEDEX.Models.Layout.PrintLayout;
-using FENLEDEX.Models.Layout.QrCode;
-using FENLEDEX.Models.Layout.Stamp;
 using FENLEDEX.Models.NavigationItem;
 using FENLEDEX.Models.Photo;
 using FENLEDEX.Resources.Layout;
 using FENLEDEX.Resources.Localize;
 using FENLEDEX.Resources.Overcoat;
-using FENLEDEX.Services.Connection;
 using FENLEDEX.ViewModels.ModelBase;
 using Xamarin.Forms;
 
@@ -152,7 +142,7 @@ namespace FENLEDEX.ViewModels.Pages
 
         #endregion ----- プレビュー部分 -----
 
-        public override void OnOrientationChange(Xamarin.Essentials.DeviceOrientation newOrientation)
+        public override void OnOrientationChange(DeviceOrientation newOrientation)
         {
             base.OnOrientationChange(newOrientation);
         }
@@ -415,7 +405,7 @@ namespace FENLEDEX.ViewModels.Pages
         /// <param name="e">イベントの発生理由</param>
         private void TextSettingDataSource_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(OvercoatSettingDataSource.IsEditText))
+            if (e.PropertyName == nameof(TextSettingDataSource.IsEditText))
             {
                 SetIsRootSettingPanal();
                 SetSettingBackButton();

@@ -41,7 +41,7 @@ namespace FENLEDEX.ViewModels.Pages
     {
         List<IBaseImage> GetPhotoList()
         {
-            List<IBaseImage> photoList = PhotoSelectionService.Instance.SelectedPhotos.Select((x) => x).ToList();
+            List<IBaseImage> photoList = PhotoSelectionService.Instance.SelectedPhotos.Select((x) => (IBaseImage)x).ToList();
 
             if (photoList.Count <= 0)
             {

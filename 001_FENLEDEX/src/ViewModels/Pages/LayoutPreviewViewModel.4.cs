@@ -9,37 +9,19 @@ using CarouselView.FormsPlugin.Abstractions;
 using Newtonsoft.Json;
 using SkiaSharp;
 using FENLEDEX.Common;
-using FENLEDEX.Common.DataType;
-using FENLEDEX.Common.Extensions;
-using FENLEDEX.Common.Helper;
-using FENLEDEX.Common.IO;
-using FENLEDEX.Common.KeyType;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.IFC.Http;
-using FENLEDEX.Library.IO;
-using FENLEDEX.Library.JsonExtension;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Library.Preferences;
 using FENLEDEX.Library.PrintCapabilities;
-using FENLEDEX.Library.Service;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
-using FENLEDEX.Models.Layout.PhotoSeal;
 using FENLEDEX.Models.Photo;
-using FENLEDEX.Models.Photo.PhotoSource;
 using FENLEDEX.Resources.Localize;
-using FENLEDEX.ViewModels.Menu;
 using FENLEDEX.ViewModels.ModelBase;
-using FENLEDEX.ViewModels.MoreLayout;
-using FENLEDEX.ViewModels.Pages.Tips;
-using FENLEDEX.ViewModels.PhotoSelection;
-using FENLEDEX.Views.BottomSheetView;
-using FENLEDEX.Views.CustomDialog.ProgressDialog;
+using static FENLEDEX.Views.CustomDialog.ProgressDialog;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static FENLEDEX.Library.Preferences.LocalSettingShared.MainSettings;
 using Rectangle = Xamarin.Forms.Rectangle;
 
 namespace FENLEDEX.ViewModels.Pages
@@ -87,7 +69,7 @@ namespace FENLEDEX.ViewModels.Pages
                 {
                     if(_isFirstAppearing)
                     {
-                        NavigationService.NavigationService.Instance.ShowProgressDialog(ProgressDialogType.MaskOnly, null, null, false);
+                        NavigationService.Instance.ShowProgressDialog(ProgressDialogType.MaskOnly, null, null, false);
                     }
                 }
                 else
@@ -262,7 +244,7 @@ namespace FENLEDEX.ViewModels.Pages
                     {
                         //Restore Preview if undo redo
                         UpdatePreview(true, true, true, false, false, null, false);
-                        _ = NavigationService.NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Unknown_Error, LocalizeStrings.gl_OK);
+                        _ = NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Unknown_Error, LocalizeStrings.gl_OK);
                     });
                     throw;
                 }
@@ -315,7 +297,7 @@ namespace FENLEDEX.ViewModels.Pages
                             {
                                 //Restore Preview if undo redo
                                 UpdatePreview(true, true, true, false, false, null, false);
-                                _ = NavigationService.NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Unknown_Error, LocalizeStrings.gl_OK);
+                                _ = NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Unknown_Error, LocalizeStrings.gl_OK);
                             });
                         }
                         else
@@ -343,18 +325,18 @@ namespace FENLEDEX.ViewModels.Pages
             try
             {
                 LayoutPreviewItem currentLayoutPreview = LayoutPreviewPageList.CurrentLayoutPreview;
-                List<ImageForm> imageForms = currentLayoutPreview.LayoutPage.ImageForms;
+                IList<ImageForm> imageForms = currentLayoutPreview.LayoutPage.ImageForms;
 
                 // The last remaining page cannot be deleted; the user is only told so.
                 if (PageCount <= 1)
                 {
-                    await NavigationService.NavigationService.Instance.DisplayAlertAsync(
+                    await NavigationService.Instance.DisplayAlertAsync(
                         LocalizeStrings.ms_Delete_Last_Page,
                         LocalizeStrings.gl_OK);
                 }
                 else
                 {
-                    var answer = await NavigationService.NavigationService.Instance.DisplayAlertAsync(
+                    var answer = await NavigationService.Instance.DisplayAlertAsync(
                         LocalizeStrings.ms_Confirm_Delete_Page,
                         LocalizeStrings.gl_Yes,
                         LocalizeStrings.gl_No);
@@ -393,7 +375,7 @@ namespace FENLEDEX.ViewModels.Pages
             catch (Exception ex)
             {
                 DebugLog.Error(this, ex);
-                await NavigationService.NavigationService.Instance.DisplayAlertAsync(
+                await NavigationService.Instance.DisplayAlertAsync(
                     LocalizeStrings.ms_Unknown_Error,
                     LocalizeStrings.gl_OK);
             }

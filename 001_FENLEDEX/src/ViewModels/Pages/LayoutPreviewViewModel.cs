@@ -5,26 +5,16 @@ using FENLEDEX.Library.Constants;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Library.Permission;
-using FENLEDEX.Library.Photo;
-using FENLEDEX.Library.Photo.FileManage;
 using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Library.PrintSettings;
-using FENLEDEX.Library.Security.Hash;
-using FENLEDEX.Library.Security.UniqueKey;
-using FENLEDEX.Library.Share;
-using FENLEDEX.Library.User;
-using FENLEDEX.Managers;
 using FENLEDEX.Models.AppInfo;
-using FENLEDEX.Models.Contents;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.DecorationItem;
 using FENLEDEX.Models.NavigationItem;
 using FENLEDEX.Models.Photo;
 using FENLEDEX.Resources.Localize;
 using FENLEDEX.ViewModels.ModelBase;
-using FENLEDEX.ViewModels.PopupModels;
 using FENLEDEX.Views.Pages;
-using FENLEDEX.Views.PopupPages;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -719,6 +709,9 @@ namespace FENLEDEX.ViewModels.Pages
         // プレビュー画面にトリミング画像が存在する場合がある時に使うインデックス
         private int _trimmingIndex;
 
+        // トリミング画面へ渡した時の描画行列 (戻った時に変更されたかを比べる)
+        private AffineMatrix _trimmingDrawMatrix;
+
         // プレビュー画面に調整後の画像が存在する場合がある時に使うインデックス
         private int _adjustIndex;
 
@@ -761,16 +754,6 @@ namespace FENLEDEX.ViewModels.Pages
 
         // 再レイアウト処理完了フラグ
         private bool _isExecuteDone;
-
-        bool IsSameIdImageLayout
-        {
-            get
-            {
-                // This assumes _layoutSettingDataSource has been set by Initialize, so it must not
-                // be read before that.
-                return LayoutCategory.SameIdImage == _layoutSettingDataSource.PrintSettings.Category;
-            }
-        }
 
         private const int WaitPreviewCancelTimeOut = 10000;
         public override bool VoiceInteractionConfirmDeselectAllPhotos { get { return true; } }
@@ -1081,109 +1064,10 @@ namespace FENLEDEX.ViewModels.Pages
                     LayoutPreviewPageList?.ChangeFullResetFlg(true);
                     if (isInitPreviewItem)
                     {
-                        // Locking on this serializes the rebuild against other code that locks the
-                        // view model while _localPhotos is replaced.
-                        lock (this)
-                        {
-                            var initAddIds = PhotoSelectionService.Instance.SelectedPhotos?.Where(x => x != null).Select(x => x.Id).ToList() ?? new List<string>();
-
-                            // 選んだ画像が足りなくて、再生成した場合の考慮
-                            var imageForms = LayoutPreviewPageList.GetImageForms();
-                            // Finds local photos whose slot in the current preview now holds a
-                            // different form, meaning the layout dropped them for lack of photos.
-                            var notFoundList = _localPhotos.Where((_imageForm, index) => (0 <= index && index < imageForms.Count) && null != _localPhotos[index].BaseImage && imageForms[index] != _localPhotos[index]).ToList();
-                            notFoundList.ForEach(_notFoundItem =>
-                            {
-                                if (_notFoundItem.BaseImage is IPhoto notFoundItemImage)
-                                {
-                                    App.ApplicationCurrentDataModel.ApplicationPhotoDataModel.DescreaseLoadedPhotoCount(notFoundItemImage.Id);
-                                    var notFound = App.ApplicationCurrentDataModel.ApplicationHelper.PhotoContentsManager.GetPhotoByAccess(notFoundItemImage.Id);
-                                    // Dropped photos that are no longer selected are removed from
-                                    // the content cache and their image disposed. Selected ones
-                                    // stay loaded.
-                                    if ((notFound as ContentItem)?.IsSelected != true)
-                                    {
-                                        //選択されていないコンテンツ情報を破棄し、キャッシュも削除
-                                        App.ApplicationCurrentDataModel.ApplicationHelper.PhotoContentsManager.RemovePhoto(notFound.Id);
-                                        notFound.Image?.Dispose();
-                                    }
-                                }
-                            });
-
-                            // 変更になってない画像があったら画像を変えない
-                            var localImages = _localPhotos.Select((photo, index) => (photo, index)).Where(tmp => (0 <= tmp.index) && (tmp.index < imageForms.Count)).Select(tmp => tmp.photo.BaseImage as IPhoto).Where(photo => null != photo).ToList();
-                            // When every selected ID is still present and the counts match, the
-                            // existing forms are reused so trimming and color work survives.
-                            // Otherwise new empty forms are built in selection order.
-                            if (imageForms.Count == localImages.Count && initAddIds.All(id => localImages.Any(photo => null != photo && photo.Id == id)))
-                            {
-                                var imageFormDic = imageForms.ToDictionary(x => x.BaseImage.Id, x => x);
-                                for (var i = 0; i < _localPhotos.Count; i++)
-                                {
-                                    if (imageFormDic.ContainsKey(_localPhotos[i].BaseImage.Id))
-                                    {
-                                        _localPhotos[i] = imageFormDic[_localPhotos[i].BaseImage.Id];
-                                    }
-                                    else
-                                    {
-                                        _localPhotos[i] = CloneImageForm(_localPhotos[i]);
-                                    }
-                                }
-                            }
-                            else
-                            {
-                                _localPhotos = initAddIds.Select(id => new ImageForm()
-                                {
-                                    BaseImage = (PhotoSelectionService.Instance.SelectedPhotos as IList<IPhoto>)?.FirstOrDefault(x => x?.Id == id),
-                                }).ToList(); ;
-                            }
-                            // The factory default for the category is overlaid with the current
-                            // values, so ChangePhotoTransaction compares the current settings
-                            // against a complete settings object.
-                            var defaultPrintSetting = LayoutSettingDataSource.PrintSettings.FactoryDefaultPrintSettings(_layoutSettingDataSource.PrintSettings.Category);
-                            defaultPrintSetting.CopySettingValueFrom(_layoutSettingDataSource.PrintSettings);
-                            ChangePhotoTransaction(LayoutSettingDataSource.PrintSettings, defaultPrintSetting, _localPhotos);
-
-                            //印刷設定からDefaultで作成したPrintSettingのコピー
-                            var defaultActualSettings = ApplicationCurrentViewModel.PrinterViewModel.GetActualSettings();
-                            // The order and perspective info are rebuilt from the printer's actual
-                            // settings before any page counts are computed from them.
-                            SaleOrderInformation.PrintLayoutProperties = SaleOrderInformation.PrintLayoutProperties.CopyWithNewPrintSettings(defaultActualSettings, SaleOrderInformation.PrintLayoutProperties.PreviewArea);
-                            PerspectiveInformation.PerspectiveImageInfo = PerspectiveInformation.PerspectiveImageInfo.CopyWithNewPrintSettings(defaultActualSettings);
-
-                            var layoutPreviewItemList = LayoutPreviewPageList.Items.ToList();
-
-                            // ランダムシェフなら選択数に応じたページ数に
-                            if (defaultActualSettings.Category == LayoutCategory.RandomChef)
-                            {
-                                // 画像選択数で指示したレイアウトで決まるレイアウトページ枚数
-                                var correctPageCount = LayoutPageList.LayoutPages(defaultActualSettings, localImages.Count).Count;
-                                var currentPageCount = layoutPreviewItemList.Count;
-                                if (correctPageCount < currentPageCount)
-                                {
-                                    layoutPreviewItemList.RemoveRange(correctPageCount, currentPageCount - correctPageCount);
-                                }
-                                if (currentPageCount < correctPageCount)
-                                {
-                                    for (var i = 0; i < (correctPageCount - currentPageCount); i++)
-                                    {
-                                        layoutPreviewItemList.Add(LayoutPreviewPageList.GetLayoutPreviewItem(_localPhotos, SaleOrderInformation.PrintLayoutProperties, defaultActualSettings));
-                                    }
-                                }
-                            }
-                            // 席次表なら動的にレイアウト枚数が変わる可能性がある
-                            if (LayoutCategory.RackBook == defaultActualSettings.Category)
-                            {
-                                var isOneOnePhotoRackBook = PrintSettingRackBookExtensions.SelfIsOneOnePhoto(defaultActualSettings);
-                                // RackBook resets each page's layout itself. Clearing the flag
-                                // keeps later code from treating this as a pending reset.
-                                isResetPreview = false;
-                                // 各ページのレイアウトをリセットする。
-                                LayoutPreviewPageList.ResetPreviewItem(isOneOnePhotoRackBook);
-                                LayoutPreviewPageList.ResetAllDecorationItemEditLocationFlags();
-                            }
-                            SaleOrderInformation.PrintLayoutProperties = SaleOrderInformation.PrintLayoutProperties.CopyWithNewLayoutPreviewItems(layoutPreviewItemList);
-                        }
+                        // (Code of another program stood here: order, perspective and rack-book
+                        // layouts that this app does not have.) The preview is rebuilt from the new
+                        // selection on the main thread, as it changes UI-bound collections.
+                        Device.BeginInvokeOnMainThread(() => UpdatePreview(true, true, true, false, false));
                     }
                     else
                     {
@@ -1237,95 +1121,7 @@ namespace FENLEDEX.ViewModels.Pages
             }
         }
 
-        /// <summary>
-        /// 戻るボタンが押された時のコールバック
-        /// </summary>
-        /// <param name="param">引数情報</param>
-        public override async void OnBack(object param = null, bool animated = true)
-        {
-            base.OnBack(param);
-
-            // The markers are cleared on a worker thread and awaited before any navigation starts.
-            await Task.Run(() =>
-            {
-                // ページマーカーを全て外す
-                LayoutPreviewPageList?.ChangeIsMarkerFlags(new bool[LayoutPreviewPageList.ItemCount]);
-            });
-
-            // Without the settings back button, this is a plain back navigation with no
-            // confirmation.
-            if (!IsSettingBackButton)
-            {
-                await GoBackAsync();
-                return;
-            }
-
-            string str = string.Empty;
-            // Unsaved layout edits, or any recorded reshuffle, change the prompt to the "layout
-            // not executed" warning.
-            if (LayoutPreviewPageList != null &&
-                (PrintSettingPreferenceExtensions.IsDirtyLayoutPreviewList(LayoutPreviewPageList.Items, _layoutSettingDataSource.PrintSettings, 0) ||
-                 _reShuffleUndoRedoHandler.ParentIDs.Count != 0))
-            {
-                str = LocalizeStrings.tx_Warning_News_NotExecuteLayout;
-            }
-            // When the caller already passed that warning as the third parameter, the prompt is
-            // dropped so it is not asked twice.
-            if (LocalizeStrings.tx_Warning_News_NotExecuteLayout.Equals(((object[])param)?[2] as string))
-            {
-                str = null;
-            }
-
-            string message = str !=null ? str : LocalizeStrings.tx_Warning_News_SelectionCancel;
-
-            void Transition()
-            {
-                PrintSettings tmpSetting = _layoutSettingDataSource.PrintSettings;
-                // プレビューから遷移してきた場合で紙種がかわってたら、印刷設定の紙種合わせをせず遷移させる
-                if (_layoutSettingDataSource.PrintSettings.Layout.PaperAttribute.PaperTypeForPrint != ApplicationCurrentViewModel.PrinterViewModel.PaperType
-                 && PrinterViewModel.PtpPrinterCodes[_layoutSettingDataSource.PrintSettings.Printer.Attributes.PrinterType] == ApplicationCurrentViewModel.PrinterViewModel.PtpPrinterCodes[PrinterViewModel.EMobilePrinterTypes.QX510])
-                {
-                    PrintSettings settings = tmpSetting.FactoryDefaultPrintSettingsForConflictedSetting();
-                    settings.CopySettingValueFrom(tmpSetting);
-                    tmpSetting = settings;
-                }
-                else
-                {
-                    tmpSetting.LoadNonOverWriteSettingFrom(ApplicationCurrentViewModel.PrinterViewModel.GetActualSettings());
-                }
-                Dictionary<string, object> dict = new Dictionary<string, object>
-                {
-                    [LayoutSelectViewModel.InitializeParamPrintSettingsKey] = tmpSetting
-                };
-                // The selected IDs are handed to layout selection only when navigation came from
-                // the "layout not executed" case.
-                if (LocalizeStrings.tx_Warning_News_NotExecuteLayout.Equals(((object[])param)?[2] as string))
-                {
-                    dict[LayoutSelectViewModel.InitializeParamAddIdsKey] = PhotoSelectionService.Instance.SelectedPhotos.Select(x => x.Id);
-                }
-                ((object[])param)[2] = null;
-                GoBack(dict, animated);
-            }
-
-            // 更地のページじゃなければ、確認アラートを表示
-            if (message != null && LayoutPreviewPageList.Items.Count > 1 || LayoutPreviewPageList.Items.Count > 0 && LayoutPreviewPageList.Items[0].LayoutedSourceHashKeyForAdvanceDecoration != null)
-            {
-                await AppInfo.Current.DisplayActionAlert(string.Empty, message, LocalizeStrings.tx_Button_Yes, LocalizeStrings.tx_Button_No, new Action<bool>(x =>
-                {
-                    if (x)
-                    {
-                        // On confirmation, the selection is replaced by the local photos in page
-                        // order, with non-photo slots as null. This runs in the background and is
-                        // not awaited before Transition.
-                        _ = Task.Run(new Action(() => PhotoSelectionService.Instance.SelectedPhotos = new ObservableCollection<IPhoto>(_localPhotos.Select(photo => photo?.BaseImage is IPhoto image ? image : null))));
-                        Transition();
-                    }
-                }));
-            }
-            else
-            {
-                Transition();
-            }
-        }
+        // (An OnBack of another program stood here: it went back a second time after the pop of
+        // BaseViewModel.OnBack, through names this app does not have. The base OnBack is used.)
     }
 }

@@ -124,6 +124,19 @@ namespace FENLEDEX.ViewModels.Pages {
 
 		}
 
+		/// <summary>
+		/// The states as PrintProgressPage names them when it picks its frame, with the values of
+		/// PrintProgressStateType in the same order.
+		/// </summary>
+		public enum PrintProgressState {
+			Indicating = PrintProgressStateType.Indiator,
+			Printing = PrintProgressStateType.Progress,
+			PrintError = PrintProgressStateType.Warning,
+			Paused = PrintProgressStateType.Pause,
+			Finished = PrintProgressStateType.Resume,
+			Calcel = PrintProgressStateType.Finish
+		}
+
 		private enum FinishFunctionType {
 
 			Print
@@ -1256,7 +1269,7 @@ namespace FENLEDEX.ViewModels.Pages {
 					break;
 			}
 
-			this.OnBack(null, isOnlyOneScreen:true);
+			this.OnBack(null, true);
 		}
 
 		private void SendLogAnalystPrintComplete() {

@@ -18,7 +18,6 @@ using FENLEDEX.Models.Printer.PrinterSpec;
 using FENLEDEX.Models.NavigationItem;
 using FENLEDEX.Resources.Localize;
 using FENLEDEX.ViewModels.ModelBase;
-using FENLEDEX.ViewModels.Pages.PopupPages;
 using FENLEDEX.ViewModels.Shared;
 using FENLEDEX.Views.CustomDialog;
 

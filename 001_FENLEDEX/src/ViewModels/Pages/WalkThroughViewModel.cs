@@ -4,7 +4,6 @@ using System.Windows.Input;
 using CarouselView.FormsPlugin.Abstractions;
 using FENLEDEX.Common.Binding;
 using FENLEDEX.Models.AppInfo;
-using FENLEDEX.Models.ViewArguments;
 using FENLEDEX.Resources.Localize;
 using Xamarin.Forms;
 

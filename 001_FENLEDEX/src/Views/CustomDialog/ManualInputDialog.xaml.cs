@@ -162,9 +162,9 @@ namespace FENLEDEX.Views.CustomDialog
                 switch (_printerType)
                 {
                     case PrinterTypeConstans.PrinterType.QX10:
-                        return Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_QX10;
+                        return FENLEDEX.Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_QX10;
                     case PrinterTypeConstans.PrinterType.CP2ndGeneration:
-                        return Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_CP2ndG;
+                        return FENLEDEX.Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_CP2ndG;
                     default:
                         // Types other than QX10 and CP2ndGeneration get an empty title and
                         // placeholder.
@@ -183,9 +183,9 @@ namespace FENLEDEX.Views.CustomDialog
                 switch (_printerType)
                 {
                     case PrinterTypeConstans.PrinterType.QX10:
-                        return Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_PH_QX10;
+                        return FENLEDEX.Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_PH_QX10;
                     case PrinterTypeConstans.PrinterType.CP2ndGeneration:
-                        return Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_PH_CP2ndG;
+                        return FENLEDEX.Resources.Localize.LocalizeStrings.gl_QR_Manual_Input_ID_PH_CP2ndG;
                     default:
                         return string.Empty;
                 }

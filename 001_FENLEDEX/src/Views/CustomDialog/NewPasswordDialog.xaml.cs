@@ -1,10 +1,7 @@
-using FENLEDEX.Library.BleLib;
 using FENLEDEX.Library.Constants;
 using FENLEDEX.Models.Printer.PrinterSpec;
 using FENLEDEX.Resources.Localize;
-using FENLEDEX.Services.Loggings;
 using FENLEDEX.Views.CustomDialog.Base;
-using FENLEDEX.Views.HomeProperty.Detail;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

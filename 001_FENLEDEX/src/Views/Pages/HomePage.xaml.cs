@@ -3,7 +3,6 @@ using System.Collections;
 using System.Threading.Tasks;
 using FENLEDEX.Common;
 using FENLEDEX.Common.NavigationService;
-using FENLEDEX.Models.Account;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.LayoutSettingItem;
 using FENLEDEX.Resources.Localize;

@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FENLEDEX.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LayoutPreviewPage : INavigationView<LayoutPreviewViewModel>
     {
         /// <summary>

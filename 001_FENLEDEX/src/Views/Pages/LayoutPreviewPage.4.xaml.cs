@@ -13,15 +13,11 @@ using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Layout.Decoration;
 using FENLEDEX.Models.Layout.DecorationItem;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
-using FENLEDEX.Models.Layout.TrimmingItem;
-using FENLEDEX.Service.Base.Access;
 using FENLEDEX.ViewModels.Pages;
 using FENLEDEX.Views.Pages.Base;
-using FENLEDEX.Views.TouchEffects;
 
 namespace FENLEDEX.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LayoutPreviewPage : BasePage, INavigationView<LayoutPreviewViewModel>
     {
     }

@@ -1,6 +1,5 @@
 using FENLEDEX.Common.NavigationService;
 
-using FENLEDEX.Services;
 using FENLEDEX.ViewModels.Pages;
 using System;
 using System.Threading.Tasks;

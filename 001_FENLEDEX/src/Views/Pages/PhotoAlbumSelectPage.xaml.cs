@@ -1,4 +1,3 @@
-using FENLEDEX.Common.Async;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Resources.Localize;
 using FENLEDEX.ViewModels.Pages;

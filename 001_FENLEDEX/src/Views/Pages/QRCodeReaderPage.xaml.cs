@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FENLEDEX.ViewModels.Bases;
 using FENLEDEX.ViewModels.Pages;
 using FENLEDEX.Common.NavigationService;
 using ZXing.Net.Mobile.Forms;

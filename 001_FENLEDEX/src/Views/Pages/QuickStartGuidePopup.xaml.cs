@@ -1,12 +1,9 @@
 using FENLEDEX.Common.NavigationService;
-using FENLEDEX.Common.Platform;
 using FENLEDEX.ViewModels.Pages;
 using FENLEDEX.Views.Pages.Base;
-using FENLEDEX.Views.Popup;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static FENLEDEX.Common.Define;
 
 namespace FENLEDEX.Views.Pages
 {

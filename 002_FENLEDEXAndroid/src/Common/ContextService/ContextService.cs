@@ -2,6 +2,8 @@ using Android.App;
 
 using FENLEDEX.Library.Common;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Common.ContextService.ContextService))]
+
 namespace FENLEDEX.Android.Common.ContextService
 {
     public class ContextService : IContextService

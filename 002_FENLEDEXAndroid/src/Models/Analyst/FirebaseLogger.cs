@@ -4,6 +4,8 @@ using FENLEDEX.Android.Common;
 using Firebase.Analytics;
 using FENLEDEX.Models.Analyst;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Analyst.FirebaseLogger))]
+
 namespace FENLEDEX.Android.Models.Analyst
 {
     /// <summary>

@@ -6,6 +6,8 @@ using Android.Views.InputMethods;
 using Android.Graphics;
 using Java.Interop;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.AppInfo.AppInfo))]
+
 namespace FENLEDEX.Android.Models.AppInfo {
     /// <summary>
     /// アプリケーション情報

@@ -12,7 +12,6 @@ using Java.IO;
 using Java.Util;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Extensions;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.ApplicationLink;
 using FENLEDEX.Models.FileAccess;
@@ -28,6 +27,10 @@ using FENLEDEX.Android.Models.FileAccess;
 using System.Collections.Generic;
 using Android.Media;
 using File = System.IO.File;
+using FileEx = FENLEDEX.Models.FileAccess.FileEx;
+using PathEx = FENLEDEX.Models.FileAccess.PathEx;
+
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.ApplicationLink.ApplicationLinkManager))]
 
 namespace FENLEDEX.Android.Models.ApplicationLink
 {
@@ -156,6 +159,12 @@ namespace FENLEDEX.Android.Models.ApplicationLink
         {
             // Android現状未使用
             return Task.FromResult(true);
+        }
+
+        public Version GetStoreAppVersionFENLEDEX()
+        {
+            // Android has no store API for the version: null (unknown) gives no version-up notice.
+            return null;
         }
 
         /// <summary>

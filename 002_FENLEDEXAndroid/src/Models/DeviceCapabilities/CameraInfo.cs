@@ -1,5 +1,7 @@
 using FENLEDEX.Models.DeviceCapabilities;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.DeviceCapabilities.CameraInfo))]
+
 namespace FENLEDEX.Android.Models.DeviceCapabilities {
     public class CameraInfo : ICameraInfo {
         /// <summary>

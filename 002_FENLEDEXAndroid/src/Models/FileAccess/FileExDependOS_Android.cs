@@ -19,12 +19,12 @@ using Uri = Android.Net.Uri;
 using Environment = Android.OS.Environment;
 
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.UWP;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models;
 using FENLEDEX.Models.FileAccess;
-using FENLEDEX.Models.Message;
 using FENLEDEX.Models.Photo;
+
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.FileAccess.FileExDependOS_Android))]
 
 namespace FENLEDEX.Android.Models.FileAccess
 {

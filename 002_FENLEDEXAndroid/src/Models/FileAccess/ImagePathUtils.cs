@@ -13,7 +13,6 @@ using Android.Database;
 using Uri = Android.Net.Uri;
 
 using FENLEDEX.Models.FileAccess;
-using FENLEDEX.Library.UWP;
 using FENLEDEX.Library.Log;
 
 namespace FENLEDEX.Android.Models.FileAccess

@@ -1,5 +1,4 @@
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Extensions;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.FileAccess;
 using System;
@@ -13,6 +12,8 @@ using Android.Provider;
 using Java.IO;
 using Environment = System.Environment;
 using File = System.IO.File;
+
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.FileAccess.PathExDependOS_Android))]
 
 namespace FENLEDEX.Android.Models.FileAccess
 {

@@ -7,6 +7,8 @@ using FENLEDEX.Android.Common;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Network;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Network.WifiConfig))]
+
 namespace FENLEDEX.Android.Models.Network
 {
     public class WifiConfig : IWifiConfig

@@ -12,6 +12,8 @@ using Android.Content.PM;
 
 using System.Linq;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Permission.Permission))]
+
 namespace FENLEDEX.Android.Models.Permission
 {
     /// <summary>

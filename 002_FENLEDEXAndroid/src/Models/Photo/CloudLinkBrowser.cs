@@ -11,6 +11,8 @@ using FENLEDEX.Models.Photo;
 using AndroidApp = Android.App.Application;
 using AndroidURI = Android.Net.Uri;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Photo.CloudLinkBrowser))]
+
 namespace FENLEDEX.Android.Models.Photo
 {
     /// <summary>

@@ -25,6 +25,8 @@ using FENLEDEX.Resources.Localize;
 using Uri = Android.Net.Uri;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Photo.LocalPhotoProvider))]
+
 namespace FENLEDEX.Android.Models.Photo
 {
     /// <summary>
@@ -97,7 +99,7 @@ namespace FENLEDEX.Android.Models.Photo
                         {
                             if (string.Equals(dirPath.VolumeName, "external_primary"))
                             {
-                                displayName = AppInfo.ModelName;
+                                displayName = global::FENLEDEX.Models.AppInfo.AppInfo.ModelName;
                             }
                             else
                             {
@@ -107,7 +109,7 @@ namespace FENLEDEX.Android.Models.Photo
                         else if (!string.IsNullOrEmpty(_DirectoryOfCamera) &&
                            string.Equals(directoryPathWithoutLastSlash, _DirectoryOfCamera, StringComparison.OrdinalIgnoreCase))
                         {
-                            displayName = AppInfo.ModelName;
+                            displayName = global::FENLEDEX.Models.AppInfo.AppInfo.ModelName;
                         }
                         else
                         {
@@ -434,6 +436,14 @@ namespace FENLEDEX.Android.Models.Photo
 
 
             return retVal;
+        }
+
+        /// <summary>
+        /// Paths of the pictures the media store lists in a folder (Android Q and later).
+        /// </summary>
+        public IEnumerable<string> QueryOfFilePath(string dirPath, SearchOption searchOption, IEnumerable<string> extensions, OrderBy sort)
+        {
+            return ImagePathUtils.EnumImageFilePath(dirPath, searchOption, extensions, sort);
         }
 
         public IEnumerable<IPhoto> QueryOfVoiceInteraction(IVoiceInteractionParameters viParameters, CancellationToken cancelToken)

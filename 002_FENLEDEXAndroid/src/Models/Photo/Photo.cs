@@ -23,6 +23,9 @@ using AndroidApp = Android.App.Application;
 using AndroidURI = Android.Net.Uri;
 using AndroidSize = Android.Util.Size;
 using Size = System.Drawing.Size;
+using FileEx = FENLEDEX.Models.FileAccess.FileEx;
+
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Photo.Photo))]
 
 namespace FENLEDEX.Android.Models.Photo
 {

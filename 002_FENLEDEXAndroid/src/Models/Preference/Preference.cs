@@ -2,6 +2,8 @@ using Android.Content;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Preference;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Preference.Preference))]
+
 namespace FENLEDEX.Android.Models.Preference
 {
     /// <summary>

@@ -8,6 +8,8 @@ using ZXing;
 using ZXing.Common;
 using ZXing.Mobile;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Renderer.QrCodeRenderer_Android))]
+
 namespace FENLEDEX.Android.Models.Renderer
 {
     public class QrCodeRenderer_Android : IQrCodeRenderer

@@ -12,6 +12,8 @@ using Xamarin.Forms.Platform.Android;
 using Layout = Android.Text.Layout;
 using SizeF = Android.Util.SizeF;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Renderer.TextRenderer))]
+
 namespace FENLEDEX.Android.Models.Renderer
 {
     /// <summary>
@@ -47,7 +49,7 @@ namespace FENLEDEX.Android.Models.Renderer
             Thickness margin = new Thickness();
 
             // Convert size unit
-            float density = Resources.System.DisplayMetrics.Density;
+            float density = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
             float size = fontSize * density;
 
             margin.Bottom = size * 0.1f;
@@ -191,25 +193,25 @@ namespace FENLEDEX.Android.Models.Renderer
         /// </summary>
         /// <returns>The font align.</returns>
         /// <param name="align">align</param>
-        private Layout.Alignment GetFontAlign(FontAlign align)
+        private global::Android.Text.Layout.Alignment GetFontAlign(FontAlign align)
         {
             // Left and Right map to AlignNormal and AlignOpposite, which follow the text direction
             // rather than fixed sides.
-            Layout.Alignment fontAlign;
+            global::Android.Text.Layout.Alignment fontAlign;
 
             switch (align)
             {
                 case FontAlign.Left:
-                    fontAlign = Layout.Alignment.AlignNormal;
+                    fontAlign = global::Android.Text.Layout.Alignment.AlignNormal;
                     break;
                 case FontAlign.Center:
-                    fontAlign = Layout.Alignment.AlignCenter;
+                    fontAlign = global::Android.Text.Layout.Alignment.AlignCenter;
                     break;
                 case FontAlign.Right:
-                    fontAlign = Layout.Alignment.AlignOpposite;
+                    fontAlign = global::Android.Text.Layout.Alignment.AlignOpposite;
                     break;
                 default:
-                    fontAlign = Layout.Alignment.AlignNormal;
+                    fontAlign = global::Android.Text.Layout.Alignment.AlignNormal;
                     break;
             }
 

@@ -2,6 +2,8 @@ using System.IO;
 using Java.Net;
 using FENLEDEX.Models.Printer.PrinterProtocol.Socket;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Sockets.TcpClientEx))]
+
 namespace FENLEDEX.Android.Models.Sockets
 {
     public class TcpClientEx : ITcpClientEx

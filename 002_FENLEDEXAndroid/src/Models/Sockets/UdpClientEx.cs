@@ -3,6 +3,8 @@ using Java.Net;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Printer.PrinterProtocol.Socket;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FENLEDEX.Android.Models.Sockets.UdpClientEx))]
+
 namespace FENLEDEX.Android.Models.Sockets
 {
     public class UdpClientEx : IUdpClientEx

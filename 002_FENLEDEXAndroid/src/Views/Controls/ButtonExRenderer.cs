@@ -7,7 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 using FENLEDEX.Android.Common;
-using FENLEDEX.Android.Common.Log;
+
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.ButtonEx), typeof(FENLEDEX.Android.Views.Controls.ButtonExRenderer))]
 
 namespace FENLEDEX.Android.Views.Controls
 {

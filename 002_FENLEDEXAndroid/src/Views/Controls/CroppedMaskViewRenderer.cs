@@ -6,6 +6,8 @@ using FENLEDEX.Android.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.CroppedMaskView), typeof(FENLEDEX.Android.Views.Controls.CroppedMaskViewRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls;
 
 /// <summary>

@@ -8,6 +8,8 @@ using FENLEDEX.Views.Controls.Decoration;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.Decoration.DraggableItemView), typeof(FENLEDEX.Android.Views.Controls.DraggableItemViewRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls;
 
 /// <summary>

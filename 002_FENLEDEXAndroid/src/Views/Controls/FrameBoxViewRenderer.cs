@@ -7,6 +7,8 @@ using FENLEDEX.Android.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.FrameBoxView), typeof(FENLEDEX.Android.Views.Controls.FrameBoxViewRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls;
 
 /// <summary>

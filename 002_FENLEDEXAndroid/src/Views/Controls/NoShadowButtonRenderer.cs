@@ -5,7 +5,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 using FENLEDEX.Android.Common;
-using FENLEDEX.Android.Common.Log;
+
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.NoShadowButton), typeof(FENLEDEX.Android.Views.Controls.NoShadowButtonRenderer))]
 
 namespace FENLEDEX.Android.Views.Controls
 {

@@ -6,6 +6,8 @@ using FENLEDEX.Views.Controls.Decoration;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.Decoration.RotationHandle), typeof(FENLEDEX.Android.Views.Controls.RotationHandleRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls;
 
 /// <summary>

@@ -7,6 +7,8 @@ using FENLEDEX.Views.Controls.Decoration;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.Decoration.ScaleHandle), typeof(FENLEDEX.Android.Views.Controls.ScaleHandleRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls;
 
 /// <summary>

@@ -17,6 +17,8 @@ using SkiaSharp.Views.Forms;
 
 using FENLEDEX.Views.Controls;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.SkiaPaintView), typeof(FENLEDEX.Android.Views.Controls.SkiaPaintViewRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls
 {
     /// <summary>

@@ -3,6 +3,8 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.SwipeDetectionView), typeof(FENLEDEX.Android.Views.Controls.SwipeDetectionViewRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls
 {
     /// <summary>

@@ -6,6 +6,8 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.TouchDetectionView), typeof(FENLEDEX.Android.Views.Controls.TouchDetectionViewRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls
 {
     /// <summary>

@@ -4,6 +4,8 @@ using Android.Views;
 using FENLEDEX.Views.Controls;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.ViewCellEx), typeof(FENLEDEX.Android.Views.Controls.ViewCellExRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls;
 
 /// <summary>

@@ -17,8 +17,9 @@ using XWebViewSource = Xamarin.Forms.WebViewSource;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-using FENLEDEX.Android.Common.Log;
 using FENLEDEX.Views.Controls;
+
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.WebViewEx), typeof(FENLEDEX.Android.Views.Controls.WebViewExRenderer))]
 
 namespace FENLEDEX.Android.Views.Controls
 {

@@ -8,6 +8,8 @@ using Android.Views;
 using Android.Widget;
 using Rg.Plugins.Popup.Droid.Renderers;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.CustomDialog.Base.BaseDialog), typeof(FENLEDEX.Android.Views.CustomDialog.BaseDialogRenderer))]
+
 namespace FENLEDEX.Android.Views.CustomDialog
 {
     /// <summary>

@@ -2,6 +2,9 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("FENLEDEX")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(FENLEDEX.Android.Views.Effects.AutomationEffect), "Automation")]
+
 namespace FENLEDEX.Android.Views.Effects
 {
     public class AutomationEffect : PlatformEffect

@@ -12,6 +12,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(FENLEDEX.Android.Views.Effects.ControlEffect), "Control")]
+
 namespace FENLEDEX.Android.Views.Effects;
 
 using Controls = FENLEDEX.Views.Effects.Controls;

@@ -10,7 +10,6 @@ using Android.Widget;
 using FENLEDEX.Models.NavigationItem;
 using System.ComponentModel;
 using FENLEDEX.Common.NavigationService;
-using FENLEDEX.Models.Setting;
 using FENLEDEX.Common;
 using Android.Content.Res;
 using Android.Graphics;
@@ -18,6 +17,8 @@ using Android.Runtime;
 using Android.App;
 using View = Android.Views.View;
 using Button = Android.Widget.Button;
+
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Pages.Base.BasePage), typeof(FENLEDEX.Android.Views.Pages.BasePageRenderer))]
 
 namespace FENLEDEX.Android.Views.Pages
 {

@@ -34,7 +34,7 @@ namespace FENLEDEX.Library.Common.HTTP
 		/// HTTP GETリクエストの結果
 		/// httpResponseMessageがnullでない && httpResponseMessage.IsSuccessStatusCodeで成功を判定する
 		/// </returns>
-		public static HttpResponseMessage HttpGetRequest(Uri uri, AuthenticationHeaderValue authHeaderValue)
+		public static HttpResponseMessage HttpGetRequest(Uri uri, AuthenticationHeaderValue authHeaderValue = null)
 		{
 			HttpResponseMessage httpResponseMessage = null;
 			if (uri == null)
@@ -179,7 +179,7 @@ namespace FENLEDEX.Library.Common.HTTP
 		/// HTTP POSTリクエストの結果
 		/// httpResponseMessageがnullでない && httpResponseMessage.IsSuccessStatusCodeで成功を判定する
 		/// </returns>
-		public static HttpResponseMessage HttpPostRequestNoAuthentiation(HttpClient httpClient, Uri uri, Dictionary<string, string> headerDict, HttpContent content)
+		public static HttpResponseMessage HttpPostRequestNoAuthentiation(HttpClient httpClient, Uri uri, Dictionary<string, string> headerDict, HttpContent content = null)
 		{
 			HttpResponseMessage httpResponseMessage = null;
 			if (httpClient == null)

@@ -16,6 +16,9 @@ namespace FFImageLoading.Forms
             BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(CachedImage), null,
                 propertyChanged: (bindable, oldValue, newValue) => ((CachedImage)bindable).Reload());
 
+        public static readonly BindableProperty AspectProperty =
+            BindableProperty.Create(nameof(Aspect), typeof(Aspect), typeof(CachedImage), Aspect.AspectFit);
+
         public static readonly BindableProperty SuccessCommandProperty =
             BindableProperty.Create(nameof(SuccessCommand), typeof(ICommand), typeof(CachedImage));
 
@@ -37,6 +40,13 @@ namespace FFImageLoading.Forms
         {
             get => (ImageSource)GetValue(SourceProperty);
             set => SetValue(SourceProperty, value);
+        }
+
+        /// <summary>How the picture is fitted into the view's bounds.</summary>
+        public Aspect Aspect
+        {
+            get => (Aspect)GetValue(AspectProperty);
+            set => SetValue(AspectProperty, value);
         }
 
         /// <summary>Executed with the SuccessEventArgs after each successful load.</summary>

@@ -18,9 +18,10 @@ namespace Rg.Plugins.Popup.Services
     }
 
     /// <summary>
-    /// Pushing adds the page on top, sends it Appearing, runs its appearing animation and then
-    /// OnAppearingAnimationEnd; popping runs the disappearing animation, sends Disappearing and
-    /// removes it. The work runs on the main thread, as the platform does it.
+    /// Pushing adds the page on top, puts it on the platform (the IPopupPlatform registered, if any),
+    /// sends it Appearing, runs its appearing animation and then OnAppearingAnimationEnd; popping runs
+    /// the disappearing animation, sends Disappearing, takes it off the platform and removes it. The
+    /// work runs on the main thread, as the platform does it.
     /// </summary>
     public class PopupNavigationImpl : IPopupNavigation
     {
@@ -58,6 +59,7 @@ namespace Rg.Plugins.Popup.Services
                 }
 
                 page.Parent = Application.Current?.MainPage;
+                await (DependencyService.Get<IPopupPlatform>()?.AddAsync(page) ?? Task.CompletedTask);
                 var animation = animate ? page.Animation : null;
                 animation?.Preparing(page.Content, page);
                 ((IPageController)page).SendAppearing();
@@ -133,6 +135,7 @@ namespace Rg.Plugins.Popup.Services
                     await animation.Disappearing(page.Content, page);
                 }
                 ((IPageController)page).SendDisappearing();
+                await (DependencyService.Get<IPopupPlatform>()?.RemoveAsync(page) ?? Task.CompletedTask);
                 animation?.Disposing(page.Content, page);
             }
             finally

@@ -1,5 +1,4 @@
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using FENLEDEX.Common.Binding;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Layout;

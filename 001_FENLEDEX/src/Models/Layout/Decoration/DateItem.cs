@@ -1,12 +1,8 @@
-using SkiaSharp.Views.Forms;
 using SkiaSharp;
 using FENLEDEX.Library.DateGlyphs;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Layout.Information;
-using FENLEDEX.Library.LayoutParameter;
-using FENLEDEX.Library.Year;
-using FENLEDEX.Models.Template;
 using System.Linq;
 using FENLEDEX.Library.PrintCapabilities;
 

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using SkiaSharp;
 using FENLEDEX.Common.Binding;
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Extensions;
 using FENLEDEX.Library.Layout.Layouter;
 using FENLEDEX.Library.Log;
 

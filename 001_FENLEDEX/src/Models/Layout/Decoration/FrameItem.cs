@@ -1,7 +1,6 @@
 using SkiaSharp;
 using FENLEDEX.Constants;
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Drawer;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.Decoration;

@@ -4,7 +4,6 @@ using SkiaSharp;
 using FENLEDEX.Common;
 using FENLEDEX.Constants;
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Extensions;
 using FENLEDEX.Library.Layout.Layouter;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Layout;

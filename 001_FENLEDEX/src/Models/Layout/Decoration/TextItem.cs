@@ -3,10 +3,9 @@ using System.IO;
 using SkiaSharp;
 using FENLEDEX.Constants;
 using FENLEDEX.Library.Common;
-using FENLEDEX.Library.Drawer;
-using FENLEDEX.Library.Extensions;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Layout;
+using FENLEDEX.Models.Layout.DecorationItem.Base;
 using FENLEDEX.Models.Renderer;
 using Xamarin.Forms;
 
@@ -17,7 +16,7 @@ namespace FENLEDEX.Models.Layout.Decoration
     /// <summary>
     /// テキストアイテム
     /// </summary>
-    public class TextItem : DecorationItem
+    public class TextItem : BaseDecorationItem
     {
         private string _text;
         private Color _textColor;

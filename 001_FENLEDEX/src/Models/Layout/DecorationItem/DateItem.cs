@@ -55,6 +55,7 @@ namespace FENLEDEX.Models.Layout.DecorationItem
         }
 
         PrintAttributes _printAttributes;
+        LayoutMap _layoutMap;
 
         public DateItem(LayoutMap layoutmap, PrintAttributes attributes) : this()
         {

@@ -3,7 +3,6 @@ using FENLEDEX.Common.Binding;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Library.SkiaSharpExtend;
 using FENLEDEX.Models.Layout.Decoration;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
 using FENLEDEX.Views.Controls.Decoration;
@@ -360,8 +359,8 @@ namespace FENLEDEX.Models.Layout.DecorationItem
             {
                 Stream = token => this._previewTasks.RunTask(
                     (input, cancelToken) => GetDragImageStream(new System.Drawing.Size(DragImageMaxSize, DragImageMaxSize)),
-                    input: null,
-                    userToken: token)
+                    null,
+                    token)
             };
 
             DragImageSource = SourceAction;

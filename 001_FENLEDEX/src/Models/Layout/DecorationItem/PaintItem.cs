@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using SkiaSharp;
 using FENLEDEX.Common;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Library.SkiaSharpExtend;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
 using FENLEDEX.Views.Controls;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using FENLEDEX.Common.Extension;
 using FENLEDEX.Library.Constants;
 using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Library.Common;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENLEDEX.Common.Extension;
 using FENLEDEX.Library.Constants;
 using FENLEDEX.Library.PrintSettings;
 using FENLEDEX.Library.PrintCapabilities;

@@ -1,6 +1,6 @@
 using FENLEDEX.Library.Log;
 
-namespace FENLEDEX.Models.Printer.CPNP
+namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 {
     /// <summary>
     /// アクセサリ装置でPRINT状態の時に最寄りのEPDS機器へのレスポンスとして送出するBINARSプロトコル
@@ -22,6 +22,10 @@ namespace FENLEDEX.Models.Printer.CPNP
         public long DataRequestRetry { get; }
         public long ExtraDataRequest { get; }
         public long ExtraDataRequest2 { get; }
+        /// <summary>CP: pages of the spool job printed so far</summary>
+        public int PrintedNum { get; }
+        /// <summary>CP: pages of the spool job received so far</summary>
+        public int SpooledNum { get; }
 
         public bool IsReceived { get; }
 
@@ -43,6 +47,9 @@ namespace FENLEDEX.Models.Printer.CPNP
         public const int DataRequestRetryAddress = 0x14;
         public const int ExtraDataRequestAddress = 0x18;
         public const int ExtraDataRequest2Address = 0x1C;
+        // CP spool job
+        public const int PrintedNumAddress = 0x20;
+        public const int SpooledNumAddress = 0x24;
 
         public CPNPConnected(byte[] buf, int len)
         {
@@ -63,6 +70,8 @@ namespace FENLEDEX.Models.Printer.CPNP
                     DataRequestRetry = Util.BytesToUl(buf, DataRequestRetryAddress, 4);
                     ExtraDataRequest = Util.BytesToUl(buf, ExtraDataRequestAddress, 4);
                     ExtraDataRequest2 = Util.BytesToUl(buf, ExtraDataRequest2Address, 4);
+                    PrintedNum = Util.BytesToU(buf, PrintedNumAddress, 4);
+                    SpooledNum = Util.BytesToU(buf, SpooledNumAddress, 4);
 
                     IsReceived = true;
                     return;
@@ -87,6 +96,22 @@ namespace FENLEDEX.Models.Printer.CPNP
             ExtraDataRequest = 0;
             ExtraDataRequest2 = 0;
             IsReceived = false;
+        }
+
+        /// <summary>
+        /// CP: print data request of one page of the spool job (0x000200pp, pp = page index).
+        /// </summary>
+        public bool IsPrintDataRequest()
+        {
+            return (DataRequest & 0xFFFFFF00L) == RequestRequestJpg;
+        }
+
+        /// <summary>
+        /// CP: overcoat data request of one page of the spool job (0x0002FFpp, pp = page index).
+        /// </summary>
+        public bool IsOCDataRequest()
+        {
+            return (DataRequest & 0xFFFFFF00L) == (RequestOcData & 0xFFFFFF00L);
         }
 
         public override string ToString()

@@ -1,6 +1,6 @@
 using FENLEDEX.Library.Log;
 
-namespace FENLEDEX.Models.Printer.CPNP
+namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 {
     /// <summary>
     /// CPNP Connectionless response packet

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading;
 using FENLEDEX.Library.Log;
 
-namespace FENLEDEX.Models.Printer.CPNP
+namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 {
 	/// <summary>
 	/// CPNP Transfer data Class
@@ -35,6 +35,7 @@ namespace FENLEDEX.Models.Printer.CPNP
 		private MemoryStream _imageStream;
 		private MemoryStream _ocStream;			/* OvercoatResource Steream */
 		private bool _isOvercoat;
+		private CPNPMakedata.OvercoatTransferTypeCP _ocTransferTypeCP = CPNPMakedata.OvercoatTransferTypeCP.None;
 
 		/// <summary>
 		/// Execute [CPNP + R] sequence. Get PrinterInfoLiteData
@@ -269,7 +270,7 @@ namespace FENLEDEX.Models.Printer.CPNP
 			// Make Data
 			lock (this)
 			{
-				sendLen = _makedata.MakePrintDataTransfer(_wBuf, _wBuf.Length, extraReq, extraReq2, _imageStream);
+				sendLen = _makedata.MakePrintDataTransferQX(_wBuf, _wBuf.Length, extraReq, extraReq2, _imageStream);
 			}
 
 			if (sendLen < 0)
@@ -329,7 +330,7 @@ namespace FENLEDEX.Models.Printer.CPNP
 			lock (this)
 			{
 				// Uses the overcoat stream loaded in OpenImage; reached only for overcoat jobs.
-				sendLen = _makedata.MakeOcDataTransfer(_wBuf, _wBuf.Length, extraReq, extraReq2, _ocStream);
+				sendLen = _makedata.MakeOcDataTransferQX(_wBuf, _wBuf.Length, extraReq, extraReq2, _ocStream);
 			}
 
 			if (sendLen < 0)
@@ -376,6 +377,122 @@ namespace FENLEDEX.Models.Printer.CPNP
 			int length = _sock.Write(resumeBuf, 0, resumeBuf.Length);
 
 			return resumeBuf.Length == length;
+		}
+		/// <summary>
+		/// Open image file (QX)
+		/// </summary>
+		public bool OpenImageQX(Stream stream, int imageWidth, int imageHeight, CPNPConnectless connectless, string ocResourceName)
+		{
+			return OpenImage(stream, imageWidth, imageHeight, connectless, ocResourceName);
+		}
+
+		/// <summary>
+		/// Open image file (CP); the overcoat pattern follows the print size.
+		/// </summary>
+		public bool OpenImageCP(Stream stream, int imageWidth, int imageHeight, CPNPConnectless connectless, string ocResourceName, CPNPMakedata.PrintSize printSize)
+		{
+			if (!OpenImage(stream, imageWidth, imageHeight, connectless, ocResourceName))
+			{
+				return false;
+			}
+
+			_ocTransferTypeCP = CPNPMakedata.OvercoatTransferTypeCP.None;
+			if (_isOvercoat)
+			{
+				switch (printSize)
+				{
+					case CPNPMakedata.PrintSize.CardSizeCP:
+						_ocTransferTypeCP = CPNPMakedata.OvercoatTransferTypeCP.CP2ndGWhole1bitPatternCardSize;
+						break;
+					case CPNPMakedata.PrintSize.LSizeCP:
+						_ocTransferTypeCP = CPNPMakedata.OvercoatTransferTypeCP.CP2ndGWhole1bitPatternLSize;
+						break;
+					case CPNPMakedata.PrintSize.PostSizeCP:
+						_ocTransferTypeCP = CPNPMakedata.OvercoatTransferTypeCP.CP2ndGWhole1bitPatternPostCardSize;
+						break;
+				}
+			}
+			return true;
+		}
+
+		public bool SendTransferQX(CPNPConnected connected)
+		{
+			return SendTransfer(connected);
+		}
+
+		public bool SendTransferOcDataQX(CPNPConnected connected)
+		{
+			return SendTransferOcData(connected);
+		}
+
+		/// <summary>
+		/// Send Transfer image data (CP)
+		/// </summary>
+		public bool SendTransferCP(CPNPConnected connected)
+		{
+			int sendLen;
+			lock (this)
+			{
+				sendLen = _makedata.MakePrintDataTransferCP(_wBuf, _wBuf.Length, connected.ExtraDataRequest, connected.ExtraDataRequest2, _imageStream, _ocTransferTypeCP);
+			}
+			return SendBuffer(sendLen);
+		}
+
+		/// <summary>
+		/// Send overcoat data (CP)
+		/// </summary>
+		public bool SendTransferOcDataCP(CPNPConnected connected)
+		{
+			int sendLen;
+			lock (this)
+			{
+				sendLen = _makedata.MakeOcDataTransferCP(_wBuf, _wBuf.Length, _ocTransferTypeCP, connected.ExtraDataRequest, connected.ExtraDataRequest2, _ocStream);
+			}
+			return SendBuffer(sendLen);
+		}
+
+		public bool SendStartSpool(System.Collections.Generic.List<CPNPMakedata.SPOOLPRINTPAGEDATA> pageDatas)
+		{
+			byte[] buf = _makedata.MakeStartSpool(pageDatas);
+			return buf.Length == _sock.Write(buf, 0, buf.Length);
+		}
+
+		public bool SendExecuteSpoolPrint()
+		{
+			byte[] buf = _makedata.MakeExecuteSpoolPrint();
+			return buf.Length == _sock.Write(buf, 0, buf.Length);
+		}
+
+		public bool SendCancelPrint()
+		{
+			byte[] buf = _makedata.MakeCancelPrint();
+			return buf.Length == _sock.Write(buf, 0, buf.Length);
+		}
+
+		/// <summary>
+		/// Writes the first sendLen bytes of the send buffer; a negative length is a failed build.
+		/// </summary>
+		private bool SendBuffer(int sendLen)
+		{
+			if (sendLen < 0)
+			{
+				return false;
+			}
+
+			int sendPtr = 0;
+			while (sendPtr < sendLen)
+			{
+				lock (this)
+				{
+					int written = _sock.Write(_wBuf, sendPtr, sendLen - sendPtr);
+					if (written < 0)
+					{
+						return false;
+					}
+					sendPtr += written;
+				}
+			}
+			return true;
 		}
 	}
 }

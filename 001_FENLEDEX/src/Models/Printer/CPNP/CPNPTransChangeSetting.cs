@@ -1,6 +1,6 @@
 using System.Threading;
 
-namespace FENLEDEX.Models.Printer.CPNP
+namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 {
 	/// <summary>
 	/// CPNP Transfer data Class for softAP setting

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading;
 using FENLEDEX.Library.Log;
 
-namespace FENLEDEX.Models.Printer.CPNP
+namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 {
     /// <summary>
     /// CPNP Transfer data Class
@@ -95,6 +95,45 @@ namespace FENLEDEX.Models.Printer.CPNP
 
             return true;
         }
+
+		/// <summary>
+		/// Open firmup file from a downloaded file.
+		/// </summary>
+		/// <param name="filePath">Firmup file path</param>
+		/// <returns>result</returns>
+		public bool OpenFirmFileFromFilePath(string filePath)
+		{
+			byte[] crc = new byte[4];
+			byte[] size = new byte[4];
+
+			if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+			{
+				return false;
+			}
+
+			_fileStream = new MemoryStream(File.ReadAllBytes(filePath));
+			// Same trailer fields as OpenFirmFile: 12 and 8 bytes from the end.
+			_fileStream.Seek(_fileStream.Length - 12, SeekOrigin.Begin);
+			_fileStream.Read(crc, 0, 4);
+			_fileStream.Read(size, 0, 4);
+
+			_makedata = new CPNPMakedataFirmup((int)_fileStream.Length, crc, size);
+
+			return true;
+		}
+
+		/// <summary>
+		/// Send Transfer firmware data and report the part of the file sent so far (0 to 1).
+		/// </summary>
+		public bool SendTransfer(CPNPConnected connected, Action<double> progressCallback)
+		{
+			bool result = SendTransfer(connected);
+			if (result && _fileStream != null && _fileStream.Length > 0)
+			{
+				progressCallback?.Invoke(Math.Min(1.0, (double)(connected.ExtraDataRequest + connected.ExtraDataRequest2) / _fileStream.Length));
+			}
+			return result;
+		}
 
 		/// <summary>
 		/// Close firmup file.

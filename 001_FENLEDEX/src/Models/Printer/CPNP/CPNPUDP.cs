@@ -4,9 +4,9 @@ using System.Text;
 using System.Threading;
 using Xamarin.Forms;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Models.Printer.CPNP.Sockets;
+using FENLEDEX.Models.Printer.PrinterProtocol.Socket;
 
-namespace FENLEDEX.Models.Printer.CPNP
+namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 {
 	/// <summary>
 	/// CPNP UDP Data Class

@@ -301,17 +301,17 @@ namespace FENLEDEX.ViewModels.Pages.Base
                     // Directories become placeholder photos: "-1" width and height and the
                     // "text/directory" format mark them as folders rather than images.
                     photo?.UpdateProperty(
-                        objectId: p.Id,
-                        thumbnailPhoto: null,
-                        photoWidth: "-1",
-                        photoHeight: "-1",
-                        photoExifOrientation: default,
+                        id: p.Id,
+                        path: null,
+                        width: "-1",
+                        height: "-1",
+                        orientation: default,
                         locationId: locationId,
                         albumId: albumId,
-                        photoTitle: p.DisplayTitle,
-                        photoFormat: "text/directory",
-                        photoTakenDate: default,
-                        photoCaption: string.Empty
+                        name: p.DisplayTitle,
+                        mimeType: "text/directory",
+                        dateTime: default,
+                        thumbnailURL: string.Empty
                     );
 
                     photos.Add(photo);
@@ -464,9 +464,9 @@ namespace FENLEDEX.ViewModels.Pages.Base
             {
                 { InitializeParamPhotoLocationKey, _sourceLocation },
                 { InitializeParamDirectoryIdKey, directoryId },
-                { nameof(BasePhotoSelectViewModel.PageTitle), displayTitle },
-                { nameof(PhotoAlbumSelectViewModel.AcquiredPhotoLocationList), photoLocations },
-                { nameof(PhotoAlbumSelectViewModel.AcquiredPhotoLocationListIsLast), _isLastPage },
+                { PhotoAlbumSelectViewModel.InitializeParamPageTitleKey, displayTitle },
+                { PhotoAlbumSelectViewModel.InitializeParamAcquiredPhotoLocationListKey, photoLocations },
+                { PhotoAlbumSelectViewModel.InitializeParamAcquiredPhotoLocationListIsLastKey, _isLastPage },
                 { InitializeParamLayoutPreviewPrintSettingsKey, _layoutPrintSettings },
                 { InitializeParamLayoutPreviewTransisionModeKey, _layoutPreviewTransisionNavigationState }
             };
@@ -484,9 +484,9 @@ namespace FENLEDEX.ViewModels.Pages.Base
             {
                 { InitializeParamPhotoLocationKey, _sourceLocation },
                 { InitializeParamDirectoryIdKey, directoryId },
-                { nameof(BasePhotoSelectViewModel.PageTitle), displayTitle },
-                { nameof(PhotoSelectViewModel.AcquiredPhotoList), photos },
-                { nameof(PhotoSelectViewModel.AcquiredPhotoListIsLast), _isLastPage },
+                { PhotoSelectViewModel.InitializeParamPageTitleKey, displayTitle },
+                { PhotoSelectViewModel.InitializeParamAcquiredPhotoListKey, photos },
+                { PhotoSelectViewModel.InitializeParamAcquiredPhotoListIsLastKey, _isLastPage },
                 { InitializeParamLayoutPreviewPrintSettingsKey, _layoutPrintSettings },
                 { InitializeParamLayoutPreviewTransisionModeKey, _layoutPreviewTransisionNavigationState }
             };
@@ -504,7 +504,7 @@ namespace FENLEDEX.ViewModels.Pages.Base
                     SkipUpdateNavigationBar = true;
                     var initParam = new Dictionary<string, object>
                      {
-                         { nameof(LayoutPreviewViewModel.PrintSettings), _layoutPrintSettings },
+                         { LayoutPreviewViewModel.InitializeParamPrintSettingsKey, _layoutPrintSettings },
                      };
 
                     // Clears the stack back to the root, so selection pages are not kept under the

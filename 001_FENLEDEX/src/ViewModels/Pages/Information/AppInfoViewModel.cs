@@ -10,6 +10,7 @@ using FENLEDEX.Resources.Localize;
 using FENLEDEX.Models.Analyst;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Photo;
+using FENLEDEX.Library.CloudLinkService;
 
 namespace FENLEDEX.ViewModels.Pages.Information
 {

@@ -9,6 +9,7 @@ using FENLEDEX.ViewModels.ModelBase;
 using FENLEDEX.Common.Binding;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Models.Photo;
+using FENLEDEX.Library.CloudLinkService;
 using FENLEDEX.Models.CellItem;
 using FENLEDEX.Models.Network;
 using FENLEDEX.Models.Printer;
@@ -23,7 +24,6 @@ using FENLEDEX.Views.Pages.Information;
 using FENLEDEX.Views.CustomDialog;
 using FENLEDEX.Models.ApplicationLink;
 using FENLEDEX.Common;
-using FENLEDEX.Library.Json;
 using System.Timers;
 
 namespace FENLEDEX.ViewModels.Pages.Information
@@ -437,7 +437,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 				await NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Firmup_Not_Required, LocalizeStrings.gl_OK);
 
 				// 不要になったデータを削除する
-				PrinterFirmup.FirmwareDetail firmupDetail = PrinterService.Instance.GetFirmDetail(printerType);
+				Models.Printer.PrinterSpec.PrinterFirmup.FirmwareDetail firmupDetail = PrinterService.Instance.GetFirmDetail(printerType);
 				PrinterService.Instance.DeleteFirmwareFile(firmupDetail);
 			}
 			// クラウド側が高負荷などの処理中にInterruptExceptionが発生はリトライでは解決できないためすべてエラーとする

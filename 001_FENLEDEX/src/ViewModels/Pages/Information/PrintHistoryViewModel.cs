@@ -11,6 +11,7 @@ using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Library;
 using FENLEDEX.Library.Common;
 using FENLEDEX.Library.Constants;
+using static FENLEDEX.Library.Constants.PrinterTypeConstans;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Library.PrintSettings;

@@ -12,7 +12,6 @@ using FENLEDEX.Models.CellItem;
 using FENLEDEX.Models.NavigationItem;
 using FENLEDEX.Resources.Localize;
 using FENLEDEX.ViewModels.ModelBase;
-using FENLEDEX.Views.Definition;
 using FENLEDEX.Views.Pages.Information;
 using Xamarin.Essentials;
 

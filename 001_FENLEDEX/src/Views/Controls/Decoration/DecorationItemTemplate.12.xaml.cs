@@ -7,7 +7,6 @@ using FENLEDEX.Models.Layout.Decoration;
 using FENLEDEX.Models.Layout.DecorationItem;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
 using FENLEDEX.ViewModels;
-using FENLEDEX.Views.Controls.Cache;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,11 +3,9 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using FENLEDEX.Models.Layout.ContentsItem;
 using FENLEDEX.Views.Controls;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
 using FENLEDEX.Models.Layout.DecorationItem;
-using FENLEDEX.Views.Controls.ContentsItem;
 using FENLEDEX.Models.Layout;
 
 namespace FENLEDEX.Views.Controls.Decoration

@@ -3,11 +3,9 @@ using FENLEDEX.Common;
 using SkiaSharp;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Models.Layout.LayoutSettingItem;
-using FENLEDEX.Utils;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FENLEDEX.Views.Controls.FrameLayout;
 using FENLEDEX.Models.Renderer;
 
 namespace FENLEDEX.Views.Controls.LayoutOperation

@@ -4,7 +4,6 @@ using FENLEDEX.Models;
 using FENLEDEX.Models.Layout;
 using System;
 using FENLEDEX.Views.Behavior;
-using FENLEDEX.Models.Animation;
 using FENLEDEX.Resources.Localize;
 using CarouselView.FormsPlugin.Abstractions;
 

@@ -26,6 +26,14 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
 			return null;
 		}
 
+		/// <summary>
+		/// The "PenWidthGrid" control template: the pen size row with its OK button.
+		/// </summary>
+		private object LoadPenWidthGridTemplate()
+		{
+			return LoadPenSizeSettingLayout();
+		}
+
 		private View LoadPenSizeSettingLayout()
 		{
 			var grid = new Grid

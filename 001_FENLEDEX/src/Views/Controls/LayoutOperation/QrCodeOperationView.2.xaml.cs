@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using FENLEDEX.Models.Settings;
 using FENLEDEX.ViewModels;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.LayoutSettingItem;
@@ -13,7 +12,6 @@ using FENLEDEX.Views.Effects;
 
 namespace FENLEDEX.Views.Controls.LayoutOperation
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class QrCodeOperationView : ContentView
 	{
 		#region   "멤버 함수 = Private"

@@ -8,7 +8,6 @@ using FENLEDEX.Common.Binding;
 
 namespace FENLEDEX.Views.Controls.LayoutOperation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QrCodeOperationView : ContentView
     {
         private sealed partial class ItemTemplateLoader

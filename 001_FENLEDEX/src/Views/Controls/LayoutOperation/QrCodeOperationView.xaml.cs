@@ -580,6 +580,22 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
             // then throw, while a cast to Style just leaves the default style in place.
             return null;
         }
+
+        /// <summary>
+        /// 文字だけの設定項目 (QrCodeOperationView.2 の枠付き見出し) を作る。
+        /// </summary>
+        private object CreateTextTemplateContent()
+        {
+            return CreateOperationItemTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// アイコン付きの設定項目 (QrCodeOperationView.3 の ItemTemplateLoader) を作る。
+        /// </summary>
+        private object CreateNormalTemplateContent()
+        {
+            return new ItemTemplateLoader().LoadDataTemplate();
+        }
         #endregion
     }
 }

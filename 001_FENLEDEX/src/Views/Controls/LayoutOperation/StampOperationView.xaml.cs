@@ -1,5 +1,3 @@
-using FENLEDEX.ViewModels.Layout.LayoutSetting.LayoutSettingItem;
-using FENLEDEX.ViewModels.Layout.LayoutSetting.LayoutSettingItem.Decoration;
 using FENLEDEX.Common;
 
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Resources.Localize;
 using FENLEDEX.ViewModels.Pages.Information;
-using FENLEDEX.Views.Controls.Popup;
 using FENLEDEX.Views.Pages.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -9,8 +9,9 @@ using Android.Views.InputMethods;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-using FENLEDEX.Android.Common.Log;
 using FENLEDEX.Views.Controls;
+
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.EditorEx), typeof(FENLEDEX.Android.Views.Controls.EditorEx.EditorExRenderer))]
 
 namespace FENLEDEX.Android.Views.Controls.EditorEx
 {

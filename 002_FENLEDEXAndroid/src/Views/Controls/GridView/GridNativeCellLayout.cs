@@ -193,7 +193,7 @@ namespace FENLEDEX.Android.Views.Controls.GridView
             _label.Ellipsize = global::Android.Text.TextUtils.TruncateAt.End;
             _label.SetTextColor(global::Android.Graphics.Color.Black);
             // maxline [2]
-            Rect r = new Rect();
+            global::Android.Graphics.Rect r = new global::Android.Graphics.Rect();
             // The sample text only measures glyph height; 2.8 lines of that height gives room for
             // two lines plus spacing.
             string dummy = "dummy";

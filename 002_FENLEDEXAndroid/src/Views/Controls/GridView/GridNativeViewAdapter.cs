@@ -112,7 +112,7 @@ namespace FENLEDEX.Android.Views.Controls.GridView {
                     holder.ItemView.Visibility = ViewStates.Invisible;
                     var layer = (holder as GridHolder)?.ItemView as GridNativeCellLayout;
                     if (layer.AImageView != null) {
-                        Debug.WriteLine($"NativeView:{position} {item.Id}/{item.LocationId}");
+                        Debug.WriteLine($"NativeView:{position} {item.Id}/{(item as IPhoto)?.LocationId}");
                         // The previous drawable is disposed at the end of this scope after it is
                         // detached, so the recycled view drops the old thumbnail.
                         using var disbmap = layer.AImageView.Drawable;

@@ -12,6 +12,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using static FENLEDEX.Views.Controls.GridView.GridView;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.GridView.GridView), typeof(FENLEDEX.Android.Views.Controls.GridView.GridViewRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls.GridView {
     using GridView = FENLEDEX.Views.Controls.GridView.GridView;
 

@@ -7,6 +7,8 @@ using Xamarin.Forms.Platform.Android;
 using static FENLEDEX.Views.Controls.LabelEx;
 using Label = FENLEDEX.Views.Controls.LabelEx;
 
+[assembly: Xamarin.Forms.Platform.Android.ExportRenderer(typeof(FENLEDEX.Views.Controls.LabelEx), typeof(FENLEDEX.Android.Views.Controls.LabelEx.LabelExRenderer))]
+
 namespace FENLEDEX.Android.Views.Controls.LabelEx {
     public class LabelExRenderer : ViewRenderer<Label, FitTextView> {
         public LabelExRenderer(Context context) : base(context) {
@@ -24,7 +26,7 @@ namespace FENLEDEX.Android.Views.Controls.LabelEx {
                 // With the default colour, the platform's text colour is kept.
                 if (label.TextColor != Color.Default)
                     fTextView.SetTextColor(label.TextColor.ToAndroid());
-                fTextView.SetTypeface(fTextView.Typeface, label.FontAttributes);
+                fTextView.SetTypeface(fTextView.Typeface, label.FontAttributes.ToTypefaceStyle());
                 // Font limits are converted from dp to pixels. Autosizing with a 1 px step is used
                 // only when min < max; equal values set a fixed size, and min > max leaves the
                 // size unchanged.
@@ -59,7 +61,7 @@ namespace FENLEDEX.Android.Views.Controls.LabelEx {
             else if (e.PropertyName == Xamarin.Forms.Label.TextColorProperty.PropertyName)
                 Control.SetTextColor(label.TextColor.ToAndroid());
             else if (e.PropertyName == Xamarin.Forms.Label.FontAttributesProperty.PropertyName)
-                Control.SetTypeface(Control.Typeface, label.FontAttributes);
+                Control.SetTypeface(Control.Typeface, label.FontAttributes.ToTypefaceStyle());
             else if (e.PropertyName == Xamarin.Forms.Label.HorizontalTextAlignmentProperty.PropertyName
                 || e.PropertyName == Xamarin.Forms.Label.VerticalTextAlignmentProperty.PropertyName)
                 Control.Gravity = label.HorizontalTextAlignment.ConvertAlignmentToGravity(label.VerticalTextAlignment);

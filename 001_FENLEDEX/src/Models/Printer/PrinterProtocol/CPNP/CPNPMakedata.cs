@@ -41,6 +41,8 @@ namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
         {
             NonData = 0x00,     //OC data not included in the image data
             SendOCData = 0x01,    //For margined printing
+            No = NonData,
+            Yes = SendOCData,
         };
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
         /// Returns true only when the catalogue version parses and is strictly newer than the
         /// printer's version; an empty catalogue version means no update.
         /// </summary>
-        public static bool NeedsFirmup(PrinterData printer, string firmDataVersion, bool referTempVer)
+        public static bool NeedsFirmup(PrinterData printer, string firmDataVersion, bool referTempVer = false)
         {
             // Do not update if firmware has no updates.
             if (string.IsNullOrEmpty(firmDataVersion))

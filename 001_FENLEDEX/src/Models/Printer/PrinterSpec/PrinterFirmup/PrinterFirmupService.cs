@@ -11,7 +11,6 @@ using System.Xml.Linq;
 using FENLEDEX.Library.Common.HTTP;
 using FENLEDEX.Library.Constants;
 using FENLEDEX.Library.Log;
-using FENLEDEX.Library.Utils;
 using FENLEDEX.Models.FileAccess;
 using Xamarin.Forms;
 using static FENLEDEX.Library.Constants.PrinterFirmupServiceConstants;
@@ -47,9 +46,9 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
 
         // 共通部ダウンロードURL
         // non staging
-        private const string FirmupNonStagingUrl = "https://download.example/rmds/ic/firmware/selphy_urltable.xml";
+        private static readonly string FirmupNonStagingUrl = FENLEDEX.Constants.AddressSettings.Get("FENLEDEX_FIRMWARE_URL", "https://download.example/rmds/ic/firmware/selphy_urltable.xml");
         // staging
-        private const string FirmupStagingUrl = "https://staging.example/rmds/ic/firmware/selphy_urltable.xml";
+        private static readonly string FirmupStagingUrl = FENLEDEX.Constants.AddressSettings.Get("FENLEDEX_FIRMWARE_STAGING_URL", "https://staging.example/rmds/ic/firmware/selphy_urltable.xml");
 
         private readonly string _printerCP1500DirPath =
             FENLEDEX.Models.FileAccess.PathEx.GetDirectoryPath(DirectoryKey.PrinterCP1500);

@@ -7,7 +7,6 @@ using FENLEDEX.Library;
 using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Library.PrintCapabilities;
-using FENLEDEX.Library.Toolkit.Extensions;
 using FENLEDEX.Models.Printer.PrinterProtocol.CPNP;
 using FENLEDEX.Models.PrintHistory;
 using FENLEDEX.Resources.Overcoat;

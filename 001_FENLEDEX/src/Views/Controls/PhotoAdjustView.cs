@@ -1,0 +1,100 @@
+using System.Drawing;
+using FENLEDEX.Library.ColorAdjust;
+using FENLEDEX.Library.Layout;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+using Rectangle = Xamarin.Forms.Rectangle;
+
+namespace FENLEDEX.Views.Controls
+{
+    /// <summary>
+    /// Shows the trimmed photo of BaseImageForm in DefaultImageRect while its brightness, contrast
+    /// and saturation (ColorAdjustSettings) are adjusted; the page replaces or edits the settings
+    /// as the sliders move.
+    /// </summary>
+    public class PhotoAdjustView : SKCanvasView
+    {
+        public static readonly BindableProperty DefaultImageRectProperty =
+            BindableProperty.Create(nameof(DefaultImageRect), typeof(Rectangle), typeof(PhotoAdjustView), Rectangle.Zero, propertyChanged: Redraw);
+
+        public static readonly BindableProperty BaseImageFormProperty =
+            BindableProperty.Create(nameof(BaseImageForm), typeof(ImageForm), typeof(PhotoAdjustView), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((PhotoAdjustView)bindable).LoadBitmap());
+
+        public static readonly BindableProperty ColorAdjustSettingsProperty =
+            BindableProperty.Create(nameof(ColorAdjustSettings), typeof(ColorAdjustSettings), typeof(PhotoAdjustView), null, BindingMode.TwoWay, propertyChanged: Redraw);
+
+        public static new readonly BindableProperty ScaleProperty =
+            BindableProperty.Create(nameof(Scale), typeof(float), typeof(PhotoAdjustView), 1f, propertyChanged: Redraw);
+
+        public static new readonly BindableProperty RotationProperty =
+            BindableProperty.Create(nameof(Rotation), typeof(float), typeof(PhotoAdjustView), 0f, propertyChanged: Redraw);
+
+        public static readonly BindableProperty TranslationProperty =
+            BindableProperty.Create(nameof(Translation), typeof(PointF), typeof(PhotoAdjustView), PointF.Empty, propertyChanged: Redraw);
+
+        public static readonly BindableProperty ClipRectProperty =
+            BindableProperty.Create(nameof(ClipRect), typeof(Rectangle), typeof(PhotoAdjustView), Rectangle.Zero, propertyChanged: Redraw);
+
+        private SKBitmap _bitmap;
+
+        public Rectangle DefaultImageRect { get => (Rectangle)GetValue(DefaultImageRectProperty); set => SetValue(DefaultImageRectProperty, value); }
+        public ImageForm BaseImageForm { get => (ImageForm)GetValue(BaseImageFormProperty); set => SetValue(BaseImageFormProperty, value); }
+        public ColorAdjustSettings ColorAdjustSettings { get => (ColorAdjustSettings)GetValue(ColorAdjustSettingsProperty); set => SetValue(ColorAdjustSettingsProperty, value); }
+        public new float Scale { get => (float)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
+        public new float Rotation { get => (float)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
+        public PointF Translation { get => (PointF)GetValue(TranslationProperty); set => SetValue(TranslationProperty, value); }
+        public Rectangle ClipRect { get => (Rectangle)GetValue(ClipRectProperty); set => SetValue(ClipRectProperty, value); }
+
+        public PhotoAdjustView()
+        {
+            PaintSurface += OnPaintSurface;
+        }
+
+        private static void Redraw(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((SKCanvasView)bindable).InvalidateSurface();
+        }
+
+        private void LoadBitmap()
+        {
+            _bitmap?.Dispose();
+            _bitmap = null;
+            var baseImage = BaseImageForm?.BaseImage;
+            if (baseImage != null)
+            {
+                using (var stream = baseImage.LoadImage())
+                {
+                    _bitmap = stream == null ? null : SKBitmap.Decode(stream);
+                }
+            }
+            InvalidateSurface();
+        }
+
+        /// <summary>
+        /// The photo is placed centred on DefaultImageRect, then turned, scaled and moved by the
+        /// trimming values.
+        /// </summary>
+        private void OnPaintSurface(object sender, SKPaintSurfaceEventArgs e)
+        {
+            var canvas = e.Surface.Canvas;
+            canvas.Clear(SKColors.Transparent);
+            if (_bitmap == null || Width <= 0 || DefaultImageRect.Width <= 0)
+            {
+                return;
+            }
+            float pixelScale = (float)(canvas.DeviceClipBounds.Width / Width);
+            var rect = DefaultImageRect;
+            canvas.Save();
+            canvas.Scale(pixelScale);
+            canvas.Translate((float)rect.Center.X + Translation.X, (float)rect.Center.Y + Translation.Y);
+            canvas.RotateDegrees(Rotation);
+            canvas.Scale(Scale <= 0 ? 1f : Scale);
+            float halfWidth = (float)rect.Width / 2;
+            float halfHeight = (float)rect.Height / 2;
+            canvas.DrawBitmap(_bitmap, new SKRect(-halfWidth, -halfHeight, halfWidth, halfHeight));
+            canvas.Restore();
+        }
+    }
+}

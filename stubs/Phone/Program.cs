@@ -1,0 +1,84 @@
+// The phone host program (not a stand-in for any product code): starts the app on the phone (PhoneHost) and
+// is its screen, printing what is shown after each command read from standard input (or from a script file).
+//
+//   dotnet run --project stubs/Phone -- [--data <dir>] [--printer 127.0.0.1] [--servers http://127.0.0.1:8080] [--script <file>]
+//
+// Commands, one a line ('#' starts a comment line):
+//   tap <AutomationId or text>     buttons, tap gestures, list items (select), switches (toggle), dialog buttons
+//   type <AutomationId> <text>     into an entry, editor, search bar (a picker: chooses that item)
+//   back                           the Back key
+//   wait <seconds>                 lets the app run on
+//   share <picture file>           another app shares the picture with the app (ACTION_SEND)
+//   camera <picture file>          the camera sees the picture (the barcode scanner on the screen decodes it)
+//   push <web address>             a push notification carrying OpenExternalBrowserURL is tapped
+//   open <url>                     the browser opens a link of the app (canonicspl://... sign-in callback)
+//   screen                         prints the screen again
+//   quit
+using System;
+using System.IO;
+using System.Text;
+
+namespace Phone
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "phone-data");
+            string printer = null;
+            string servers = null;
+            string script = null;
+            for (var i = 0; i < args.Length; i++)
+            {
+                var value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (args[i])
+                {
+                    case "--data": data = value; i++; break;
+                    case "--printer": printer = value; i++; break;
+                    case "--servers": servers = value; i++; break;
+                    case "--script": script = value; i++; break;
+                    default:
+                        Console.Error.WriteLine("usage: Phone [--data <dir>] [--printer <address>] [--servers <http://host:port>] [--script <file>]");
+                        return 2;
+                }
+            }
+            Console.OutputEncoding = Encoding.UTF8;
+            PhoneHost.SetAddresses(printer, servers);
+            var phone = new PhoneHost();
+            phone.Start(data);
+            Console.WriteLine(phone.Screen());
+            var failed = false;
+            using (var input = script == null ? Console.In : new StreamReader(script))
+            {
+                string line;
+                while ((line = input.ReadLine()) != null)
+                {
+                    line = line.Trim();
+                    if (line.Length == 0 || line.StartsWith("#"))
+                    {
+                        continue;
+                    }
+                    if (script != null)
+                    {
+                        Console.WriteLine("> " + line);
+                    }
+                    if (line == "quit")
+                    {
+                        break;
+                    }
+                    try
+                    {
+                        Console.WriteLine(phone.Run(line));
+                    }
+                    catch (Exception e) when (e is PhoneException || e is IOException || e is UnauthorizedAccessException)
+                    {
+                        failed = true;
+                        Console.WriteLine("! " + e.Message);
+                        Console.WriteLine();
+                    }
+                }
+            }
+            return failed && script != null ? 1 : 0;
+        }
+    }
+}
