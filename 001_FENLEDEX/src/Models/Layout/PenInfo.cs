@@ -32,7 +32,7 @@ namespace FENLEDEX.Models.Layout
             set { SetProperty(ref _isSeleted, value); }
         }
 
-        public PenInfo(float lineWidth, bool isBlurred, bool isSelected)
+        public PenInfo(float lineWidth, bool isBlurred = false, bool isSelected = false)
         {
             LineWidth = lineWidth;
             IsBlurred = isBlurred;

@@ -43,7 +43,7 @@ namespace FENLEDEX.Models.Preference
         /// Removes only the plain attribute-name keys, so per-category LayoutType entries survive a
         /// reset.
         /// </summary>
-        public static void Reset()
+        public static void ResetOldPreference()
         {
             IPreference p = DependencyService.Get<IPreference>();
             foreach (AttributeKey item in AttributeKey.GetValues(typeof(AttributeKey)))

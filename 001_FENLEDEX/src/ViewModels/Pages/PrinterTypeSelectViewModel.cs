@@ -711,7 +711,7 @@ namespace FENLEDEX.ViewModels.Pages
                             };
                             searchTimer.Start();
 
-                            await PrinterService.Instance.SearchAsync(searchPrinterType, "192.168.0.1", (printer) =>
+                            await PrinterService.Instance.SearchAsync(searchPrinterType, FENLEDEX.Constants.PrinterConstants.PrinterIPAddress, (printer) =>
                             {
                                 searchResult = SearchResultType.Found;
                                 printer.Ssid = wifiSettings.SsidName;

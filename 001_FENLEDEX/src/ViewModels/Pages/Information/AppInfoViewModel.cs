@@ -33,7 +33,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 			PrivacyPolicyCell = 4
 		}
 
-		private const string PrivacyPolicyURL = "https://www.privacy.example/en/privacy/apps.html";
+		private static readonly string PrivacyPolicyURL = FENLEDEX.Constants.AddressSettings.Get("FENLEDEX_PRIVACY_POLICY_URL", "https://www.privacy.example/en/privacy/apps.html");
 
 		private IEnumerable<CellItem> _cellItems;
 		public IEnumerable<CellItem> CellItems

@@ -375,7 +375,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 			if (await NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Guide_Selnevel_ID, LocalizeStrings.gl_OK, LocalizeStrings.gl_Cancel))
 			{
 				// ID登録(本登録)ページを開く
-				const string SelnevelIdURL = @"https://account.example/#/login?view=register";
+				var SelnevelIdURL = AddressSettings.Get("FENLEDEX_ACCOUNT_REGISTER_URL", @"https://account.example/#/login?view=register");
 				try
 				{
 					// analyst

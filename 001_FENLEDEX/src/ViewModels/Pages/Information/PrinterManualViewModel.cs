@@ -26,7 +26,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
         private IEnumerable<CellItem> _cellItems = null;
         private ICommand _cellTappedCommand;
         private bool _isVisibleAddToVoiceInteractionButton = false;
-        private const string WebManuelURL_CP1500 = @"https://manual.example/P001/";
+        private static readonly string WebManuelURL_CP1500 = FENLEDEX.Constants.AddressSettings.Get("FENLEDEX_MANUAL_CP1500_URL", @"https://manual.example/P001/");
         private bool _isExecuteVoiceInteraction = false;
 
         /*************************************************************/
