@@ -69,6 +69,7 @@ namespace Phone
             public string Note;
             public Action Tap;
             public Action<string> Type;
+            public VisualElement Element;
 
             public override string ToString()
             {
@@ -397,9 +398,60 @@ namespace Phone
                 {
                     throw new PhoneException(target + ": not on the top layer (" + top.Header + ")");
                 }
+                if (typeof(T) == typeof(Action))
+                {
+                    node = HitTest(nodes, node) ?? node;
+                }
                 action = pick(node) ?? throw new PhoneException(target + ": " + missing);
             });
             return action;
+        }
+
+        /// <summary>What a finger put on the middle of the node's element touches: the topmost element there
+        /// that takes a tap (the last one listed: later children are drawn above earlier ones and their
+        /// parents), leaving out elements that let touches through (InputTransparent). Null when the element
+        /// has no place on the screen.</summary>
+        private static Node HitTest(List<Node> nodes, Node node)
+        {
+            var at = ScreenBounds(node.Element);
+            if (at == null)
+            {
+                return null;
+            }
+            var point = at.Value.Center;
+            return nodes.LastOrDefault(n => n.Tap != null && ScreenBounds(n.Element)?.Contains(point) == true && Touchable(n.Element));
+        }
+
+        private static Rectangle? ScreenBounds(VisualElement element)
+        {
+            if (element == null || element.Width <= 0 || element.Height <= 0)
+            {
+                return null;
+            }
+            var x = element.X;
+            var y = element.Y;
+            for (var parent = element.Parent; !(parent is Page); parent = parent.Parent)
+            {
+                if (!(parent is VisualElement visual))
+                {
+                    return null;
+                }
+                x += visual.X - ((visual as ScrollView)?.ScrollX ?? 0);
+                y += visual.Y - ((visual as ScrollView)?.ScrollY ?? 0);
+            }
+            return new Rectangle(x, y, element.Width, element.Height);
+        }
+
+        private static bool Touchable(VisualElement element)
+        {
+            for (Element e = element; e != null && !(e is Page); e = e.Parent)
+            {
+                if (e is VisualElement visual && visual.InputTransparent)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         /// <summary>Runs an action on the phone's main thread and waits for it; a main thread that does not
@@ -495,7 +547,7 @@ namespace Phone
         private Layer PageLayer(Page page, string header)
         {
             var layer = new Layer { Header = header, Root = page };
-            if (StubHost.TopActivity is Activity activity)
+            if (!(page is Rg.Plugins.Popup.Pages.PopupPage) && StubHost.TopActivity is Activity activity)
             {
                 AndroidViews(activity.Window.DecorView, 0, layer.Nodes);
             }
@@ -525,7 +577,7 @@ namespace Phone
                 var view = (View)element;
                 tap = enabled ? () => gesture.SendTapped(view) : (Action)null;
             }
-            var node = new Node { Depth = depth, Kind = element.GetType().Name, Id = AutomationId(element), Tap = tap, Note = enabled ? null : "disabled" };
+            var node = new Node { Depth = depth, Kind = element.GetType().Name, Id = AutomationId(element), Tap = tap, Note = enabled ? null : "disabled", Element = element as VisualElement };
             switch (element)
             {
                 case Button button:

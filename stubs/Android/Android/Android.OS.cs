@@ -104,6 +104,7 @@ namespace Android.OS
     public static class Environment
     {
         public const string DirectoryPictures = "Pictures";
+        public const string DirectoryDcim = "DCIM";
 
         public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(StubHost.ExternalStorageDir);
 

@@ -58,6 +58,7 @@ namespace FENLEDEX.Android.Models.FileAccess
         private static readonly string CloudLinkTermsDirName = "Terms";
         private static readonly string CloudLinkDownloadImagesDirName = "Images";
         private static readonly string TmpShareDirName = ".TmpShare";
+        private static readonly string OpenFromOtherAppDirName = ".OpenFromOtherApp";
         private static readonly string PrinterLogDirName = ".PrinterLog";
         private static readonly string B2BFrameDirName = "Custom Frame";
         private static readonly string AppDirName = "Fabrikam SELPHY";
@@ -78,6 +79,7 @@ namespace FENLEDEX.Android.Models.FileAccess
             switch (key)
             {
                 case DirectoryKey.Documents:
+                case DirectoryKey.ScopedInternalStrage:
                     path = DocumentsDirPath;
                     break;
                 case DirectoryKey.PrintHistoryCP:
@@ -107,6 +109,12 @@ namespace FENLEDEX.Android.Models.FileAccess
                 case DirectoryKey.TmpShare:
                     path = System.IO.Path.Combine(DocumentsDirPath, TmpShareDirName);
                     break;
+                case DirectoryKey.OpenFromOtherApp:
+                    path = System.IO.Path.Combine(DocumentsDirPath, OpenFromOtherAppDirName);
+                    break;
+                case DirectoryKey.Camera:
+                    path = System.IO.Path.Combine(global::Android.OS.Environment.GetExternalStoragePublicDirectory(global::Android.OS.Environment.DirectoryDcim).AbsolutePath, "Camera");
+                    break;
                 case DirectoryKey.B2BFrame:
                     {
                         var os = Build.VERSION.SdkInt;
@@ -122,6 +130,7 @@ namespace FENLEDEX.Android.Models.FileAccess
                         break;
                     }
                 case DirectoryKey.ExternalPrimary:
+                case DirectoryKey.EXPORT:
                     {
                         var os = Build.VERSION.SdkInt;
                         if ((int)os >= 29)

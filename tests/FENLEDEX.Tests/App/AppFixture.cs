@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using Android;
+using Android.Runtime;
+using FENLEDEX.Android;
+using Xunit;
+
+namespace FENLEDEX.Tests.AppTests
+{
+    /// <summary>
+    /// Starts the app once on the Android stand-in, as the launcher does (application object, then
+    /// MainActivity: Forms.Init, view model registration, App), with its data in a temporary folder
+    /// and every address the app reads pointed at this machine.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        private static readonly string[] ServerSettings =
+        {
+            "FENLEDEX_FIRMWARE_URL", "FENLEDEX_FIRMWARE_STAGING_URL", "FENLEDEX_PRINTERLOG_URL",
+            "FENLEDEX_PRINTERLOG_PESP_URL", "FENLEDEX_CLOUDLINK_AUTH_URL", "FENLEDEX_CLOUDLINK_API_URL",
+        };
+
+        public string DataRoot { get; }
+
+        public AppFixture()
+        {
+            Environment.SetEnvironmentVariable("FENLEDEX_PRINTER_ADDRESS", "127.0.0.1");
+            foreach (var name in ServerSettings)
+            {
+                Environment.SetEnvironmentVariable(name, "http://127.0.0.1:9/");
+            }
+            DataRoot = Path.Combine(Path.GetTempPath(), "fenledex-app-" + Guid.NewGuid().ToString("N"));
+            StubHost.DataRoot = DataRoot;
+            StubHost.Invoke(() => new FENLEDEXApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate());
+            StubHost.Launch(typeof(MainActivity));
+            Assert.True(StubHost.WaitForIdle(TimeSpan.FromSeconds(60)));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(DataRoot, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+
+    /// <summary>Tests that use the started app (Forms, DependencyService, App's data models) run one at a time.</summary>
+    [CollectionDefinition("App", DisableParallelization = true)]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
