@@ -6,7 +6,7 @@
 // the packet id at 8-9 and the payload length at 12-15, big-endian; the payload starts at 16):
 //   request  'C' 'P' 'N' 'P' 0x01 <cmd> 00 00 <id hi> <id lo> 00 00 <length BE>
 //   reply    'C' 'P' 'N' 'P' 0x81 <cmd> 00 00 <id hi> <id lo> 00 00 <payload length BE> <payload>
-//   cmd 'M' NIC info (memory printer, QX10), 'N' NIC info (SELPHY, CP), 'R' device id, 'r' connectionless status.
+//   cmd 'M' NIC info (memory printer, QX10), 'N' NIC info (CP series), 'R' device id, 'r' connectionless status.
 using System;
 using System.Collections.Generic;
 using System.IO;
