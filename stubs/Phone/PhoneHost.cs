@@ -58,6 +58,9 @@ namespace Phone
             ("FENLEDEX_PRINTERLOG_PESP_URL", "/pesp"),
             ("FENLEDEX_CLOUDLINK_AUTH_URL", "/auth/"),
             ("FENLEDEX_CLOUDLINK_API_URL", "/api"),
+            ("FENLEDEX_PRIVACY_POLICY_URL", "/en/privacy/apps.html"),
+            ("FENLEDEX_ACCOUNT_REGISTER_URL", "/#/login?view=register"),
+            ("FENLEDEX_MANUAL_CP1500_URL", "/P001/"),
         };
 
         private sealed class Node
@@ -133,10 +136,19 @@ namespace Phone
         }
 
         /// <summary>Starts the app as the launcher does: the application object (the [Application] class of
-        /// the app's assembly) and its OnCreate, then the [Activity(MainLauncher = true)] activity.</summary>
-        public void Start(string dataRoot, string appAssembly = "FENLEDEXAndroid")
+        /// the app's assembly) and its OnCreate, then the [Activity(MainLauncher = true)] activity. locale is
+        /// the phone's language setting.</summary>
+        public void Start(string dataRoot, string locale = "en-US", string appAssembly = "FENLEDEXAndroid")
         {
+            // The phone's language and region (Locale.getDefault), for every thread of the app.
+            var culture = System.Globalization.CultureInfo.GetCultureInfo(locale);
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            System.Globalization.CultureInfo.CurrentUICulture = culture;
             StubHost.DataRoot = dataRoot;
+            // The device log (logcat): what the app writes through Trace/Debug, in <data>/logcat.txt.
+            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(new StreamWriter(Path.Combine(DataRoot, "logcat.txt"), true) { AutoFlush = true }));
             StubHost.UnhandledException += (s, e) => AddError(e.ExceptionObject as Exception);
             TaskScheduler.UnobservedTaskException += (s, e) =>
             {
@@ -185,6 +197,7 @@ namespace Phone
                 case "share": Share(arg); break;
                 case "camera": note = "camera: " + (Camera(arg) ?? "no code found"); break;
                 case "push": Push(arg); break;
+                case "launch": Launch(); break;
                 case "open": Open(arg); break;
                 case "screen": break;
                 default: throw new PhoneException("unknown command: " + words[0]);
@@ -283,6 +296,13 @@ namespace Phone
             });
             Settle();
             return text;
+        }
+
+        /// <summary>The app's icon on the launcher is tapped (the app comes back, or starts again once closed).</summary>
+        public void Launch()
+        {
+            StubHost.Launch(_launcher);
+            Settle();
         }
 
         /// <summary>A push notification with data OpenExternalBrowserURL is tapped: the launcher activity

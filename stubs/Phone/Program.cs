@@ -2,15 +2,20 @@
 // is its screen, printing what is shown after each command read from standard input (or from a script file).
 //
 //   dotnet run --project stubs/Phone -- [--data <dir>] [--printer 127.0.0.1] [--servers http://127.0.0.1:8080] [--script <file>]
+//       [--locale en-US]
+// --data: the phone's storage (default ~/phone-data; the app's log goes to <data>/logcat.txt); --locale: the phone's
+// language and region. Exceptions that escape the app are shown as "error:" lines and written in full to stderr.
 //
 // Commands, one a line ('#' starts a comment line):
-//   tap <AutomationId or text>     buttons, tap gestures, list items (select), switches (toggle), dialog buttons
+//   tap <AutomationId or text>     what a finger there touches: buttons, tap gestures, list items (select),
+//                                  switches (toggle), dialog buttons
 //   type <AutomationId> <text>     into an entry, editor, search bar (a picker: chooses that item)
 //   back                           the Back key
 //   wait <seconds>                 lets the app run on
 //   share <picture file>           another app shares the picture with the app (ACTION_SEND)
 //   camera <picture file>          the camera sees the picture (the barcode scanner on the screen decodes it)
 //   push <web address>             a push notification carrying OpenExternalBrowserURL is tapped
+//   launch                         the app's icon on the launcher is tapped
 //   open <url>                     the browser opens a link of the app (canonicspl://... sign-in callback)
 //   screen                         prints the screen again
 //   quit
@@ -28,6 +33,7 @@ namespace Phone
             string printer = null;
             string servers = null;
             string script = null;
+            string locale = "en-US";
             for (var i = 0; i < args.Length; i++)
             {
                 var value = i + 1 < args.Length ? args[i + 1] : null;
@@ -37,15 +43,16 @@ namespace Phone
                     case "--printer": printer = value; i++; break;
                     case "--servers": servers = value; i++; break;
                     case "--script": script = value; i++; break;
+                    case "--locale": locale = value; i++; break;
                     default:
-                        Console.Error.WriteLine("usage: Phone [--data <dir>] [--printer <address>] [--servers <http://host:port>] [--script <file>]");
+                        Console.Error.WriteLine("usage: Phone [--data <dir>] [--printer <address>] [--servers <http://host:port>] [--script <file>] [--locale en-US]");
                         return 2;
                 }
             }
             Console.OutputEncoding = Encoding.UTF8;
             PhoneHost.SetAddresses(printer, servers);
             var phone = new PhoneHost();
-            phone.Start(data);
+            phone.Start(data, locale);
             Console.WriteLine(phone.Screen());
             var failed = false;
             using (var input = script == null ? Console.In : new StreamReader(script))

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Android;
 using Android.Runtime;
 using FENLEDEX.Android;
@@ -34,6 +35,25 @@ namespace FENLEDEX.Tests.AppTests
             StubHost.Invoke(() => new FENLEDEXApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate());
             StubHost.Launch(typeof(MainActivity));
             Assert.True(StubHost.WaitForIdle(TimeSpan.FromSeconds(60)));
+        }
+
+        /// <summary>Runs UI work on the phone's main thread, as the app's own code runs.</summary>
+        public static Task OnMain(Func<Task> action)
+        {
+            var done = new TaskCompletionSource<bool>();
+            StubHost.Post(async () =>
+            {
+                try
+                {
+                    await action();
+                    done.SetResult(true);
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task;
         }
 
         public void Dispose()

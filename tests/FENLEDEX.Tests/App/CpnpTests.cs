@@ -161,6 +161,18 @@ namespace FENLEDEX.Tests.AppTests
         }
 
         [Fact]
+        public void Picture_is_checked_against_the_printers_width_and_height_limits()
+        {
+            var limits = Connectless();
+            BitConverter.GetBytes((short)1200).CopyTo(limits, 136); // max width
+            BitConverter.GetBytes((short)1000).CopyTo(limits, 138); // max height
+            var connectless = new CPNPConnectless(limits);
+            Assert.True(new CPNPTrans().OpenImageQX(new MemoryStream(new byte[16]), 1200, 800, connectless, null));
+            Assert.False(new CPNPTrans().OpenImageQX(new MemoryStream(new byte[16]), 1201, 800, connectless, null));
+            Assert.False(new CPNPTrans().OpenImageQX(new MemoryStream(new byte[16]), 800, 1001, connectless, null));
+        }
+
+        [Fact]
         public void Large_print_data_goes_in_the_chunks_the_printer_asks_for()
         {
             var image = new byte[600000];

@@ -15,8 +15,10 @@ namespace FENLEDEX.Tests.AppTests
         private static Photo Picture(string id, int width, int height) => new Photo { Id = id, Width = width, Height = height };
 
         [Theory]
-        [InlineData(63, 1000, CheckResult.InvalidPhotoError)]     // short side under 64
-        [InlineData(35001, 2000, CheckResult.InvalidPhotoError)]  // long side over 35000
+        [InlineData(63, 189, CheckResult.InvalidPhotoError)]     // short side under 64 (3:1, a panorama the printer takes)
+        [InlineData(189, 63, CheckResult.InvalidPhotoError)]
+        [InlineData(35001, 11667, CheckResult.InvalidPhotoError)]  // long side over 35000
+        [InlineData(11667, 35001, CheckResult.InvalidPhotoError)]
         [InlineData(3001, 1000, CheckResult.InvalidPhotoError)]   // wider than 3:1 for a panorama
         [InlineData(1000, 3001, CheckResult.InvalidPhotoError)]
         [InlineData(3000, 1000, CheckResult.NoError)]

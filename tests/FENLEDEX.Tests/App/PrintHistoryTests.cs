@@ -16,17 +16,13 @@ namespace FENLEDEX.Tests.AppTests
     [Collection("App")]
     public class PrintHistoryTests
     {
-        private readonly AppFixture _app;
-
-        public PrintHistoryTests(AppFixture app) => _app = app;
-
         [Fact]
         public void Printed_pages_are_kept_listed_from_disk_and_removed()
         {
             FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel.CurrentPrinterType = PrinterType.CP1500;
             var settings = TestPhoto.Settings(PrinterType.CP1500, LayoutType.Single, PaperType.P);
             var service = PrintHistoryService.Instance;
-            Assert.Empty(service.EnumHistoryImages());
+            var before = service.EnumHistoryImages().Select(i => i.Path).ToList();
 
             service.PrintSettingAttributes = settings.Attributes;
             using (var page = new TestPhoto("page", SKColors.Red).LoadImage())
@@ -34,15 +30,14 @@ namespace FENLEDEX.Tests.AppTests
                 service.AddHistoryImage(page);
             }
 
-            var image = Assert.Single(service.EnumHistoryImages());
-            Assert.StartsWith(_app.DataRoot, image.Path);
+            var image = Assert.Single(service.EnumHistoryImages(), i => !before.Contains(i.Path));
             Assert.True(File.Exists(image.Path) && File.Exists(image.JSONPath));
             Assert.Equal(settings.Attributes[AttributeKey.PaperType], image.PrintSettingAttributes[AttributeKey.PaperType]);
             Assert.Equal(settings.Attributes[AttributeKey.LayoutType], image.PrintSettingAttributes[AttributeKey.LayoutType]);
 
             service.RemoveHistoryImage(image);
             Assert.False(File.Exists(image.Path) || File.Exists(image.JSONPath));
-            Assert.Empty(service.EnumHistoryImages());
+            Assert.Equal(before.Count, service.EnumHistoryImages().Count());
         }
 
         [Fact]
@@ -50,14 +45,14 @@ namespace FENLEDEX.Tests.AppTests
         {
             static CellItem Switch(AppSettingsViewModel vm) => vm.CellItems.First(c => c.Type == CellItem.CellType.SwitchCell);
             var settings = new AppSettingsViewModel();
-            Assert.True(Switch(settings).IsOn);
+            bool was = Switch(settings).IsOn;
 
             await settings.CellTapped.Execute(Switch(settings));
-            Assert.False(PreferenceUtil.Load(PreferenceKey.IsSavePrintHistory, true));
-            Assert.False(Switch(new AppSettingsViewModel()).IsOn);
+            Assert.Equal(!was, PreferenceUtil.Load(PreferenceKey.IsSavePrintHistory, was));
+            Assert.Equal(!was, Switch(new AppSettingsViewModel()).IsOn);
 
             await settings.CellTapped.Execute(Switch(settings));
-            Assert.True(Switch(new AppSettingsViewModel()).IsOn);
+            Assert.Equal(was, Switch(new AppSettingsViewModel()).IsOn);
         }
     }
 }

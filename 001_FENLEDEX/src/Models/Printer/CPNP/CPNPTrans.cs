@@ -120,7 +120,7 @@ namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 			int imageLength = (int)_imageStream.Length;
 
 			// image size validity check
-			if ((imageWidth > connectless.MaxH) ||
+			if ((imageWidth > connectless.MaxW) ||
 			   (imageHeight > connectless.MaxH) ||
 			   (imageWidth < connectless.MinW) ||
 			   (imageHeight < connectless.MinH))
