@@ -48,8 +48,9 @@ namespace FENLEDEX.Models.Preference
             IPreference p = DependencyService.Get<IPreference>();
             foreach (AttributeKey item in AttributeKey.GetValues(typeof(AttributeKey)))
             {
-                // Unknown and Unsupported never carry a saved value, so they are skipped.
-                if (item == AttributeKey.Unknown || item == AttributeKey.Unsupported)
+                // Unknown and Unsupported never carry a saved value, and "PrinterType" is the key the
+                // chosen printer is kept under (PrinterDataModel), so they are skipped.
+                if (item == AttributeKey.Unknown || item == AttributeKey.Unsupported || item == AttributeKey.PrinterType)
                     continue;
                 PreferenceKeyString key = item.ToString();
                 p.RemoveObject(key);
