@@ -134,6 +134,11 @@ namespace Android
         /// share chooser ...), topmost last. Finish one to return to the app.</summary>
         public static IReadOnlyList<ExternalActivity> ExternalActivities => ActivityManager.Externals();
 
+        /// <summary>Other apps installed on the phone (none unless a run adds them): intents naming one of them, or
+        /// matching its actions and schemes, reach it (PackageManager queries list it; a start shows it in
+        /// ExternalActivities under its package name).</summary>
+        public static IList<InstalledApp> InstalledApps { get; } = new List<InstalledApp>();
+
         /// <summary>Dialogs currently shown, topmost last.</summary>
         public static IReadOnlyList<AlertDialog> Dialogs
         {
@@ -184,5 +189,40 @@ namespace Android
 
         /// <summary>SSID of the Wi-Fi network currently joined, or null.</summary>
         public static string CurrentWifiSsid => Net.NetworkState.CurrentSsid;
+    }
+
+    /// <summary>An app of the phone: the activity that takes the actions (with data of the schemes, when given).</summary>
+    public sealed class InstalledApp
+    {
+        public InstalledApp(string package, string activityClass, string[] actions, string[] schemes)
+        {
+            Package = package;
+            ActivityClass = activityClass;
+            Actions = actions ?? new string[0];
+            Schemes = schemes ?? new string[0];
+        }
+
+        public string Package { get; }
+
+        public string ActivityClass { get; }
+
+        public IReadOnlyList<string> Actions { get; }
+
+        public IReadOnlyList<string> Schemes { get; }
+
+        /// <summary>An explicit intent names its activity; an implicit one has one of its actions and, when
+        /// it carries data, one of its schemes (a filter with schemes takes no intent without data).</summary>
+        internal bool Takes(Intent intent)
+        {
+            if (intent.ComponentClassName != null)
+            {
+                return intent.ComponentPackage == Package && intent.ComponentClassName == ActivityClass;
+            }
+            if ((intent.Package != null && intent.Package != Package) || !Actions.Contains(intent.Action))
+            {
+                return false;
+            }
+            return intent.Data == null ? Schemes.Count == 0 : Schemes.Contains(intent.Data.Scheme);
+        }
     }
 }

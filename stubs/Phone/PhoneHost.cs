@@ -412,6 +412,7 @@ namespace Phone
                     n => n.Text == target,
                     n => n.Note == "placeholder " + target,
                     n => string.Equals(n.Text?.Trim(), target, StringComparison.OrdinalIgnoreCase),
+                    n => n.Kind == target,
                 };
                 var node = tests.Select(t => nodes.FirstOrDefault(n => t(n) && pick(n) != null) ?? nodes.FirstOrDefault(t)).FirstOrDefault(n => n != null);
                 if (node == null)
@@ -733,7 +734,11 @@ namespace Phone
                 var group = list.IsGroupingEnabled ? items.GetGroup(g) : items;
                 if (list.IsGroupingEnabled)
                 {
-                    nodes.Add(new Node { Depth = depth, Kind = "Group", Text = (group.HeaderContent as TextCell)?.Text ?? group.BindingContext?.ToString() });
+                    nodes.Add(new Node { Depth = depth, Kind = "Group", Text = (group.HeaderContent as TextCell)?.Text });
+                    if (group.HeaderContent is ViewCell header && header.View != null)
+                    {
+                        Walk(header.View, depth + 1, null, nodes);
+                    }
                 }
                 for (var i = 0; i < group.Count; i++, count++)
                 {

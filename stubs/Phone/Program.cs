@@ -8,7 +8,7 @@
 //
 // Commands, one a line ('#' starts a comment line):
 //   tap <AutomationId or text>     what a finger there touches: buttons, tap gestures, list items (select),
-//                                  switches (toggle), dialog buttons
+//                                  switches (toggle), dialog buttons; also by the listed kind ("tap Item 3")
 //   type <AutomationId> <text>     into an entry, editor, search bar (a picker: chooses that item)
 //   back                           the Back key
 //   wait <seconds>                 lets the app run on

@@ -46,7 +46,7 @@ namespace FENLEDEX.Library.PrintCapabilities
         LayoutCategoryType = LayoutType,
         LayoutType = 2,
         PageLayout = LayoutType,
-        PrintLayout = LayoutType,
+        PrintLayout = LayoutCategory,
         PaperType = 3,
         PAPER_SIZE = PaperType,
         PaperSize = PaperType,

@@ -7,21 +7,39 @@ namespace FENLEDEX.Library.PrintCapabilities
     /// Names are stored and parsed as text (paper and layout files, print settings). A member with
     /// a number is a name of its own; a member set to another member (A = B) is another spelling
     /// that callers use for B. ToString() picks among the names of one number by searching a sorted
-    /// table, so which name it returns depends on the order of all members: the order below is
-    /// chosen so that it returns the numbered name. Adding or moving members can change that, so
-    /// check ToString() of every numbered member after a change.
+    /// table, so which name it returns depends on the order of all members: they are listed by
+    /// number, and within one number the numbered name stands where that search lands first.
+    /// Adding or moving members can change that, so check ToString() of every numbered member
+    /// after a change. The QX10 tab papers also go by HAGAKI_ORIENTATION_* (overcoat binaries).
     /// </remarks>
     public enum PaperType
     {
         Unknown = None,
+        None = 0,
         Post = P,
+        Postcard = P,
+        PostCardPaper = P,
+        PaperSizePostcard = P,
+        HAGAKI = P,
+        /// <summary>
+        /// ポストカード
+        /// </summary>
+        P = 1,
         L_Paper = L,
+        L = 2,
         Card = C,
+        /// <summary>
+        /// カード
+        /// </summary>
+        C = 3,
         S = 4,
         H = 5,
         LH = 6,
         SL = 7,
+        KG = 8,
         Kg = KG,
+        HAGAKI_ORIENTATION_BOTTOM = SB,
+        BottomTabPaper = SB,
         /// <summary>
         /// Square paper with the tab at the bottom.
         /// </summary>
@@ -30,8 +48,11 @@ namespace FENLEDEX.Library.PrintCapabilities
         L_Landscape = 11,
         L_Padding = 12,
         L_Padding_Landscape = 13,
+        HAGAKI_ORIENTATION_TOP = TopTabPaper,
         TopTabPaper = 14,
+        HAGAKI_ORIENTATION_LEFT = LeftTabPaper,
         LeftTabPaper = 15,
+        HAGAKI_ORIENTATION_RIGHT = RightTabPaper,
         RightTabPaper = 16,
         PostLargePrintableArea = 17,
         LLargePrintableArea = 18,
@@ -40,19 +61,11 @@ namespace FENLEDEX.Library.PrintCapabilities
         HAGAKI_WITH_TOP_BINDING = 21,
         HAGAKI_WITH_BUTTOM_BINDING = 22,
         HAGAKI_ROTATED = 23,
-        HAGAKI_ORIENTATION_BOTTOM = 24,
-        HAGAKI_ORIENTATION_TOP = 25,
-        HAGAKI_ORIENTATION_RIGHT = 26,
-        HAGAKI_ORIENTATION_LEFT = 27,
         KG_Borderless_P = 28,
         KG_Borderless_L = 29,
         Letter20_Borderless_P = 30,
         Letter20_Borderless_L = 31,
         S_Borderless_C = 32,
-        /// <summary>
-        /// FrameList offers built-in frames for Paper100_2L through Paper500_7L, compared by number.
-        /// </summary>
-        Paper100_2L = 55,
         PaperSize2Inch = 33,
         PaperSize3Inch = 34,
         CC1_4 = 35,
@@ -75,23 +88,10 @@ namespace FENLEDEX.Library.PrintCapabilities
         HerinoriB = 52,
         HerinoriL = 53,
         HerinoriKG = 54,
-
-        None = 0,
         /// <summary>
-        /// ポストカード
+        /// FrameList offers built-in frames for Paper100_2L through Paper500_7L, compared by number.
         /// </summary>
-        P = 1,
-        Postcard = P,
-        PostCardPaper = P,
-        PaperSizePostcard = P,
-        HAGAKI = P,
-        L = 2,
-        /// <summary>
-        /// カード
-        /// </summary>
-        C = 3,
-        KG = 8,
-        BottomTabPaper = SB,
+        Paper100_2L = 55,
         Paper500_7L = 56,
     }
 }

@@ -97,7 +97,8 @@ namespace Android.Content.PM
         {
             var own = ActivityManager.ResolveOwn(intent).Select(t => new ResolveInfo(StubHost.PackageName, ActivityManager.JavaName(t)));
             var system = ActivityManager.ResolveSystem(intent).Select(s => new ResolveInfo("android", s));
-            return own.Concat(system).ToList();
+            var installed = ActivityManager.ResolveInstalled(intent).Select(a => new ResolveInfo(a.Package, a.ActivityClass));
+            return own.Concat(system).Concat(installed).ToList();
         }
     }
 }

@@ -1,9 +1,10 @@
 // Stand-in for Android's activity manager: it resolves intents (the app's own activities by their
-// [Activity]/[IntentFilter] attributes, then the phone's system apps), keeps the back stack and runs each
-// activity's lifecycle on the main thread in Android's order (A.onPause, B.onCreate/onStart/onResume,
-// A.onStop; results are delivered before the caller resumes). Activities of other apps are "external":
-// they cover the app until the host finishes them. Also the runtime permissions (granted ones kept in
-// system/granted_permissions; the system dialog answered by StubHost.PermissionDialogAnswer).
+// [Activity]/[IntentFilter] attributes, then the phone's system apps, then the other apps installed),
+// keeps the back stack and runs each activity's lifecycle on the main thread in Android's order
+// (A.onPause, B.onCreate/onStart/onResume, A.onStop; results are delivered before the caller resumes).
+// Activities of other apps are "external": they cover the app until the host finishes them. Also the
+// runtime permissions (granted ones kept in system/granted_permissions; the system dialog answered by
+// StubHost.PermissionDialogAnswer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +27,7 @@ namespace Android
             RequestCode = requestCode;
         }
 
-        /// <summary>What shows it: "browser", "settings" or "chooser".</summary>
+        /// <summary>What shows it: "browser", "settings", "chooser" or an installed app's package name.</summary>
         public string Handler { get; }
 
         public Intent Intent { get; }
@@ -158,6 +159,8 @@ namespace Android
             }
         }
 
+        public static IEnumerable<InstalledApp> ResolveInstalled(Intent intent) => StubHost.InstalledApps.Where(a => a.Takes(intent)).ToList();
+
         public static void Start(Context from, Intent intent, int requestCode)
         {
             if (intent == null)
@@ -176,7 +179,7 @@ namespace Android
                 MainThread.Post(() => Launch(own, copy, caller, requestCode), 0, null);
                 return;
             }
-            var system = ResolveSystem(intent).FirstOrDefault();
+            var system = ResolveSystem(intent).FirstOrDefault() ?? ResolveInstalled(intent).FirstOrDefault()?.Package;
             if (system == null)
             {
                 throw new ActivityNotFoundException("No Activity found to handle " + intent);

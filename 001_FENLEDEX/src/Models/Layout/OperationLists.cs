@@ -29,9 +29,10 @@ namespace FENLEDEX.Models.Layout
 
         /// <summary>
         /// The attribute these list choices are built from. The subclasses below differ mainly in
-        /// this key.
+        /// this key. The root menus are tied to no one setting (Invalid): choosing an operation
+        /// writes no value.
         /// </summary>
-        protected override AttributeKey TargetAttributeKey => AttributeKey.PaperType;
+        protected override AttributeKey TargetAttributeKey => AttributeKey.Invalid;
 
         /// <summary>
         /// Each item key is paired with the attribute passed to
@@ -101,7 +102,7 @@ namespace FENLEDEX.Models.Layout
         {
         }
 
-        protected override AttributeKey TargetAttributeKey => AttributeKey.PaperType;
+        protected override AttributeKey TargetAttributeKey => AttributeKey.Invalid;
 
         /// <summary>
         /// Unlike OperationListCP, this list also adds Overcoat for Book, Motif and Poster layouts,
@@ -192,7 +193,7 @@ namespace FENLEDEX.Models.Layout
         {
         }
 
-        protected override AttributeKey TargetAttributeKey => AttributeKey.PaperType;
+        protected override AttributeKey TargetAttributeKey => AttributeKey.Invalid;
 
         protected override IEnumerable<string> GetWhiteItemKeyList()
         {

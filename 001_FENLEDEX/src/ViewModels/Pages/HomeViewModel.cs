@@ -124,6 +124,10 @@ namespace FENLEDEX.ViewModels.Pages
         {
             base.OnAppearing();
 
+            // A file opened from another app is done with once Home shows again (back from its
+            // layout preview), so the next shared file is taken.
+            App.ApplicationCurrentDataModel.ApplicationLinkDataModel.IsOpenInProcessing = false;
+
             // Set Event
             if (this.ApplicationCurrentViewModel?.PrinterViewModel != null)
             {
@@ -352,14 +356,15 @@ namespace FENLEDEX.ViewModels.Pages
         {
             get
             {
-                // QX10 defaults to stickers; every other printer type defaults to WithCaption.
+                // QX10 defaults to its square single layout; every other printer type defaults to Single
+                // (the first category PrintSettings.GetCategoryList offers for each printer).
                 if (App.ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType == PrinterTypeConstans.PrinterType.QX10)
                 {
-                    return LayoutCategory.PhotoPrintStickers;
+                    return LayoutCategory.SquareSingle;
                 }
                 else
                 {
-                    return LayoutCategory.WithCaption;
+                    return LayoutCategory.Single;
                 }
             }
         }

@@ -1066,8 +1066,9 @@ namespace FENLEDEX.ViewModels.Pages
                     {
                         // (Code of another program stood here: order, perspective and rack-book
                         // layouts that this app does not have.) The preview is rebuilt from the new
-                        // selection on the main thread, as it changes UI-bound collections.
-                        Device.BeginInvokeOnMainThread(() => UpdatePreview(true, true, true, false, false));
+                        // selection on the main thread, as it changes UI-bound collections; its pages
+                        // are made anew (as OnAppResumeFromBackgroundAsync does for new photos).
+                        Device.BeginInvokeOnMainThread(() => UpdatePreview(true, true, true, true, false));
                     }
                     else
                     {

@@ -974,6 +974,7 @@ namespace FENLEDEX.ViewModels.Pages
         private void SetSortOrder(GridView.GridViewSortOrder sortOrder)
         {
             ViewModelSortOrder = sortOrder;
+            PreferenceUtil.Save(PreferenceKey.SelectPhotoSortOrder, sortOrder == GridView.GridViewSortOrder.Normal ? PreferenceKey.SelectPhotoSortOrderNew : PreferenceKey.SelectPhotoSortOrderOld);
             ToggleSortOrderMenu();
         }
 

@@ -27,9 +27,10 @@ namespace FENLEDEX.Views.Pages
                 {
                     var control = bindable as PrintProgressPage;
                     // Bindings write through SetValue, not the CLR setter, so this callback is
-                    // what routes bound state changes into SwitchViewVisible.
+                    // what routes bound state changes into SwitchViewVisible (going through the
+                    // setter would set the value by hand, which drops the one-way binding).
                     if (control != null)
-                        control.VisibleViewMode = (int)newValue;
+                        control.SwitchViewVisible((int)newValue);
                 }
             );
 

@@ -289,12 +289,12 @@ namespace FENLEDEX.Android.Views.Pages
             _textLeftButton = app.CurrentActivity.FindViewById<Button>(Resource.Id.textLeft);
             _homeButton = app.CurrentActivity.FindViewById<View>(Resource.Id.imageViewHome);
 
-            // Back takes priority over Home, and Home over text. An item with another icon and no
+            // SelectPrinter takes priority over Home, and Home over text. An item with another icon and no
             // text leaves all three left views as they were.
             var leftItem = basePage.LeftBarButtonItem;
             if (leftItem != null)
             {
-                if (leftItem.Icon == BarButtonItem.IconType.Back)
+                if (leftItem.Icon == BarButtonItem.IconType.SelectPrinter)
                 {
                     ShowIconLeftButton(visibility, leftItem.Click);
                     HideTextLeftButton();
@@ -334,9 +334,9 @@ namespace FENLEDEX.Android.Views.Pages
             var rightItem = basePage.RightBarButtonItem;
             if (rightItem != null)
             {
-                // Plus takes priority over Close, then Info, then text. Every branch hides the
+                // Menu takes priority over Close, then Info, then text. Every branch hides the
                 // other three views so that only one right control is active at a time.
-                if (rightItem.Icon == BarButtonItem.IconType.Plus)
+                if (rightItem.Icon == BarButtonItem.IconType.Menu)
                 {
                     ShowIconRightButton(visibility, rightItem.Click);
                     HideTextRightButton();

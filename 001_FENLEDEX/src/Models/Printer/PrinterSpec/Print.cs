@@ -12,8 +12,8 @@ using FENLEDEX.Models.Printer.PrinterSpec.QX10;
 namespace FENLEDEX.Models.Printer.PrinterSpec
 {
     /// <summary>
-    /// Print session: sends the pages to the registered printer of the type the print settings
-    /// name (QX10Print or CP2ndGPrint).
+    /// Print session: sends the pages to the registered printer of the current printer type
+    /// (QX10Print or CP2ndGPrint), as PrinterService's other operations pick it.
     /// </summary>
     public class Print
     {
@@ -23,7 +23,7 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
         public async Task<PrinterPrintResult> PrintAsync(List<HistoryImage> printImages, List<PrintAttributes> printSettings, bool isRestart, int restartPageNo,
                                                          Action<PrinterStatus> changeStatusCallback, CancellationTokenSource prepareCancelSource)
         {
-            var printerType = printSettings?.FirstOrDefault()?.PrinterType ?? PrinterTypeConstans.PrinterType.Unknown;
+            var printerType = App.ApplicationCurrentDataModel.PrinterDataModel.CurrentPrinterType;
             PrinterData printer = PrinterService.Instance.GetCurrentPrinter(printerType);
             if (printer == null)
             {

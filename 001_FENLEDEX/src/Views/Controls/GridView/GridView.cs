@@ -7,7 +7,7 @@ namespace FENLEDEX.Views.Controls.GridView
     /// <summary>
     /// Grid of photo (or print history) thumbnails over ItemsSource. The platform renderer lays
     /// the cells out and reports taps, long presses, zoom-button taps and appearing cells through
-    /// the Invoke... methods, which run the bound commands.
+    /// the Invoke... methods, which run the bound commands with the item's index in ItemsSource.
     /// </summary>
     public class GridView : ListView
     {
@@ -113,17 +113,17 @@ namespace FENLEDEX.Views.Controls.GridView
 
         public void InvokeItemSelectedEvent(object sender, object item, int index)
         {
-            ExecuteCommand(SingleTapped, item);
+            ExecuteCommand(SingleTapped, index);
         }
 
         public void InvokeItemLongPressedEvent(object sender, object item, int index)
         {
-            ExecuteCommand(LongPressed, item);
+            ExecuteCommand(LongPressed, index);
         }
 
         public void InvokeItemButtonTappedEvent(object sender, object item, int index)
         {
-            ExecuteCommand(ZoomBtnTapped, item);
+            ExecuteCommand(ZoomBtnTapped, index);
         }
 
         public void InvokeItemAppearingEvent(object sender, object item, int index)
@@ -131,11 +131,11 @@ namespace FENLEDEX.Views.Controls.GridView
             GridItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item, index));
         }
 
-        private static void ExecuteCommand(ICommand command, object item)
+        private static void ExecuteCommand(ICommand command, int index)
         {
-            if (command?.CanExecute(item) == true)
+            if (command?.CanExecute(index) == true)
             {
-                command.Execute(item);
+                command.Execute(index);
             }
         }
     }

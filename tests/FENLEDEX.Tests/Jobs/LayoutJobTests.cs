@@ -1,0 +1,294 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using FENLEDEX.Common.NavigationService;
+using FENLEDEX.Library.Layout;
+using FENLEDEX.Models.Layout;
+using FENLEDEX.Models.Layout.DecorationItem;
+using FENLEDEX.Models.Layout.LayoutSettingItem;
+using FENLEDEX.Tests.AppTests;
+using FENLEDEX.ViewModels.Pages;
+using FENLEDEX.Views.Controls;
+using Phone;
+using SkiaSharp;
+using Xunit;
+using StubHost = Android.StubHost;
+
+namespace FENLEDEX.Tests.Jobs
+{
+    /// <summary>
+    /// The phone with the app started after its first launch (EULA, survey and introduction done,
+    /// a QX10 chosen), on Home: one app for the layout jobs.
+    /// </summary>
+    public sealed class QX10Phone : IDisposable
+    {
+        public PhoneHost Phone { get; } = new PhoneHost();
+
+        public string Root { get; } = Path.Combine(Path.GetTempPath(), "fenledex-layout-" + Guid.NewGuid().ToString("N"));
+
+        public QX10Phone()
+        {
+            // What the app kept after the first launch with a QX10 (the printer itself is not needed to lay out).
+            Directory.CreateDirectory(Path.Combine(Root, "data", "shared_prefs"));
+            File.WriteAllText(Path.Combine(Root, "data", "shared_prefs", "Default.json"),
+                "{ \"RecentDisplayEulaVersion\": \"1\", \"AnalyticsAgreement\": \"Agree\", \"RecentLaunchVersion\": \"" + Xamarin.Essentials.AppInfo.VersionString + "\", " +
+                "\"RecentDisplaySurveyVersion\": \"1\", \"PrinterType\": \"QX10\" }");
+            PhoneHost.SetAddresses("127.0.0.1", "http://127.0.0.1:9");
+            Phone.Start(Root);
+        }
+
+        /// <summary>A 1600 x 1200 photo of one colour, as the camera app would save it.</summary>
+        public string Photo(SKColor color)
+        {
+            var path = Path.Combine(Root, "photo-" + color.ToString().TrimStart('#') + ".jpg");
+            using (var bitmap = new SKBitmap(1600, 1200))
+            {
+                bitmap.Erase(color);
+                using (var file = File.Create(path))
+                {
+                    bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 95);
+                }
+            }
+            return path;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Root, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+
+    [Collection("Phone")]
+    public class LayoutJobTests : IClassFixture<QX10Phone>
+    {
+        private static readonly SKColor Orange = new SKColor(255, 128, 0);
+        private readonly QX10Phone _phone;
+
+        public LayoutJobTests(QX10Phone phone)
+        {
+            _phone = phone;
+            BackToHome();
+        }
+
+        private PhoneHost Phone => _phone.Phone;
+
+        private static T OnMain<T>(Func<T> read)
+        {
+            T value = default(T);
+            StubHost.Invoke(() => value = read());
+            return value;
+        }
+
+        private static object CurrentViewModel => OnMain(() => NavigationService.Instance.CurrentPage?.BindingContext);
+
+        /// <summary>Lets the app run until the screen shows text (pages load their lists off the main thread).</summary>
+        private string WaitFor(string text)
+        {
+            var end = DateTime.UtcNow.AddSeconds(15);
+            string screen;
+            while (!(screen = Phone.Screen()).Contains(text) && DateTime.UtcNow < end)
+            {
+                Phone.Wait(0.2);
+            }
+            return screen;
+        }
+
+        /// <summary>Back (or Yes, else the first button of a dialog) until Home shows with nothing over it.</summary>
+        private void BackToHome()
+        {
+            for (var i = 0; i < 8; i++)
+            {
+                var screen = Phone.Screen();
+                var dialog = screen.IndexOf("\ndialog", StringComparison.Ordinal);
+                if (dialog < 0 && screen.Contains("page HomePage"))
+                {
+                    return;
+                }
+                if (dialog >= 0)
+                {
+                    var button = screen.IndexOf("Button \"", dialog, StringComparison.Ordinal) + 8;
+                    Phone.Tap(screen.Contains("Button \"Yes\"") ? "Yes" : screen.Substring(button, screen.IndexOf('"', button) - button));
+                }
+                else
+                {
+                    Phone.Back();
+                }
+            }
+        }
+
+        private LayoutPreviewViewModel SharePhoto(SKColor color)
+        {
+            Phone.Share(_phone.Photo(color));
+            var screen = WaitFor("page LayoutPreviewPage");
+            Assert.Contains("page LayoutPreviewPage", screen);
+            Assert.DoesNotContain("An unknown error occurred.", screen);
+            var vm = Assert.IsType<LayoutPreviewViewModel>(CurrentViewModel);
+            // The pages are laid out off the main thread after the page shows.
+            var end = DateTime.UtcNow.AddSeconds(15);
+            while (!OnMain(() => vm.LayoutPreviewPageList.Items.Count == 1 && vm.LayoutPreviewPageList.Items[0].PreviewSource != null && vm.PaintSettingDataSource.PaintItem != null)
+                && DateTime.UtcNow < end)
+            {
+                Phone.Wait(0.2);
+            }
+            return vm;
+        }
+
+        private static SKBitmap Decode(Stream stream)
+        {
+            using (stream)
+            {
+                return SKBitmap.Decode(stream);
+            }
+        }
+
+        private static double Share(SKBitmap bitmap, Func<SKColor, bool> test)
+        {
+            var hits = 0;
+            for (var y = 0; y < bitmap.Height; y += 4)
+            {
+                for (var x = 0; x < bitmap.Width; x += 4)
+                {
+                    hits += test(bitmap.GetPixel(x, y)) ? 1 : 0;
+                }
+            }
+            return hits / (double)(((bitmap.Height + 3) / 4) * ((bitmap.Width + 3) / 4));
+        }
+
+        private static bool IsOrange(SKColor c) => c.Red > 230 && Math.Abs(c.Green - 128) < 30 && c.Blue < 40;
+
+        [Fact]
+        public void TileOpensPaperSettingsAndTheChoiceIsKeptForTheNextVisit()
+        {
+            Phone.Tap("Square single");
+            Assert.Contains("Auto correction", WaitFor("Auto correction"));
+            Phone.Tap("On");
+            Phone.Tap("OK");
+            Assert.Contains("page PhotoLocationSelectPage", Phone.Screen());
+            BackToHome();
+
+            Phone.Tap("Square single");
+            WaitFor("Auto correction");
+            var vm = Assert.IsType<PaperSettingViewModel>(CurrentViewModel);
+            var correction = OnMain(() => vm.PaperSettingItems.Where(i => i.GroupKey == "AutoCorrectionList" && i.ItemKey != null).ToList());
+            Assert.True(correction.Single(i => i.ItemKey == "On").IsSelected);
+            Assert.False(correction.Single(i => i.ItemKey == "Off").IsSelected);
+            Phone.Tap("Off");
+        }
+
+        [Fact]
+        public void SharedPhotoIsLaidOutOnThePreviewPage()
+        {
+            var vm = SharePhoto(Orange);
+
+            var item = OnMain(() => vm.LayoutPreviewPageList.Items.Single());
+            var source = Assert.IsType<LayoutStreamImageSource>(item.PreviewSource);
+            var page = Decode(source.Stream(CancellationToken.None).Result);
+            Assert.True(Share(page, IsOrange) > 0.5, "the preview page does not show the photo");
+        }
+
+        [Fact]
+        public void FilterChosenInTheMenuChangesThePreviewPage()
+        {
+            var vm = SharePhoto(Orange);
+            var menu = vm.LayoutSettingDataSource;
+
+            // The operation menu of the preview: Filter, then black and white.
+            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "Filter"));
+            Phone.Settle();
+            Assert.Equal(OperationItemKey.FilterList, OnMain(() => menu.CurrentListKey));
+            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "BW"));
+            Phone.Settle();
+
+            Assert.Equal("BW", OnMain(() => menu.PrintSettings.GetValue(FENLEDEX.Library.PrintCapabilities.AttributeKey.FilterType)));
+            var source = Assert.IsType<LayoutStreamImageSource>(OnMain(() => vm.LayoutPreviewPageList.Items.Single().PreviewSource));
+            var page = Decode(source.Stream(CancellationToken.None).Result);
+            Assert.True(Share(page, IsOrange) < 0.01, "the page still shows the photo in colour");
+            Assert.True(Share(page, c => Math.Abs(c.Red - c.Green) < 12 && Math.Abs(c.Green - c.Blue) < 12 && c.Red < 240) > 0.5, "the photo is not grey");
+        }
+
+        [Fact]
+        public void QrCodeTakesOnlyHttpAndHttpsAddresses()
+        {
+            var vm = SharePhoto(Orange);
+            var qr = OnMain(() =>
+            {
+                var source = vm.QrCodeSettingDataSource;
+                source.QrCodeItem = new QrCodeItem(new PrintAttributes(vm.LayoutSettingDataSource.PrintSettings.Attributes));
+                return source;
+            });
+            var kept = OnMain(() => qr.QrCodeItem.UrlString);
+
+            foreach (var address in new[] { "", "www.example.com", "ftp://example.com/a", "mailto:a@example.com" })
+            {
+                StubHost.Invoke(() =>
+                {
+                    qr.UrlText = address;
+                    qr.OnUrlEditOkCommand.Execute(null);
+                });
+                Assert.Contains("dialog", WaitFor("dialog"));
+                Phone.Tap("OK");
+                Assert.Equal(kept, OnMain(() => qr.QrCodeItem.UrlString));
+            }
+            foreach (var address in new[] { "http://example.com/a", "https://example.com/b?c=d" })
+            {
+                StubHost.Invoke(() =>
+                {
+                    qr.UrlText = address;
+                    qr.OnUrlEditOkCommand.Execute(null);
+                });
+                Phone.Settle();
+                Assert.DoesNotContain("dialog", Phone.Screen());
+                Assert.Equal(address, OnMain(() => qr.QrCodeItem.UrlString));
+            }
+        }
+
+        [Fact]
+        public void PaintUndoRedoTakesBackOnlyTheStrokesOfThisPenSession()
+        {
+            var vm = SharePhoto(Orange);
+            var strokes = OnMain(() => vm.PaintSettingDataSource.PaintItem.Polylines);
+            var first = new PaintPolyline();
+            var second = new PaintPolyline();
+            var third = new PaintPolyline();
+            StubHost.Invoke(() =>
+            {
+                // A stroke drawn before the pen session started can't be undone in it.
+                vm.PaintSettingDataSource.SettingMode = PaintSettingMode.NomalPen;
+                strokes.Add(first);
+                vm.PaintSettingDataSource.SettingMode = PaintSettingMode.SelectItem;
+                vm.PaintSettingDataSource.SettingMode = PaintSettingMode.NomalPen;
+                strokes.Add(second);
+                strokes.Add(third);
+            });
+            Assert.True(vm.IsUndo);
+            Assert.False(vm.IsRedo);
+
+            StubHost.Invoke(() =>
+            {
+                vm.OnUndoCommand.Execute(null);
+                vm.OnUndoCommand.Execute(null);
+            });
+            Assert.Equal(new[] { first }, OnMain(() => strokes.ToArray()));
+            Assert.False(vm.IsUndo);
+            Assert.True(vm.IsRedo);
+
+            StubHost.Invoke(() => vm.OnRedoCommand.Execute(null));
+            Assert.Equal(new[] { first, second }, OnMain(() => strokes.ToArray()));
+            Assert.True(vm.IsUndo);
+            Assert.True(vm.IsRedo);
+
+            // A new stroke drops what is left to redo.
+            StubHost.Invoke(() => strokes.Add(new PaintPolyline()));
+            Assert.False(vm.IsRedo);
+            StubHost.Invoke(() => vm.PaintSettingDataSource.SettingMode = PaintSettingMode.SelectItem);
+        }
+    }
+}
