@@ -183,7 +183,9 @@ namespace Phone
             {
                 case "tap": Tap(arg); break;
                 case "type":
-                    var parts = arg.Split(' ', 2);
+                    // The target may be quoted where it holds spaces: type "Printer ID" ABC123
+                    var quoted = arg.StartsWith("\"") ? arg.IndexOf('"', 1) : -1;
+                    var parts = quoted > 0 ? new[] { arg.Substring(1, quoted - 1), arg.Substring(quoted + 1).Trim() } : arg.Split(' ', 2);
                     Type(parts[0], parts.Length > 1 ? parts[1] : string.Empty);
                     break;
                 case "back": Back(); break;

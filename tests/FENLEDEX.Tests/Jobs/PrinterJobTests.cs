@@ -24,9 +24,6 @@ namespace FENLEDEX.Tests.Jobs
     {
         private const string QX10Code = "SPLQR:1$QX10$A1B2C3$PWD";
 
-        /// <summary>The ID and password entries are known only by placeholders with spaces.</summary>
-        private const string NeedsQuotedType = "the phone host's `type` can't name an entry whose placeholder has a space yet (phone-findings.md, 00:29)";
-
         [Fact]
         public void QrRegistrationKeepsTheQX10AndHomeSwitchesPrinters()
         {
@@ -52,7 +49,7 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        [Fact(Skip = NeedsQuotedType)]
+        [Fact]
         public void ManualIdIsNotFoundWhilePrinterIsOffThenRegisters()
         {
             var address = Address();
@@ -100,7 +97,7 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        [Fact(Skip = NeedsQuotedType)]
+        [Fact]
         public void PasswordChangeReachesThePrinter()
         {
             using (var printer = new PrinterStandIn("CP", Address()))

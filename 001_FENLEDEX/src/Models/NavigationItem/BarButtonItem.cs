@@ -10,7 +10,7 @@ namespace FENLEDEX.Models.NavigationItem
         /// <summary>
         /// None means the button shows text; TitleText must then be set.
         /// </summary>
-        public enum IconType { None, Menu, SelectPrinter, Close, Info, Home, Back, Plus }
+        public enum IconType { None, Menu, SelectPrinter, Close, Info, Home }
 
         /// <summary>ボタンのアイコン種類、Noneのときはアイコン無し（初期値）</summary>
         public IconType Icon { get; set; } = IconType.None;
