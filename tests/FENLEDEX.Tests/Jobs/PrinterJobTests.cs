@@ -110,6 +110,8 @@ namespace FENLEDEX.Tests.Jobs
                 phone.Do("tap " + LocalizeStrings.gl_Menu_Change_Password);
                 Assert.Contains("popup NewPasswordDialog", phone.Screen);
                 phone.Do("type \"" + LocalizeStrings.gl_New_Password_PH + "\" NewPass123");
+                phone.Do("type \"" + LocalizeStrings.gl_New_Password_Confirm_PH + "\" NewPass124");
+                Assert.Contains("\"OK\" (disabled)", phone.Screen);
                 phone.Do("type \"" + LocalizeStrings.gl_New_Password_Confirm_PH + "\" NewPass123");
                 phone.Do("tap OK");
                 phone.WaitFor(new[] { LocalizeStrings.ms_Change_Passowrd_Success, LocalizeStrings.ms_Change_Passowrd_Success_Android10 }, 60);
@@ -150,6 +152,18 @@ namespace FENLEDEX.Tests.Jobs
         public void ManualIdIsNineLettersOrDigits(string id, bool valid)
         {
             Assert.Equal(valid, QRCodeUtil.CheckId(PrinterTypeConstans.PrinterType.QX10, id));
+        }
+
+        [Theory]
+        [InlineData("NewPass1", true)]
+        [InlineData("NewPass123456789", true)]
+        [InlineData(null, false)]
+        [InlineData("NewPas1", false)]
+        [InlineData("NewPass1234567890", false)]
+        [InlineData("New-Pass1", false)]
+        public void NewPasswordIsEightToSixteenLettersOrDigits(string password, bool valid)
+        {
+            Assert.Equal(valid, QRCodeUtil.CheckPassword(PrinterTypeConstans.PrinterType.CP1500, password));
         }
 
         /// <summary>A loopback address of this run's own, so that test runs side by side don't share the printer's ports.</summary>
