@@ -9,7 +9,7 @@ namespace FENLEDEX.Models.Printer
     /// <summary>
     /// SELPHY QX10への印刷と設定変更の共通処理
     /// </summary>
-    public class QX10BaseSendOperation
+    public class BasePrintSendOperation
     {
         /// <summary>
         /// プリンタの状態
@@ -39,7 +39,7 @@ namespace FENLEDEX.Models.Printer
         protected void WaitStartPrint(ICPNPTrans trans, CancellationToken cancelToken)
         {
             // Polls about every 500 ms until the printer reports DataRequest 0x10000 with
-            // IsReceived. A null status aborts with QX10Exception, and cancel is checked every 100
+            // IsReceived. A null status aborts with PrinterException, and cancel is checked every 100
             // ms.
             CPNPConnected connected = null;
             // 印刷開始要求
@@ -50,7 +50,7 @@ namespace FENLEDEX.Models.Printer
                 connected = trans.GetStatus();
                 if (connected == null)
                 {
-                    throw new QX10Exception("connection error (2)");
+                    throw new PrinterException("connection error (2)");
                 }
                 if (connected.IsReceived && connected.DataRequest == 0x10000)
                 {
@@ -92,8 +92,8 @@ namespace FENLEDEX.Models.Printer
         protected void UpdatePrinterStatus(StatusType status, int currentPage = 0, int totalPage = 0)
         {
             this._printerStatus.Status = status;
-            this._printerStatus.CurrentPage = currentPage;
-            this._printerStatus.TotalPage = totalPage;
+            this._printerStatus.SendingDataPageNum = currentPage;
+            this._printerStatus.TotalPageNum = totalPage;
             
             this.ChangeStatusNotify();
         }
@@ -216,32 +216,32 @@ namespace FENLEDEX.Models.Printer
         /// </summary>
         /// <param name="cpnpError">CPNPエラー</param>
         /// <returns>リトライ不可エラー</returns>
-        protected PrinterConstatns.NotReturnableErrorType CPNPErrorToNotReturnableError(long cpnpError)
+        protected PrinterConstants.NotReturnableErrorType CPNPErrorToNotReturnableError(long cpnpError)
         {
-            PrinterConstatns.NotReturnableErrorType ret = PrinterConstatns.NotReturnableErrorType.None;
+            PrinterConstants.NotReturnableErrorType ret = PrinterConstants.NotReturnableErrorType.None;
 
             switch (cpnpError)
             {
                 case 0xFF0104:
-                    ret = PrinterConstatns.NotReturnableErrorType.PaperJam;
+                    ret = PrinterConstants.NotReturnableErrorType.PaperJam;
                     break;
                 case 0xFF0206:
-                    ret = PrinterConstatns.NotReturnableErrorType.InkAbnormal;
+                    ret = PrinterConstants.NotReturnableErrorType.InkAbnormal;
                     break;
                 case 0xFFFF00:
-                    ret = PrinterConstatns.NotReturnableErrorType.Other;
+                    ret = PrinterConstants.NotReturnableErrorType.Other;
                     break;
                 case 0xFFFF04:
-                    ret = PrinterConstatns.NotReturnableErrorType.Cmd;
+                    ret = PrinterConstants.NotReturnableErrorType.Cmd;
                     break;
                 case 0xFFFF05:
-                    ret = PrinterConstatns.NotReturnableErrorType.Decode;
+                    ret = PrinterConstants.NotReturnableErrorType.Decode;
                     break;
                 case 0xFFFF07:
-                    ret = PrinterConstatns.NotReturnableErrorType.Battery;
+                    ret = PrinterConstants.NotReturnableErrorType.Battery;
                     break;
                 case 0xFFFF06:
-                    ret = PrinterConstatns.NotReturnableErrorType.FirmFile;
+                    ret = PrinterConstants.NotReturnableErrorType.FirmFile;
                     break;
             }
 
@@ -252,30 +252,43 @@ namespace FENLEDEX.Models.Printer
         /// </summary>
         /// <param name="battery">バッテリーレベル</param>
         /// <returns>BatteryLevelType</returns>
-        protected PrinterConstatns.BatteryLevelType CPNPBatteryToBatteryLevel(int battery){
+        protected PrinterConstants.BatteryLevelType CPNPBatteryToBatteryLevel(int battery){
 
-            // Any value other than 0 to 3 maps to LevelUnknown, as 255 does explicitly.
-            PrinterConstatns.BatteryLevelType ret = PrinterConstatns.BatteryLevelType.LevelUnknown;
+            // Any value other than 0 to 4 (QX 0-3, CP 0-4) maps to LevelUnknown, as 255 does explicitly.
+            PrinterConstants.BatteryLevelType ret = PrinterConstants.BatteryLevelType.LevelUnknown;
 
             switch(battery)
             {
                 case 0:
-                    ret = PrinterConstatns.BatteryLevelType.Level0;
+                    ret = PrinterConstants.BatteryLevelType.Level0;
                     break;
                 case 1:
-                    ret = PrinterConstatns.BatteryLevelType.Level1;
+                    ret = PrinterConstants.BatteryLevelType.Level1;
                     break;
                 case 2:
-                    ret = PrinterConstatns.BatteryLevelType.Level2;
+                    ret = PrinterConstants.BatteryLevelType.Level2;
                     break;
                 case 3:
-                    ret = PrinterConstatns.BatteryLevelType.Level3;
+                    ret = PrinterConstants.BatteryLevelType.Level3;
+                    break;
+                case 4:
+                    ret = PrinterConstants.BatteryLevelType.Level4;
                     break;
                 case 255:
-                    ret = PrinterConstatns.BatteryLevelType.LevelUnknown;
+                    ret = PrinterConstants.BatteryLevelType.LevelUnknown;
                     break;
             }
             return ret;
+        }
+
+        /// <summary>
+        /// CPNPの電源情報をPowerInfoTypeへ変換します（CP: 1 = バッテリー、それ以外 = アダプター）。
+        /// </summary>
+        /// <param name="powerInfo">電源情報</param>
+        /// <returns>PowerInfoType</returns>
+        protected PrinterConstants.PowerInfoType CPNPPowerInfoToPowerInfoType(int powerInfo)
+        {
+            return powerInfo == 1 ? PrinterConstants.PowerInfoType.BatteryPowered : PrinterConstants.PowerInfoType.AdapterPowered;
         }
 
         /// <summary>

@@ -59,17 +59,22 @@ namespace FENLEDEX.Views.Controls
 
         private void LoadBitmap()
         {
-            _bitmap?.Dispose();
-            _bitmap = null;
-            var baseImage = BaseImageForm?.BaseImage;
-            if (baseImage != null)
-            {
-                using (var stream = baseImage.LoadImage())
-                {
-                    _bitmap = stream == null ? null : SKBitmap.Decode(stream);
-                }
-            }
+            LoadBaseImage(BaseImageForm, ref _bitmap);
             InvalidateSurface();
+        }
+
+        /// <summary>
+        /// Disposes the bitmap and decodes the base image of the form into it (null when it has none);
+        /// TouchManipulationView loads its photo the same way.
+        /// </summary>
+        internal static void LoadBaseImage(ImageForm form, ref SKBitmap bitmap)
+        {
+            bitmap?.Dispose();
+            bitmap = null;
+            using (var stream = form?.BaseImage?.LoadImage())
+            {
+                bitmap = stream == null ? null : SKBitmap.Decode(stream);
+            }
         }
 
         /// <summary>

@@ -62,16 +62,7 @@ namespace FENLEDEX.Views.Controls
 
         private void LoadBitmap()
         {
-            _bitmap?.Dispose();
-            _bitmap = null;
-            var baseImage = BaseImageForm?.BaseImage;
-            if (baseImage != null)
-            {
-                using (var stream = baseImage.LoadImage())
-                {
-                    _bitmap = stream == null ? null : SKBitmap.Decode(stream);
-                }
-            }
+            PhotoAdjustView.LoadBaseImage(BaseImageForm, ref _bitmap);
             InvalidateSurface();
         }
 
