@@ -32,49 +32,6 @@ namespace FENLEDEX
             Current.MainPage = new MainPage();
         }
 
-        /// <summary>
-        /// Each row binds to the item's Title, IsOn and AutomationId. Every resource key used here
-        /// must exist in the app resources, or the lookup throws when a row is built.
-        /// </summary>
-        private DataTemplate CreateSwitchCellTemplate()
-        {
-            return new DataTemplate(() =>
-            {
-                var cell = new ViewCellEx
-                {
-                    NomalCellColor = (Color)Resources["ListViewNomalCellColor"],
-                    PressedCellColor = (Color)Resources["ListViewPressedCellColor"]
-                };
-
-                var layout = new StackLayout
-                {
-                    Style = (Style)Resources["ViewCellStackLayoutStyle"]
-                };
-
-                var title = new Label
-                {
-                    Style = (Style)Resources["ViewCellTitleStyle"]
-                };
-                title.SetBinding(Automation.IdProperty, "AutomationId");
-                title.SetBinding(Label.TextProperty, "Title");
-                title.Margin = (Thickness)Resources["TextViewCellMargin"];
-                layout.Children.Add(title);
-
-                var toggle = new Switch
-                {
-                    HorizontalOptions = LayoutOptions.End,
-                    VerticalOptions = LayoutOptions.Center,
-                    Margin = (Thickness)Resources["ContentsEndMargin"]
-                };
-                // IsToggled binds two-way by default, so flipping the switch writes back to IsOn.
-                toggle.SetBinding(Switch.IsToggledProperty, "IsOn");
-                layout.Children.Add(toggle);
-
-                cell.View = layout;
-                return cell;
-            });
-        }
-
         protected override void OnStart ()
 		{
 			// Handle when your app starts

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials.Browser and BrowserLaunchMode. There is no browser on the host: each
-// address opened is recorded in OpenedUris and announced through Opened, so the host can show it.
+// address opened is recorded in OpenedUris and announced through Opened, so the host can show it (the Android
+// stand-in starts its browser activity there, over the app until Back).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -61,6 +61,7 @@ namespace Phone
             ("FENLEDEX_PRIVACY_POLICY_URL", "/en/privacy/apps.html"),
             ("FENLEDEX_ACCOUNT_REGISTER_URL", "/#/login?view=register"),
             ("FENLEDEX_MANUAL_CP1500_URL", "/P001/"),
+            ("FENLEDEX_STORE_URL", "/store/apps/details"),
         };
 
         private sealed class Node

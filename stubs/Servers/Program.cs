@@ -1,6 +1,7 @@
 // Stand-in for the maker's web services that can't be had here: the firmware catalogue and files, the
-// printer-log upload and the cloud photo API with its sign-in. One small HTTP server (Kestrel, from the shared
-// framework) on 127.0.0.1 that serves what a folder holds; every `*.example` host the app names maps to it.
+// printer-log upload, the cloud photo API with its sign-in, and the app store's details page of the app. One
+// small HTTP server (Kestrel, from the shared framework) on 127.0.0.1 that serves what a folder holds; every
+// `*.example` host the app names maps to it.
 //
 //   dotnet run --project stubs/Servers -- --root <folder> [--port N] [--bind 127.0.0.1]     (port 8080 by default)
 //
@@ -13,6 +14,8 @@
 //   firmware/<usbid>/eula.html
 //   logs/                                 printer logs received (written by the server, one .xml per upload)
 //   photos/<album>/<file>                 the cloud photos: subfolders are albums (.jpg .jpeg .png .heic .heif)
+//   store/<package id>.html               the app store's details page of an app (the app reads its version
+//                                         from itemprop="softwareVersion", e.g. <div itemprop="softwareVersion">1.2.0</div>)
 //   pages/<path>                          any other page a browser is sent to (privacy, manual, terms:
 //                                         pages/terms/eula.html, pages/terms/privacy.html); a path ending in /
 //                                         gives its index.html
@@ -29,6 +32,7 @@
 //                                                unknown session or an empty PLI)
 //   POST /pesp/CancelSc                          ends the session, "[RETURN_CODE]\r\n0\r\n"
 //   /auth/... and /api/...                       the cloud photo API and its sign-in, see CloudPhotos.cs
+//   GET  /store/apps/details?id=<package id>     store/<package id>.html, else 404
 //   GET  anything else                           pages/<path>, else 404
 
 using System;
@@ -100,6 +104,7 @@ namespace Servers
                     Firmware.Handle(request, response, path) ||
                     PrinterLog.Handle(request, response, path) ||
                     CloudPhotos.Handle(request, response, path) ||
+                    (request.Method == "GET" && path == "/store/apps/details" && ServeFile(response, StorePage(request))) ||
                     (request.Method == "GET" && ServeFile(response, PageFile(path)));
                 if (!handled)
                 {
@@ -115,6 +120,13 @@ namespace Servers
                 }
             }
             Console.WriteLine($"{request.Method} {request.Host}{request.Path}{request.QueryString} -> {response.StatusCode}");
+        }
+
+        /// <summary>The store's details page of the app named by ?id=, or null.</summary>
+        private static string StorePage(HttpRequest request)
+        {
+            string id = request.Query["id"];
+            return string.IsNullOrEmpty(id) ? null : SafePath(Path.Combine(Root, "store"), id + ".html");
         }
 
         /// <summary>The file under pages/ that a browser path names, or null.</summary>

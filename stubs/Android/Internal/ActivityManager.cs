@@ -27,7 +27,7 @@ namespace Android
             RequestCode = requestCode;
         }
 
-        /// <summary>What shows it: "browser", "settings", "chooser" or an installed app's package name.</summary>
+        /// <summary>What shows it: "browser", "store", "settings", "chooser" or an installed app's package name.</summary>
         public string Handler { get; }
 
         public Intent Intent { get; }
@@ -47,6 +47,12 @@ namespace Android
         private static readonly object _lock = new object();
         private static readonly List<Activity> _stack = new List<Activity>();
         private static readonly List<ExternalActivity> _externals = new List<ExternalActivity>();
+
+        static ActivityManager()
+        {
+            // Xamarin.Essentials' Browser.OpenAsync starts the phone's browser (ACTION_VIEW), as on Android.
+            Xamarin.Essentials.Browser.Opened += (uri, mode) => Start(Top, new Intent(Intent.ActionView, Net.Uri.Parse(uri.ToString())).AddFlags(ActivityFlags.NewTask), -1);
+        }
 
         public static Activity Top
         {
@@ -137,7 +143,7 @@ namespace Android
             return pattern.EndsWith("/*") && type.StartsWith(pattern.Substring(0, pattern.Length - 1));
         }
 
-        /// <summary>The phone's own apps that take the intent: a browser, the settings panels, the chooser.</summary>
+        /// <summary>The phone's own apps that take the intent: a browser, the app store (market:), the settings panels, the chooser.</summary>
         public static IEnumerable<string> ResolveSystem(Intent intent)
         {
             if (intent.ComponentClassName != null || (intent.Package != null && intent.Package != "com.android.settings"))
@@ -148,6 +154,10 @@ namespace Android
             if (intent.Action == Intent.ActionView && (scheme == "http" || scheme == "https"))
             {
                 yield return "browser";
+            }
+            else if (intent.Action == Intent.ActionView && scheme == "market")
+            {
+                yield return "store";
             }
             else if (intent.Action != null && intent.Action.StartsWith("android.settings."))
             {

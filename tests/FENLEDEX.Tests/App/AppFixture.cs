@@ -18,14 +18,15 @@ namespace FENLEDEX.Tests.AppTests
         private static readonly string[] ServerSettings =
         {
             "FENLEDEX_FIRMWARE_URL", "FENLEDEX_FIRMWARE_STAGING_URL", "FENLEDEX_PRINTERLOG_URL",
-            "FENLEDEX_PRINTERLOG_PESP_URL", "FENLEDEX_CLOUDLINK_AUTH_URL", "FENLEDEX_CLOUDLINK_API_URL",
+            "FENLEDEX_PRINTERLOG_PESP_URL", "FENLEDEX_CLOUDLINK_AUTH_URL", "FENLEDEX_CLOUDLINK_API_URL", "FENLEDEX_STORE_URL",
         };
 
         public string DataRoot { get; }
 
         public AppFixture()
         {
-            Environment.SetEnvironmentVariable("FENLEDEX_PRINTER_ADDRESS", "127.0.0.1");
+            // a loopback address of its own, so that runs side by side don't meet
+            Environment.SetEnvironmentVariable("FENLEDEX_PRINTER_ADDRESS", "127.9." + Random.Shared.Next(256) + "." + Random.Shared.Next(1, 255));
             foreach (var name in ServerSettings)
             {
                 Environment.SetEnvironmentVariable(name, "http://127.0.0.1:9/");

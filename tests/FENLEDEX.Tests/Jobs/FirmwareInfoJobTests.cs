@@ -207,13 +207,13 @@ namespace FENLEDEX.Tests.Jobs
                 }
 
                 // Home offers the update (the printer reports 1.0.0.0): declined, that version is skipped; then the Information
-                // menu's firmware item takes the user through the update.
+                // menu's firmware item takes the user through the update, and then finds nothing newer.
                 var data = Path.Combine(folder, "phone");
                 var screens = Phone(data, printer.Address, servers.Address, FirstLaunchCp(folder).Concat(new[]
                 {
                     "tap Cancel", "tap OK", "tap imageViewRightIcon", "tap Firmware update", "wait 2", "tap OK",
                     "tap Firmware update changes", "back", "tap Next", "tap Agree", "tap Firmware update download", "wait 3",
-                    "tap OK", "wait 5", "screen",
+                    "tap OK", "wait 5", "tap OK", "tap Firmware update", "wait 2",
                 }).ToArray());
 
                 Assert.Contains("change.html", screens);
@@ -222,6 +222,8 @@ namespace FENLEDEX.Tests.Jobs
                 Assert.Contains("Firmware update transfer completed", screens);
                 Assert.True(Until(() => File.ReadAllText(printer.Log).Contains("the printer now reports version 1.1.0.0"), 5), File.ReadAllText(printer.Log) + screens);
                 Assert.Contains("\"FirmUpdateSkipVersion\": \"1.1.0.0\"", File.ReadAllText(Path.Combine(data, "data", "shared_prefs", "Default.json")));
+                // Checked again from the menu right after the transfer, the version sent counts: nothing to update.
+                Assert.Contains(FENLEDEX.Resources.Localize.LocalizeStrings.ms_Firmup_Not_Required, screens);
             }
         }
 
@@ -237,9 +239,9 @@ namespace FENLEDEX.Tests.Jobs
                 {
                     "tap Cancel", "tap OK", "tap imageViewRightIcon",
                     "tap About the app", "tap Version", "tap Version 1.0.0", "back", "tap License information", "back",
-                    "tap Extended survey", "tap Disagree", "tap Privacy policy", "back",
+                    "tap Extended survey", "tap Disagree", "tap Privacy policy", "back", "back",
                     "tap App settings", "tap Item 0", "back",
-                    "tap Printer manual", "tap Ink cassette", "back", "tap Web manual", "back",
+                    "tap Printer manual", "tap Ink cassette", "back", "tap Web manual", "back", "back",
                     "tap Show introduction", "screen",
                 }).ToArray());
 
@@ -248,15 +250,34 @@ namespace FENLEDEX.Tests.Jobs
                 Assert.Contains("Label \"Build ", screens);
                 Assert.Contains("Open source software licenses", screens);
                 Assert.Contains("page EulaPage \"Extended survey\"", screens);
-                Assert.Contains("browser opened: " + Servers + "/en/privacy/apps.html", screens);
+                Assert.Contains("other app on top: browser: Intent { act=android.intent.action.VIEW dat=" + Servers + "/en/privacy/apps.html", screens);
                 Assert.Contains("page AppSettingPage", screens);
+                Assert.Contains("Label \"Save print history\"\n    Switch \"off\"", screens);
                 Assert.Contains("page WalkThroughPage \"CP1500 ink\"", screens);
                 Assert.Contains(Servers + "/P001/", screens);
                 Assert.Contains("page WalkThroughPage  [stack: HomePage > InfomationMenuPage > WalkThroughPage]", screens);
-                // The consent given at first launch is withdrawn on the survey page; the save-history switch is kept off.
+                // The consent given at first launch is withdrawn on the survey page; the save-history switch, tapped off, is kept.
                 var prefs = File.ReadAllText(Path.Combine(data, "data", "shared_prefs", "Default.json"));
                 Assert.Contains("\"AnalyticsAgreement\": \"Disagree\"", prefs);
                 Assert.Contains("\"IsSavePrintHistory\": false", prefs);
+            }
+        }
+
+        [Fact]
+        public void Newer_app_in_the_store_is_offered_and_opens_the_store()
+        {
+            var folder = NewFolder();
+            using (var printer = new Printer("CP", "127.0.0.48"))
+            using (var servers = new Servers(8149))
+            {
+                // The store's page of the app shows a version newer than the one running (1.0.0).
+                Directory.CreateDirectory(Path.Combine(servers.Folder, "store"));
+                File.WriteAllText(Path.Combine(servers.Folder, "store", "jp.co.selnevel.ic.photolayout.html"), "<html><div itemprop=\"softwareVersion\">1.1.0</div></html>");
+                var data = Path.Combine(folder, "phone");
+                var screens = Phone(data, printer.Address, servers.Address, FirstLaunchCp(folder).Concat(new[] { "tap Yes", "screen" }).ToArray());
+
+                Assert.Contains(FENLEDEX.Resources.Localize.LocalizeStrings.ms_Prompt_VersionUp, screens);
+                Assert.Contains("other app on top: store: Intent { act=android.intent.action.VIEW dat=market://details?id=jp.co.selnevel.ic.photolayout", screens);
             }
         }
 

@@ -65,6 +65,8 @@ namespace FENLEDEX.Android.Models.ApplicationLink
         private const string StoreURLCPIS = "market://details?id=jp.co.selnevel.bsd.ad.pixmaprint";
         // 連携アプリケーションの情報を取得するためのApp Store/Google Play のアプリ情報URL(FENLEDEX)
         private const string StoreURLSPL = "market://details?id=jp.co.selnevel.ic.photolayout";
+        // ストアのアプリ詳細ページ(Web): FENLEDEXの公開バージョンを取得する(StoreURLSPLと同じ ?id= を付ける)
+        private static readonly string StorePageURL = FENLEDEX.Constants.AddressSettings.Get("FENLEDEX_STORE_URL", "https://play.google.com/store/apps/details");
 
         // ファームアップ用ダミー連携アプリケーション確認用URLスキーム
         private const string URLSchemeFirmupDummy = "fenledex-staging-firmup://";
@@ -163,8 +165,22 @@ namespace FENLEDEX.Android.Models.ApplicationLink
 
         public Version GetStoreAppVersionFENLEDEX()
         {
-            // Android has no store API for the version: null (unknown) gives no version-up notice.
-            return null;
+            // The store's details page of the app shows its current version (itemprop="softwareVersion").
+            // A page that can't be read or shows no version gives null (unknown): no version-up notice.
+            try
+            {
+                using (var client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) })
+                {
+                    string page = client.GetStringAsync(StorePageURL + StoreURLSPL.Substring(StoreURLSPL.IndexOf('?'))).GetAwaiter().GetResult();
+                    var match = System.Text.RegularExpressions.Regex.Match(page, "itemprop=\"softwareVersion\"[^>]*>\\s*([0-9.]+)");
+                    return match.Success && Version.TryParse(match.Groups[1].Value, out Version version) ? version : null;
+                }
+            }
+            catch (Exception ex)
+            {
+                DebugLog.Error(this, ex);
+                return null;
+            }
         }
 
         /// <summary>

@@ -160,7 +160,9 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
                 return FirmupStatus.Unknown;
             }
 
-            if (false == Firmup.NeedsFirmup(printerData, firmwareItem.ExtVersion))
+            // Right after a transfer the printer still reports its old version: the version sent
+            // (TmpExtFirmVersion) is compared, as CompareFirmVersion does.
+            if (false == Firmup.NeedsFirmup(printerData, firmwareItem.ExtVersion, true))
             {
                 DebugLog.Info(this, "Printer firmware is up to date.");
                 return FirmupStatus.NoNeedsFirmup;
