@@ -308,13 +308,20 @@ namespace Phone
             Settle();
         }
 
-        /// <summary>A push notification with data OpenExternalBrowserURL is tapped: the launcher activity
-        /// starts with that extra.</summary>
+        /// <summary>A push message with data OpenExternalBrowserURL arrives through Firebase (the app's messaging
+        /// service, or Firebase itself when the app is in the background, posts its notification) and the
+        /// notification is tapped.</summary>
         public void Push(string address)
         {
-            var intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
-            intent.PutExtra("OpenExternalBrowserURL", address);
-            StubHost.Launch(_launcher, intent);
+            var before = StubHost.Notifications.Values.ToList();
+            var message = new Android.OS.Bundle();
+            message.PutString("gcm.notification.android_channel_id", "General_Push_Importance_High");
+            message.PutString("gcm.notification.title", "News");
+            message.PutString("gcm.notification.body", address);
+            message.PutString("OpenExternalBrowserURL", address);
+            AsTheApp(() => Firebase.Messaging.FirebaseMessaging.Deliver(message));
+            var notification = StubHost.Notifications.Values.FirstOrDefault(n => !before.Contains(n)) ?? throw new PhoneException("no notification was posted");
+            notification.ContentIntent.Send();
             Settle();
         }
 

@@ -205,6 +205,8 @@ namespace FENLEDEX.Tests.Jobs
                 {
                     File.WriteAllText(Path.Combine(firmware, page + ".html"), "<html><body>" + page + "</body></html>");
                 }
+                // The QX10's entry (USB id 32f2), listed first, is newer: the entry of the printer's own model is the one taken.
+                File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(servers.Folder, "firmware", "32F2")).FullName, "1.2.0.0.cnn"), new byte[16]);
 
                 // Home offers the update (the printer reports 1.0.0.0): declined, that version is skipped; then the Information
                 // menu's firmware item takes the user through the update, and then finds nothing newer.
@@ -278,6 +280,41 @@ namespace FENLEDEX.Tests.Jobs
 
                 Assert.Contains(FENLEDEX.Resources.Localize.LocalizeStrings.ms_Prompt_VersionUp, screens);
                 Assert.Contains("other app on top: store: Intent { act=android.intent.action.VIEW dat=market://details?id=jp.co.selnevel.ic.photolayout", screens);
+            }
+        }
+
+        [Fact]
+        public void Pushed_web_address_opens_in_the_browser()
+        {
+            // Pushed with the app shown (its messaging service posts the notification, which opens MainActivity) and
+            // again with the browser on top (Firebase posts it; it opens LaunchActivity, which hands the address on).
+            const string Servers = "http://127.0.0.1:8221";
+            var screens = Phone(Path.Combine(NewFolder(), "phone"), "127.0.0.121", Servers,
+                "tap ctl_eula_agree", "tap Agree", "tap Skip", "push " + Servers + "/news/1.html", "push " + Servers + "/news/2.html");
+
+            Assert.Contains("notification 0: ", screens);
+            Assert.Contains("other app on top: browser: Intent { act=android.intent.action.VIEW dat=" + Servers + "/news/1.html", screens);
+            Assert.Contains("other app on top: browser: Intent { act=android.intent.action.VIEW dat=" + Servers + "/news/2.html", screens);
+        }
+
+        [Fact]
+        public void Analytics_events_are_sent_only_with_consent()
+        {
+            // Consent given at first launch; the printer manual's pages log an event, until consent is withdrawn on the survey page.
+            var folder = NewFolder();
+            using (var printer = new Printer("CP", "127.0.0.122"))
+            {
+                var screens = Phone(Path.Combine(folder, "phone"), printer.Address, "http://127.0.0.1:8222", FirstLaunchCp(folder).Concat(new[]
+                {
+                    "tap Cancel", "tap OK", "tap imageViewRightIcon", "tap Printer manual", "tap Ink cassette", "back", "back",
+                    "tap About the app", "tap Extended survey", "tap Disagree", "back", "tap Printer manual", "tap Ink cassette",
+                }).ToArray());
+
+                var withdrawn = screens.IndexOf("> tap Disagree", StringComparison.Ordinal);
+                Assert.True(withdrawn > 0, screens);
+                Assert.Contains("analytics: fenledex_manual_select str_manual=CP1500_Ink", screens.Substring(0, withdrawn));
+                Assert.DoesNotContain("analytics:", screens.Substring(withdrawn));
+                Assert.Contains("page WalkThroughPage \"CP1500 ink\"", screens.Substring(withdrawn));
             }
         }
 
