@@ -8,6 +8,8 @@ using FENLEDEX.Library.Layout;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.DecorationItem;
 using FENLEDEX.Models.Layout.LayoutSettingItem;
+using FENLEDEX.Models.Photo;
+using FENLEDEX.Resources.Localize;
 using FENLEDEX.Tests.AppTests;
 using FENLEDEX.ViewModels.Pages;
 using FENLEDEX.Views.Controls;
@@ -124,9 +126,11 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        private LayoutPreviewViewModel SharePhoto(SKColor color)
+        private LayoutPreviewViewModel SharePhoto(SKColor color) => SharePhoto(_phone.Photo(color));
+
+        private LayoutPreviewViewModel SharePhoto(string picture)
         {
-            Phone.Share(_phone.Photo(color));
+            Phone.Share(picture);
             var screen = WaitFor("page LayoutPreviewPage");
             Assert.Contains("page LayoutPreviewPage", screen);
             Assert.DoesNotContain("An unknown error occurred.", screen);
@@ -160,6 +164,24 @@ namespace FENLEDEX.Tests.Jobs
                 }
             }
             return hits / (double)(((bitmap.Height + 3) / 4) * ((bitmap.Width + 3) / 4));
+        }
+
+        /// <summary>Chooses the item of the preview's operation menu (as a tap on it does).</summary>
+        private void Choose(LayoutPreviewViewModel vm, string key)
+        {
+            StubHost.Invoke(() => vm.LayoutSettingDataSource.SelectOperationItem = vm.LayoutSettingDataSource.LayoutOperationItems.Single(i => i.ItemKey == key));
+            Phone.Settle();
+        }
+
+        private static T Decoration<T>(LayoutPreviewViewModel vm) =>
+            OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.DecorationItems.OfType<T>().SingleOrDefault());
+
+        /// <summary>The first page as it is printed (with its decorations).</summary>
+        private static SKBitmap Printed(LayoutPreviewViewModel vm)
+        {
+            SKBitmap page = null;
+            vm.RenderImageAsync((stream, token, attributes) => page = page ?? SKBitmap.Decode(stream)).Wait();
+            return page;
         }
 
         private static bool IsOrange(SKColor c) => c.Red > 230 && Math.Abs(c.Green - 128) < 30 && c.Blue < 40;
@@ -212,6 +234,14 @@ namespace FENLEDEX.Tests.Jobs
             var page = Decode(source.Stream(CancellationToken.None).Result);
             Assert.True(Share(page, IsOrange) < 0.01, "the page still shows the photo in colour");
             Assert.True(Share(page, c => Math.Abs(c.Red - c.Green) < 12 && Math.Abs(c.Green - c.Blue) < 12 && c.Red < 240) > 0.5, "the photo is not grey");
+
+            // The next preview starts with the filter chosen last.
+            BackToHome();
+            menu = SharePhoto(Orange).LayoutSettingDataSource;
+            Assert.Equal("BW", OnMain(() => menu.PrintSettings.GetValue(FENLEDEX.Library.PrintCapabilities.AttributeKey.FilterType)));
+            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "Filter"));
+            Phone.Settle();
+            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "None"));
         }
 
         [Fact]
@@ -289,6 +319,171 @@ namespace FENLEDEX.Tests.Jobs
             StubHost.Invoke(() => strokes.Add(new PaintPolyline()));
             Assert.False(vm.IsRedo);
             StubHost.Invoke(() => vm.PaintSettingDataSource.SettingMode = PaintSettingMode.SelectItem);
+        }
+
+        [Fact]
+        public void PagesOfChosenPhotosAreSwitchedDeletedAndAddedTo()
+        {
+            var folder = Path.Combine(_phone.Root, "sdcard", "Pictures", "Pages");
+            Directory.CreateDirectory(folder);
+            foreach (var color in new[] { Orange, SKColors.Blue, SKColors.Green, SKColors.Red })
+            {
+                File.Move(_phone.Photo(color), Path.Combine(folder, color + ".jpg"));
+            }
+            // Photos chosen before (a shared one) stay chosen.
+            var before = OnMain(() => PhotoSelectionService.Instance.SelectedPhotos.Count);
+            Phone.Tap("Square single");
+            WaitFor("Auto correction");
+            Phone.Tap("OK");
+            Phone.Tap(LocalizeStrings.gl_PhotoLocation_Local);
+            Phone.Tap("Pages");
+            for (var i = 0; i < 3; i++)
+            {
+                Phone.Tap("Item " + i);
+            }
+            Phone.Tap("ctl_photoSelect_ok");
+            WaitFor("page LayoutPreviewPage");
+            var vm = Assert.IsType<LayoutPreviewViewModel>(CurrentViewModel);
+            Func<int> pages = () => { Phone.Wait(0.5); return OnMain(() => vm.LayoutPreviewPageList.Items.Count); };
+            Assert.Equal(before + 3, pages());
+
+            StubHost.Invoke(() => vm.NextPageCommand.Execute(null));
+            Assert.Equal(1, OnMain(() => vm.CurrentPagePosition));
+            Choose(vm, "DeletePage");
+            Phone.Tap("Yes");
+            Assert.Equal(before + 2, pages());
+            Assert.Equal(before + 2, OnMain(() => PhotoSelectionService.Instance.SelectedPhotos.Count));
+
+            // Add photos: the photo list again, one more chosen, back to the preview.
+            Choose(vm, "SelectPhotos");
+            Phone.Tap("Yes");
+            WaitFor("page PhotoLocationSelectPage");
+            Phone.Tap(LocalizeStrings.gl_PhotoLocation_Local);
+            Phone.Tap("Pages");
+            Phone.Tap("Item 3");
+            Phone.Tap("ctl_photoSelect_ok");
+            WaitFor("page LayoutPreviewPage");
+            Assert.Equal(before + 3, pages());
+        }
+
+        /// <summary>The photo on the page is tapped (the page view selects its photo item).</summary>
+        private void SelectPhoto(LayoutPreviewViewModel vm)
+        {
+            StubHost.Invoke(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.SelectedDecorationItem =
+                new LayoutPhotoItem { Index = 1, LayoutPage = vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage });
+            Phone.Settle();
+        }
+
+        [Fact]
+        public void PhotoAdjustOpenedFromThePhotoBrightensThePage()
+        {
+            var vm = SharePhoto(Orange);
+            var form = OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage.ImageForms[0]);
+            var plain = Printed(vm).GetPixel(400, 400);
+            SelectPhoto(vm);
+            Choose(vm, "PhotoAdjust");
+            var adjust = Assert.IsType<LayoutPhotoAdjustViewModel>(CurrentViewModel);
+            StubHost.Invoke(() => adjust.BrightnessValue = 3);
+            Phone.Tap("OK");
+            Phone.Wait(1);
+            Assert.Contains("page LayoutPreviewPage", Phone.Screen());
+            Assert.Equal(3, OnMain(() => form.ColorAdjustSettings.Luminanse));
+            // The page is laid out again with the brighter photo (ColorAdjuster).
+            var source = Assert.IsType<LayoutStreamImageSource>(OnMain(() => vm.LayoutPreviewPageList.Items.Single().PreviewSource));
+            Assert.True(Decode(source.Stream(CancellationToken.None).Result).GetPixel(400, 400).Green > plain.Green + 10, "the photo is not brighter");
+        }
+
+        [Fact]
+        public void ShareMenuSavesThePageIntoThePhonesPictures()
+        {
+            var vm = SharePhoto(Orange);
+            var pictures = Path.Combine(_phone.Root, "sdcard", "Pictures");
+            var before = Directory.GetFiles(pictures, "*.jpg", SearchOption.AllDirectories);
+            StubHost.Invoke(() => vm.ShareMenuCommand.Execute(null));
+            WaitFor(LocalizeStrings.gl_Preview_Share_SaveImage);
+            Phone.Tap(LocalizeStrings.gl_Preview_Share_SaveImage);
+            Assert.Contains(LocalizeStrings.ms_Export_Complete, WaitFor(LocalizeStrings.ms_Export_Complete));
+            Phone.Tap("OK");
+            var saved = Assert.Single(Directory.GetFiles(pictures, "*.jpg", SearchOption.AllDirectories).Except(before));
+            using (var page = SKBitmap.Decode(saved))
+            {
+                Assert.True(Share(page, IsOrange) > 0.5, "the saved picture does not show the photo");
+            }
+        }
+
+        [Fact]
+        public void TrimmingOpenedFromThePhotoHandsItsMatrixBack()
+        {
+            var vm = SharePhoto(Orange);
+            var form = OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage.ImageForms[0]);
+            SelectPhoto(vm);
+            Assert.Equal(OperationItemKey.SelectedImageList, OnMain(() => vm.LayoutSettingDataSource.CurrentListKey));
+            Choose(vm, "Triming");
+            var trimming = Assert.IsType<LayoutTrimmingViewModel>(CurrentViewModel);
+            var matrix = OnMain(() => form.Matrix);
+            StubHost.Invoke(() => trimming.Rotate90Command.Execute(null));
+            StubHost.Invoke(() => trimming.DoneCommand.Execute(null));
+            Phone.Settle();
+            Assert.Same(vm, CurrentViewModel);
+            Assert.NotSame(matrix, OnMain(() => form.Matrix));
+        }
+
+        [Fact]
+        public void TextAndStampChosenInTheMenuAreAddedToThePage()
+        {
+            var vm = SharePhoto(Orange);
+            var menu = vm.LayoutSettingDataSource;
+            // The QX10's four tab papers give its menu the tools tied to the paper.
+            Assert.Subset(OnMain(() => menu.LayoutOperationItems.Select(i => i.ItemKey).ToHashSet()),
+                new[] { "Stamp", "Text", "Paint", "DeletePage", "Corner" }.ToHashSet());
+
+            Choose(vm, "Text");
+            StubHost.Invoke(() => vm.TextSettingDataSource.Text = "Hello");
+            Assert.Equal("Hello", Decoration<FENLEDEX.Models.Layout.Decoration.TextItem>(vm).Text);
+
+            StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
+            Choose(vm, "Stamp");
+            Assert.Equal(OperationItemKey.StampList, OnMain(() => menu.CurrentListKey));
+            var chosen = OnMain(() => menu.StampItems.First());
+            StubHost.Invoke(() => menu.SelectStampOperationItem = chosen);
+            var stamp = Decoration<FENLEDEX.Models.Layout.Decoration.StampItem>(vm);
+            Assert.Equal(chosen.PreviewImageName, stamp.ImageName);
+            Assert.NotNull(SKBitmap.Decode(stamp.LoadImage()));
+        }
+
+        [Fact]
+        public void DateCornerAndOvercoatChosenInTheMenuChangeThePrintedPage()
+        {
+            // A photo taken on 6 May 2024 (its EXIF DateTimeOriginal).
+            var picture = _phone.Photo(Orange);
+            var exif = new byte[] { 0xFF, 0xE1, 0, 72, (byte)'E', (byte)'x', (byte)'i', (byte)'f', 0, 0, (byte)'I', (byte)'I', 42, 0, 8, 0, 0, 0,
+                1, 0, 0x69, 0x87, 4, 0, 1, 0, 0, 0, 26, 0, 0, 0, 0, 0, 0, 0, 1, 0, 0x03, 0x90, 2, 0, 20, 0, 0, 0, 44, 0, 0, 0, 0, 0, 0, 0 }
+                .Concat(System.Text.Encoding.ASCII.GetBytes("2024:05:06 07:08:09\0")).ToArray();
+            var jpeg = File.ReadAllBytes(picture);
+            File.WriteAllBytes(picture, jpeg.Take(2).Concat(exif).Concat(jpeg.Skip(2)).ToArray());
+            var vm = SharePhoto(picture);
+            var plain = Printed(vm);
+
+            Choose(vm, "DateType");
+            Choose(vm, "Ymd");
+            // The date glyph pictures are blank placeholders: the date's text is what can be checked.
+            Assert.Equal("2024/05/06", Decoration<DateItem>(vm).DateText);
+            Choose(vm, "None");
+
+            StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
+            Choose(vm, "Corner");
+            StubHost.Invoke(() => vm.CornerSettingDataSource.Corner = vm.CornerSettingDataSource.CornerMax);
+            Assert.True(IsOrange(plain.GetPixel(2, 2)));
+            Assert.False(IsOrange(Printed(vm).GetPixel(2, 2)), "the corner is not rounded");
+            StubHost.Invoke(() => vm.CornerSettingDataSource.Corner = vm.CornerSettingDataSource.CornerMin);
+
+            StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
+            Choose(vm, "Overcoat");
+            var coats = vm.OvercoatSettingDataSource;
+            StubHost.Invoke(() => coats.SelectOvercoatItem = coats.LayoutOvercoatItems.Single(i => i.ItemKey == "OVERCOAT_1"));
+            Phone.Settle();
+            Assert.Equal(FENLEDEX.Library.PrintCapabilities.OvercoatType.OVERCOAT_1, Decoration<OvercoatItem>(vm).OvercoatType);
+            StubHost.Invoke(() => coats.SelectOvercoatItem = coats.LayoutOvercoatItems.Single(i => i.ItemKey == "None"));
         }
     }
 }

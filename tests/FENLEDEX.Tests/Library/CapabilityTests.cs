@@ -31,7 +31,7 @@ namespace FENLEDEX.Tests.Library
                 var papers = PrintSettings.GetValueList<PaperType>(printer, category, AttributeKey.PaperType).ToList();
                 Assert.NotEmpty(layouts);
                 Assert.All(layouts, l => Assert.Equal(category, l.ToLayoutCategory()));
-                Assert.Equal(qx, papers.SequenceEqual(new[] { PaperType.SB }));
+                Assert.Equal(qx, papers.SequenceEqual(new[] { PaperType.SB, PaperType.TopTabPaper, PaperType.LeftTabPaper, PaperType.RightTabPaper }));
 
                 var settings = new PrintSettings(printer, category, new PaperSetting { Paper = papers[0], Layout = layouts[0] });
                 var attributes = new PrintAttributes(settings.Attributes);

@@ -406,8 +406,8 @@ namespace FENLEDEX.Models.Layout
         {
             PrintSettings resultPS = printSettings;
 
-            // 用紙関連の設定値取得
-            var paperSettingParamList = resultPS.GetStringValueList(AttributeKey.PAPER_SIZE);
+            // 用紙関連の設定値取得 (for LayoutCategory the values are the names of the current paper's attribute keys)
+            var paperSettingParamList = resultPS.GetStringValueList(AttributeKey.LayoutCategory);
 
             foreach (var settingParam in paperSettingParamList)
             {

@@ -314,6 +314,8 @@ namespace FENLEDEX.ViewModels.Pages
 				_page = data.Item1;
 				_imageIndex = data.Item2;
 				_reflectDelegate = data.Item3;
+				// The page reads the settings when it appears, before its image area is laid out
+				ColorAdjustSettings = new ColorAdjustSettings(_page.ImageForms[_imageIndex].ColorAdjustSettings);
 			}
 		}
 

@@ -12,6 +12,7 @@ using FENLEDEX.Library.Layout;
 using FENLEDEX.Library.Log;
 using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Models.Analyst;
+using FENLEDEX.Models.FileAccess;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.DecorationItem;
 using FENLEDEX.Models.Layout.DecorationItem.Base;
@@ -61,13 +62,17 @@ namespace FENLEDEX.ViewModels.Pages
 
             if (dateItem == null)
             {
-                item.AddItem(new DateItem(item.LayoutPage.LayoutMap, attributes));
+                item.AddItem(dateItem = new DateItem(item.LayoutPage.LayoutMap, attributes));
             }
             else
             {
                 dateItem.CalculateDateDrawBounds(item.LayoutPage.LayoutMap, attributes);
                 dateItem.IsInvalid = false;
             }
+            // 日付は写真の撮影日 (DateType の並び、数字と / だけ)
+            var taken = item.LayoutPage.ImageForms.FirstOrDefault()?.BaseImage?.DateTimeOriginal;
+            dateItem.DateText = taken?.ToString(attributes.DateType == DateType.Ymd ? "yyyy/MM/dd" : attributes.DateType == DateType.Mdy ? "MM/dd/yyyy" : "dd/MM/yyyy",
+                System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -201,8 +206,12 @@ namespace FENLEDEX.ViewModels.Pages
                     CornerSettingDataSource.IsEditing = true;
                     break;
                 case OperationItemKey.Overcoat:
-                    OvercoatSettingDataSource.IsSelecting = true;
-                    break;
+                    {
+                        // Initialize fills the coat lists, selects the page's coat and turns on selecting
+                        var attributes = new PrintAttributes(_layoutSettingDataSource.PrintSettings.Attributes);
+                        OvercoatSettingDataSource.Initialize(attributes.OvercoatType, attributes.OvercoatColorType, _layoutSettingDataSource.PrintSettings.Attributes);
+                        break;
+                    }
                 case OperationItemKey.MoveTopMost:
                     if (currentItem.SelectedDecorationItem != null)
                     {
@@ -284,7 +293,7 @@ namespace FENLEDEX.ViewModels.Pages
                 imageForm.FitFillButtonState = args.FitFillButtonState;
             };
             var param = Tuple.Create(currentItem.LayoutPage, currentItem.LayoutPage.ImageForms.IndexOf(imageForm), reflect, IsSameIdImageLayout, false);
-            _ = NavigationService.Instance.PushModalAsync<LayoutTrimmingViewModel>(param);
+            _ = NavigationService.Instance.PushAsync<LayoutTrimmingViewModel>(param);
         }
 
         /// <summary>
@@ -307,7 +316,7 @@ namespace FENLEDEX.ViewModels.Pages
                 imageForm.ColorAdjustSettings.Saturation = args.Saturation;
             };
             var param = Tuple.Create(currentItem.LayoutPage, currentItem.LayoutPage.ImageForms.IndexOf(imageForm), reflect);
-            _ = NavigationService.Instance.PushModalAsync<LayoutPhotoAdjustViewModel>(param);
+            _ = NavigationService.Instance.PushAsync<LayoutPhotoAdjustViewModel>(param);
         }
 
         /// <summary>
@@ -500,12 +509,25 @@ namespace FENLEDEX.ViewModels.Pages
         }
 
         /// <summary>
-        /// 共有メニュー。この画面は共有ボタンを持たず (ShareMenuCommand はどこにも結ばれていない)、
-        /// 画像を共有する仕組みもアプリにないので、何もしない。
+        /// 共有メニュー: 表示中のページを保存用に描いて共有用の一時フォルダに置き、共有メニュー (画像を保存 / 他のアプリで開く) を出す。
         /// </summary>
-        private Task OpenShareMenu(object param)
+        private async Task OpenShareMenu(object param)
         {
-            return Task.CompletedTask;
+            var directory = PathEx.GetDirectoryPath(DirectoryKey.TmpShare);
+            Directory.CreateDirectory(directory);
+            var path = Path.Combine(directory, "layout_share.jpg");
+            var pageIndex = 0;
+            await RenderImageAsync((stream, token, attributes) =>
+            {
+                if (pageIndex++ == CurrentPagePosition)
+                {
+                    using (var file = File.Create(path))
+                    {
+                        stream.CopyTo(file);
+                    }
+                }
+            }, renderPageType: RenderPageType.SaveImage);
+            Models.ApplicationLink.ApplicationLink.OpenShareMenu(DependencyService.Get<Models.ApplicationLink.IApplicationLinkManager>(), path, null);
         }
 
         #endregion ----- 設定パネルの操作 -----
