@@ -177,12 +177,13 @@ namespace FENLEDEX.Models.Layout
             }
             var paper = layoutMap.PaperSize;
             var limit = renderOption.PageLimitSize;
-            if (paper.Width <= 0 || paper.Height <= 0 || limit.Width <= 0 || limit.Height <= 0)
+            if (paper.Width <= 0 || paper.Height <= 0)
             {
                 return;
             }
 
-            double scale = Math.Min(limit.Width / paper.Width, limit.Height / paper.Height);
+            // no limit: the renderer draws the page at its own size
+            double scale = limit.IsEmpty ? 1 : Math.Min(limit.Width / paper.Width, limit.Height / paper.Height);
             item.ShadowWidth = paper.Width * scale;
             item.ShadowHeight = paper.Height * scale;
             item.DecorationAreaWidth = item.ShadowWidth;
@@ -190,6 +191,14 @@ namespace FENLEDEX.Models.Layout
             item.DecorationAreaTranslationX = 0;
             item.DecorationAreaTranslationY = 0;
             item.DisplayScale = 1.0;
+            // the paint layer covers the decoration area; printed at the paper's size
+            var paint = item.GetPaintItem();
+            if (paint != null)
+            {
+                paint.InitSizeFromOriginalSize(0, 0, paper.Width, paper.Height, (float)scale);
+                paint.MaxCanvasWidth = paint.ContentsWidth;
+                paint.MaxCanvasHeight = paint.ContentsHeight;
+            }
         }
 
         /// <summary>

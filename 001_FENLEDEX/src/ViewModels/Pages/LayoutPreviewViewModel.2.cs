@@ -915,9 +915,9 @@ namespace FENLEDEX.ViewModels.Pages
                         RemovePhotoCommand = RemovePhotoCommand,
                         PhotoAdditionCommand = PhotoAdditionCommand,
                     };
-                    LayoutPreviewPageList.SetPreviewAreaInfo(item, newLayoutPage.LayoutMap, renderer.RenderOption);
                     var paintItem = new PaintItem();
                     item.AddItem(paintItem);
+                    LayoutPreviewPageList.SetPreviewAreaInfo(item, newLayoutPage.LayoutMap, renderer.RenderOption);
                     UpdateDateItem(item);
                     UpdateCornerItem(item);
 
