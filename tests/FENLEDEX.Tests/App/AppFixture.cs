@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using Android;
 using Android.Runtime;
 using FENLEDEX.Android;
+using FENLEDEX.Android.Models.FileAccess;
+using FENLEDEX.Models.FileAccess;
 using Xunit;
 
 namespace FENLEDEX.Tests.AppTests
@@ -31,7 +33,11 @@ namespace FENLEDEX.Tests.AppTests
             {
                 Environment.SetEnvironmentVariable(name, "http://127.0.0.1:9/");
             }
-            DataRoot = Path.Combine(Path.GetTempPath(), "fenledex-app-" + Guid.NewGuid().ToString("N"));
+            StubHost.DataRoot = Path.Combine(Path.GetTempPath(), "fenledex-app-" + Guid.NewGuid().ToString("N"));
+            // The platform code fixes the app's Documents folder for the process the first time it reads it (as a
+            // phone does); when a Phone-collection test read it first, under its own temporary root, the app runs
+            // there, so that its files are in its files folder (FileProvider shares only those).
+            DataRoot = Path.GetFullPath(Path.Combine(new PathExDependOS_Android().GetDirectoryPath(DirectoryKey.Documents), "..", "..", ".."));
             StubHost.DataRoot = DataRoot;
             StubHost.Invoke(() => new FENLEDEXApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate());
             StubHost.Launch(typeof(MainActivity));

@@ -432,7 +432,7 @@ namespace FENLEDEX.Tests.Jobs
 
         /// <summary>Job 3: for the printer type the companion printing app prints for (CP), the history reprint hands
         /// the picture to that app: the phone gets its share intent with the history picture.</summary>
-        [Fact(Skip = "passes alone; in the full run an earlier App-collection test leaves state that keeps the companion app from opening (to be found)")]
+        [Fact]
         public async Task Companion_app_printer_gets_the_picture_by_share_intent()
         {
             var app = new InstalledApp("jp.co.selnevel.bsd.ad.pixmaprint", "jp.co.selnevel.bsd.ad.pixmaprint.EulaActivity", new[] { Intent.ActionSendMultiple }, new[] { "canonij1photos" });
@@ -487,7 +487,7 @@ namespace FENLEDEX.Tests.Jobs
 
         /// <summary>Job 1 from the start: a QX10 registered by its QR code, a photo shared from the gallery, the preview's
         /// print button; the printer gets the layout that was shown (the page kept in the print history), at its size.</summary>
-        [Fact(Skip = "the preview has no print button yet (job-requests.md 00:42: LayoutPreviewPage.xaml, ctl_preview_print)")]
+        [Fact]
         public void Print_from_the_preview_reaches_the_printer()
         {
             using (var printer = new PrinterStandIn("QX10"))
@@ -495,16 +495,7 @@ namespace FENLEDEX.Tests.Jobs
             {
                 phone.RegisterByQr("QX10", "SPLQR:1$QX10$A1B2C3$PWD");
                 phone.Do("tap OK");
-                var photo = Path.Combine(phone.Data, "red.jpg");
-                using (var bitmap = new SKBitmap(1600, 1200))
-                using (var file = File.Create(photo))
-                {
-                    bitmap.Erase(Colors[0]);
-                    bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 95);
-                }
-                phone.Do("share " + photo);
-                Assert.Contains("page LayoutPreviewPage", phone.Screen);
-                phone.Do("tap ctl_preview_print");
+                SharePhotoAndPrint(phone);
                 Assert.True(PrinterStandIn.Until(() => printer.Pages.Length == 1, 60), phone.Screen + File.ReadAllText(printer.Log));
                 phone.WaitFor(new[] { "page LayoutPreviewPage" }, 30);
                 Assert.DoesNotContain("PrintProgressPage", phone.Screen);
@@ -516,6 +507,45 @@ namespace FENLEDEX.Tests.Jobs
                     Assert.Equal((shown.Width, shown.Height), (printed.Width, printed.Height));
                     Assert.True(TestPhoto.Near(printed.GetPixel(printed.Width / 2, printed.Height / 2), Colors[0]));
                 }
+                Assert.Empty(phone.Errors());
+            }
+        }
+
+        /// <summary>A red photo shared from the gallery opens the preview; its print button is tapped.</summary>
+        private static void SharePhotoAndPrint(PhoneProcess phone)
+        {
+            var photo = Path.Combine(phone.Data, "red.jpg");
+            using (var bitmap = new SKBitmap(1600, 1200))
+            using (var file = File.Create(photo))
+            {
+                bitmap.Erase(Colors[0]);
+                bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 95);
+            }
+            phone.Do("share " + photo);
+            Assert.Contains("page LayoutPreviewPage", phone.Screen);
+            phone.Do("tap ctl_preview_print");
+        }
+
+        /// <summary>With "save print history" turned off in the app settings, the preview's print still reaches the
+        /// printer, and the printed page is not kept in the history.</summary>
+        [Fact]
+        public void Print_with_history_off_keeps_no_history()
+        {
+            using (var printer = new PrinterStandIn("QX10"))
+            using (var phone = new PhoneProcess(printer.Address))
+            {
+                phone.RegisterByQr("QX10", "SPLQR:1$QX10$A1B2C3$PWD");
+                phone.Do("tap OK");
+                phone.Do("tap imageViewRightIcon");
+                phone.Do("tap " + LocalizeStrings.gl_Menu_AppSetting);
+                phone.Do("tap " + LocalizeStrings.gl_AppSetting_Save_PrintHistory);
+                phone.Do("back");
+                phone.Do("back");
+                SharePhotoAndPrint(phone);
+                Assert.True(PrinterStandIn.Until(() => printer.Pages.Length == 1, 60), phone.Screen + File.ReadAllText(printer.Log));
+
+                var history = Path.Combine(phone.Data, "data", "files", "Documents", ".Print", "History");
+                Assert.Empty(Directory.Exists(history) ? Directory.GetFiles(history, "*.jpg") : new string[0]);
                 Assert.Empty(phone.Errors());
             }
         }
@@ -548,7 +578,9 @@ namespace FENLEDEX.Tests.Jobs
                 phone.Do("tap " + LocalizeStrings.gl_PrintHistory_Print);
                 Assert.True(PrinterStandIn.Until(() => File.ReadAllText(printer.Log).Contains("session closed"), 60), phone.Screen + File.ReadAllText(printer.Log));
                 AssertPrinted(printer, job.Size, Colors[0]);
-                // (the print screen does not close yet: see job-requests.md 01:06, analytics of a reprint without a preview)
+                // the print screen closes by itself after the finish, back on the history
+                phone.WaitFor(new[] { "page PrintHistoryPage" }, 30);
+                Assert.DoesNotContain("PrintProgressPage", phone.Screen);
                 Assert.Empty(phone.Errors());
             }
         }

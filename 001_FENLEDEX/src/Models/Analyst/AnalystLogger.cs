@@ -24,12 +24,12 @@ namespace FENLEDEX.Models.Analyst
         // fenledex_printのは「最後にプリントプレビューかブックマメニューあたりに到達したときの状態」
         // fenledex_print2のは「ダイアログ画面が開くまでの状態」
         // という扱いににします（決め）
-        public static Dictionary<string, object> PrintPreviewInfo = null;
+        public static Dictionary<string, object> PrintPreviewInfo = new Dictionary<string, object>();
         /// <summary>
         /// Holds the parameters for "fenledex_print2"; SendLogAnalystPreviewInfo sends it alongside
         /// PrintPreviewInfo.
         /// </summary>
-        public static Dictionary<string, object> PrintPreviewInfo2 = null;
+        public static Dictionary<string, object> PrintPreviewInfo2 = new Dictionary<string, object>();
 
         // NG対象国リスト
         public static List<string> AnalystNosupport = new List<string>() { "CN" };
