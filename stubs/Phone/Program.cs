@@ -15,7 +15,8 @@
 //   wait <seconds>                 lets the app run on
 //   share <picture file>           another app shares the picture with the app (ACTION_SEND)
 //   camera <picture file>          the camera sees the picture (the barcode scanner on the screen decodes it)
-//   push <web address>             a push notification carrying OpenExternalBrowserURL is tapped
+//   push <web address>             a push message carrying OpenExternalBrowserURL arrives through Firebase
+//                                  and its notification is tapped
 //   launch                         the app's icon on the launcher is tapped
 //   open <url>                     the browser opens a link of the app (canonicspl://... sign-in callback)
 //   screen                         prints the screen again
