@@ -166,13 +166,6 @@ namespace FENLEDEX.Tests.Jobs
             return hits / (double)(((bitmap.Height + 3) / 4) * ((bitmap.Width + 3) / 4));
         }
 
-        /// <summary>Chooses the item of the preview's operation menu (as a tap on it does).</summary>
-        private void Choose(LayoutPreviewViewModel vm, string key)
-        {
-            StubHost.Invoke(() => vm.LayoutSettingDataSource.SelectOperationItem = vm.LayoutSettingDataSource.LayoutOperationItems.Single(i => i.ItemKey == key));
-            Phone.Settle();
-        }
-
         private static T Decoration<T>(LayoutPreviewViewModel vm) =>
             OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.DecorationItems.OfType<T>().SingleOrDefault());
 
@@ -223,11 +216,9 @@ namespace FENLEDEX.Tests.Jobs
             var menu = vm.LayoutSettingDataSource;
 
             // The operation menu of the preview: Filter, then black and white.
-            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "Filter"));
-            Phone.Settle();
+            Phone.Tap("Filter");
             Assert.Equal(OperationItemKey.FilterList, OnMain(() => menu.CurrentListKey));
-            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "BW"));
-            Phone.Settle();
+            Phone.Tap("BW");
 
             Assert.Equal("BW", OnMain(() => menu.PrintSettings.GetValue(FENLEDEX.Library.PrintCapabilities.AttributeKey.FilterType)));
             var source = Assert.IsType<LayoutStreamImageSource>(OnMain(() => vm.LayoutPreviewPageList.Items.Single().PreviewSource));
@@ -239,9 +230,8 @@ namespace FENLEDEX.Tests.Jobs
             BackToHome();
             menu = SharePhoto(Orange).LayoutSettingDataSource;
             Assert.Equal("BW", OnMain(() => menu.PrintSettings.GetValue(FENLEDEX.Library.PrintCapabilities.AttributeKey.FilterType)));
-            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "Filter"));
-            Phone.Settle();
-            StubHost.Invoke(() => menu.SelectOperationItem = menu.LayoutOperationItems.Single(i => i.ItemKey == "None"));
+            Phone.Tap("Filter");
+            Phone.Tap("None");
         }
 
         [Fact]
@@ -288,13 +278,14 @@ namespace FENLEDEX.Tests.Jobs
             var first = new PaintPolyline();
             var second = new PaintPolyline();
             var third = new PaintPolyline();
+            // A stroke drawn before the pen session started can't be undone in it.
+            Phone.Tap("Paint");
+            Phone.Tap("Pen");
+            StubHost.Invoke(() => strokes.Add(first));
+            Phone.Tap("OK");
+            Phone.Tap("Pen");
             StubHost.Invoke(() =>
             {
-                // A stroke drawn before the pen session started can't be undone in it.
-                vm.PaintSettingDataSource.SettingMode = PaintSettingMode.NomalPen;
-                strokes.Add(first);
-                vm.PaintSettingDataSource.SettingMode = PaintSettingMode.SelectItem;
-                vm.PaintSettingDataSource.SettingMode = PaintSettingMode.NomalPen;
                 strokes.Add(second);
                 strokes.Add(third);
             });
@@ -318,7 +309,7 @@ namespace FENLEDEX.Tests.Jobs
             // A new stroke drops what is left to redo.
             StubHost.Invoke(() => strokes.Add(new PaintPolyline()));
             Assert.False(vm.IsRedo);
-            StubHost.Invoke(() => vm.PaintSettingDataSource.SettingMode = PaintSettingMode.SelectItem);
+            Phone.Tap("OK");
         }
 
         [Fact]
@@ -349,13 +340,13 @@ namespace FENLEDEX.Tests.Jobs
 
             StubHost.Invoke(() => vm.NextPageCommand.Execute(null));
             Assert.Equal(1, OnMain(() => vm.CurrentPagePosition));
-            Choose(vm, "DeletePage");
+            Phone.Tap("DeletePage");
             Phone.Tap("Yes");
             Assert.Equal(before + 2, pages());
             Assert.Equal(before + 2, OnMain(() => PhotoSelectionService.Instance.SelectedPhotos.Count));
 
             // Add photos: the photo list again, one more chosen, back to the preview.
-            Choose(vm, "SelectPhotos");
+            Phone.Tap("SelectPhotos");
             Phone.Tap("Yes");
             WaitFor("page PhotoLocationSelectPage");
             Phone.Tap(LocalizeStrings.gl_PhotoLocation_Local);
@@ -381,7 +372,7 @@ namespace FENLEDEX.Tests.Jobs
             var form = OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage.ImageForms[0]);
             var plain = Printed(vm).GetPixel(400, 400);
             SelectPhoto(vm);
-            Choose(vm, "PhotoAdjust");
+            Phone.Tap("PhotoAdjust");
             var adjust = Assert.IsType<LayoutPhotoAdjustViewModel>(CurrentViewModel);
             StubHost.Invoke(() => adjust.BrightnessValue = 3);
             Phone.Tap("OK");
@@ -418,7 +409,7 @@ namespace FENLEDEX.Tests.Jobs
             var form = OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage.ImageForms[0]);
             SelectPhoto(vm);
             Assert.Equal(OperationItemKey.SelectedImageList, OnMain(() => vm.LayoutSettingDataSource.CurrentListKey));
-            Choose(vm, "Triming");
+            Phone.Tap("Triming");
             var trimming = Assert.IsType<LayoutTrimmingViewModel>(CurrentViewModel);
             var matrix = OnMain(() => form.Matrix);
             StubHost.Invoke(() => trimming.Rotate90Command.Execute(null));
@@ -437,15 +428,15 @@ namespace FENLEDEX.Tests.Jobs
             Assert.Subset(OnMain(() => menu.LayoutOperationItems.Select(i => i.ItemKey).ToHashSet()),
                 new[] { "Stamp", "Text", "Paint", "DeletePage", "Corner" }.ToHashSet());
 
-            Choose(vm, "Text");
-            StubHost.Invoke(() => vm.TextSettingDataSource.Text = "Hello");
+            Phone.Tap("Text");
+            Phone.Type(LocalizeStrings.gl_Setting_Text_Input_Placeholder, "Hello");
             Assert.Equal("Hello", Decoration<FENLEDEX.Models.Layout.Decoration.TextItem>(vm).Text);
 
             StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
-            Choose(vm, "Stamp");
+            Phone.Tap("Stamp");
             Assert.Equal(OperationItemKey.StampList, OnMain(() => menu.CurrentListKey));
             var chosen = OnMain(() => menu.StampItems.First());
-            StubHost.Invoke(() => menu.SelectStampOperationItem = chosen);
+            Phone.Tap("Image");
             var stamp = Decoration<FENLEDEX.Models.Layout.Decoration.StampItem>(vm);
             Assert.Equal(chosen.PreviewImageName, stamp.ImageName);
             Assert.NotNull(SKBitmap.Decode(stamp.LoadImage()));
@@ -464,26 +455,24 @@ namespace FENLEDEX.Tests.Jobs
             var vm = SharePhoto(picture);
             var plain = Printed(vm);
 
-            Choose(vm, "DateType");
-            Choose(vm, "Ymd");
+            Phone.Tap("DateType");
+            Phone.Tap("Ymd");
             // The date glyph pictures are blank placeholders: the date's text is what can be checked.
             Assert.Equal("2024/05/06", Decoration<DateItem>(vm).DateText);
-            Choose(vm, "None");
+            Phone.Tap("None");
 
             StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
-            Choose(vm, "Corner");
+            Phone.Tap("Corner");
             StubHost.Invoke(() => vm.CornerSettingDataSource.Corner = vm.CornerSettingDataSource.CornerMax);
             Assert.True(IsOrange(plain.GetPixel(2, 2)));
             Assert.False(IsOrange(Printed(vm).GetPixel(2, 2)), "the corner is not rounded");
             StubHost.Invoke(() => vm.CornerSettingDataSource.Corner = vm.CornerSettingDataSource.CornerMin);
 
             StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
-            Choose(vm, "Overcoat");
-            var coats = vm.OvercoatSettingDataSource;
-            StubHost.Invoke(() => coats.SelectOvercoatItem = coats.LayoutOvercoatItems.Single(i => i.ItemKey == "OVERCOAT_1"));
-            Phone.Settle();
+            Phone.Tap("Overcoat");
+            Phone.Tap("OVERCOAT_1");
             Assert.Equal(FENLEDEX.Library.PrintCapabilities.OvercoatType.OVERCOAT_1, Decoration<OvercoatItem>(vm).OvercoatType);
-            StubHost.Invoke(() => coats.SelectOvercoatItem = coats.LayoutOvercoatItems.Single(i => i.ItemKey == "None"));
+            StubHost.Invoke(() => vm.OvercoatSettingDataSource.SelectOvercoatItem = vm.OvercoatSettingDataSource.LayoutOvercoatItems.Single(i => i.ItemKey == "None"));
         }
     }
 }

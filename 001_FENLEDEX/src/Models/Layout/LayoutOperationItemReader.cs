@@ -83,6 +83,7 @@ namespace FENLEDEX.Models.Layout
                 {
                     ItemKey = ItemKey,
                     Caption = GetReflectionStaticString(typeof(Resources.Localize.LocalizeStrings), Caption),
+                    AutomationId = AutomationId,
                     ImageName = IconImageName,
                     HighlightImageName = HighlightIconImageName,
                     SelectedImageName = SelectedIconImageName,

@@ -5,7 +5,7 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
 {
     /// <summary>
     /// Horizontally scrolling row with one view per ItemsSource element, made from ItemTemplate
-    /// (a DataTemplateSelector works too). SelectedItem is kept for two-way binding.
+    /// (a DataTemplateSelector works too). A tap on an item's view makes it the SelectedItem (two-way).
     /// </summary>
     public class HorizontalItemView : ScrollView
     {
@@ -60,6 +60,11 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
                 Spacing = 0d
             };
             Content = _itemsLayout;
+            _itemsLayout.ChildAdded += (sender, e) =>
+            {
+                var view = (View)e.Element;
+                view.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => SelectedItem = view.BindingContext) });
+            };
         }
 
         private void UpdateItemTemplate(DataTemplate template)
