@@ -292,16 +292,13 @@ namespace FENLEDEX.Tests.Jobs
             Assert.True(vm.IsUndo);
             Assert.False(vm.IsRedo);
 
-            StubHost.Invoke(() =>
-            {
-                vm.OnUndoCommand.Execute(null);
-                vm.OnUndoCommand.Execute(null);
-            });
+            Phone.Tap("OnUndoCommand");
+            Phone.Tap("OnUndoCommand");
             Assert.Equal(new[] { first }, OnMain(() => strokes.ToArray()));
             Assert.False(vm.IsUndo);
             Assert.True(vm.IsRedo);
 
-            StubHost.Invoke(() => vm.OnRedoCommand.Execute(null));
+            Phone.Tap("OnRedoCommand");
             Assert.Equal(new[] { first, second }, OnMain(() => strokes.ToArray()));
             Assert.True(vm.IsUndo);
             Assert.True(vm.IsRedo);
@@ -338,7 +335,12 @@ namespace FENLEDEX.Tests.Jobs
             Func<int> pages = () => { Phone.Wait(0.5); return OnMain(() => vm.LayoutPreviewPageList.Items.Count); };
             Assert.Equal(before + 3, pages());
 
-            StubHost.Invoke(() => vm.NextPageCommand.Execute(null));
+            // Zoomed in, the preview takes the whole width and the page does not move.
+            Phone.Tap("ToggleZoomCommand");
+            Assert.Equal(3, OnMain(() => Xamarin.Forms.Grid.GetColumnSpan((Xamarin.Forms.Grid)NavigationService.Instance.CurrentPage.FindByName("previewArea"))));
+            Phone.Tap("NextPageCommand");
+            Phone.Tap("ToggleZoomCommand");
+            Phone.Tap("NextPageCommand");
             Assert.Equal(1, OnMain(() => vm.CurrentPagePosition));
             Phone.Tap("DeletePage");
             Phone.Tap("Yes");
@@ -355,6 +357,44 @@ namespace FENLEDEX.Tests.Jobs
             Phone.Tap("ctl_photoSelect_ok");
             WaitFor("page LayoutPreviewPage");
             Assert.Equal(before + 3, pages());
+        }
+
+        [Fact]
+        public void ReshuffleLaysThePageOutAgainAndUndoRedoStepThroughTheLayouts()
+        {
+            // The shuffle layout is a CP printer's tile.
+            var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
+            StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
+            try
+            {
+                var folder = Directory.CreateDirectory(Path.Combine(_phone.Root, "sdcard", "Pictures", "Mixed")).FullName;
+                File.Move(_phone.Photo(SKColors.Purple), Path.Combine(folder, "purple.jpg"));
+                Phone.Tap(LocalizeStrings.gl_Layout_Shuffle);
+                WaitFor("Auto correction");
+                Phone.Tap("OK");
+                Phone.Tap(LocalizeStrings.gl_PhotoLocation_Local);
+                Phone.Tap("Mixed");
+                Phone.Tap("Item 0");
+                Phone.Tap("ctl_photoSelect_ok");
+                WaitFor("page LayoutPreviewPage");
+                var vm = Assert.IsType<LayoutPreviewViewModel>(CurrentViewModel);
+                Func<LayoutPage> page = () => { Phone.Wait(0.5); return OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage); };
+                var first = page();
+
+                Phone.Tap("ctl_preview_select_reshuffle");
+                var second = page();
+                Assert.NotSame(first, second);
+                Phone.Tap("ReShuffleUndoCommand");
+                Assert.Same(first, page());
+                Phone.Tap("ReShuffleRedoCommand");
+                Assert.Same(second, page());
+            }
+            finally
+            {
+                // Home rebuilds its tiles for a printer type chosen while it shows.
+                BackToHome();
+                StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.QX10);
+            }
         }
 
         /// <summary>The photo on the page is tapped (the page view selects its photo item).</summary>
@@ -387,10 +427,10 @@ namespace FENLEDEX.Tests.Jobs
         [Fact]
         public void ShareMenuSavesThePageIntoThePhonesPictures()
         {
-            var vm = SharePhoto(Orange);
+            SharePhoto(Orange);
             var pictures = Path.Combine(_phone.Root, "sdcard", "Pictures");
             var before = Directory.GetFiles(pictures, "*.jpg", SearchOption.AllDirectories);
-            StubHost.Invoke(() => vm.ShareMenuCommand.Execute(null));
+            Phone.Tap("ctl_preview_export");
             WaitFor(LocalizeStrings.gl_Preview_Share_SaveImage);
             Phone.Tap(LocalizeStrings.gl_Preview_Share_SaveImage);
             Assert.Contains(LocalizeStrings.ms_Export_Complete, WaitFor(LocalizeStrings.ms_Export_Complete));
@@ -423,6 +463,7 @@ namespace FENLEDEX.Tests.Jobs
         public void TextAndStampChosenInTheMenuAreAddedToThePage()
         {
             var vm = SharePhoto(Orange);
+            var plain = Printed(vm).Bytes;
             var menu = vm.LayoutSettingDataSource;
             // The QX10's four tab papers give its menu the tools tied to the paper.
             Assert.Subset(OnMain(() => menu.LayoutOperationItems.Select(i => i.ItemKey).ToHashSet()),
@@ -431,6 +472,8 @@ namespace FENLEDEX.Tests.Jobs
             Phone.Tap("Text");
             Phone.Type(LocalizeStrings.gl_Setting_Text_Input_Placeholder, "Hello");
             Assert.Equal("Hello", Decoration<FENLEDEX.Models.Layout.Decoration.TextItem>(vm).Text);
+            var withText = Printed(vm).Bytes;
+            Assert.False(withText.SequenceEqual(plain), "the text is not printed");
 
             StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
             Phone.Tap("Stamp");
@@ -440,6 +483,7 @@ namespace FENLEDEX.Tests.Jobs
             var stamp = Decoration<FENLEDEX.Models.Layout.Decoration.StampItem>(vm);
             Assert.Equal(chosen.PreviewImageName, stamp.ImageName);
             Assert.NotNull(SKBitmap.Decode(stamp.LoadImage()));
+            Assert.False(Printed(vm).Bytes.SequenceEqual(withText), "the stamp is not printed");
         }
 
         [Fact]

@@ -136,6 +136,11 @@ namespace FENLEDEX.ViewModels.Pages
             {
                 CheckMaximumLayer(currentItem);
                 var stamp = new Models.Layout.Decoration.StampItem { ImageName = item.PreviewImageName };
+                // 用紙の中央に画像の大きさで置く (プレビューはページの表示倍率で)
+                using (var image = SkiaSharp.SKBitmap.Decode(stamp.LoadImage()))
+                {
+                    stamp.InitSizeFromOriginalSize(0, 0, image.Width, image.Height, currentItem.GetPaintItem().PreviewRetio);
+                }
                 currentItem.AddItem(stamp);
                 currentItem.SelectedDecorationItem = stamp;
                 return;
@@ -174,6 +179,9 @@ namespace FENLEDEX.ViewModels.Pages
                     {
                         CheckMaximumLayer(currentItem);
                         var textItem = new Models.Layout.Decoration.TextItem();
+                        // 用紙の中央に用紙の高さの 1/10 の文字で置く (幅は用紙まで。大きさは描いた文字に合わせて変わる)
+                        textItem.MaxWidth = (float)currentItem.DecorationAreaWidth;
+                        textItem.InitSizeFromOriginalSize(0, 0, 0, currentItem.LayoutPage.LayoutMap.PaperSize.Height / 10f, currentItem.GetPaintItem().PreviewRetio);
                         currentItem.AddItem(textItem);
                         currentItem.SelectedDecorationItem = textItem;
                         TextSettingDataSource.TextItem = textItem;

@@ -64,12 +64,12 @@ namespace FENLEDEX.Views.Pages
                 previewArea.ColumnSpacing = 0d;
                 previewArea.Margin = new Thickness(0d, 25d, 0d, 0d);
                 // In normal mode the preview covers rows 0-1 of the middle column. When
-                // IsFullScrean is set, the row span grows from 2 to 4 and the column span from 1
+                // IsZoom is set, the row span grows from 2 to 4 and the column span from 1
                 // to 3, so it covers rows 0-3 across the full width. The overlays and the spinner
                 // below carry matching row-span triggers so they stay over the same area.
                 previewArea.Triggers.Add(new DataTrigger(typeof(Grid))
                 {
-                    Binding = new Binding("IsFullScrean"),
+                    Binding = new Binding("IsZoom"),
                     Value = "true",
                     Setters =
                     {
@@ -198,7 +198,7 @@ namespace FENLEDEX.Views.Pages
                 decorationTapView.GestureRecognizers.Add(decorationTap);
                 decorationTapView.Triggers.Add(new DataTrigger(typeof(FENLEDEX.Views.Controls.Decoration.DecorationView))
                 {
-                    Binding = new Binding("IsFullScrean"),
+                    Binding = new Binding("IsZoom"),
                     Value = "true",
                     Setters =
                     {
@@ -231,7 +231,7 @@ namespace FENLEDEX.Views.Pages
                 decorationSelectView.SetValue(FENLEDEX.Views.Controls.Decoration.DecorationView.ViewIdentifierProperty, "DecorationSelectView");
                 decorationSelectView.Triggers.Add(new DataTrigger(typeof(FENLEDEX.Views.Controls.Decoration.DecorationView))
                 {
-                    Binding = new Binding("IsFullScrean"),
+                    Binding = new Binding("IsZoom"),
                     Value = "true",
                     Setters =
                     {
@@ -253,7 +253,7 @@ namespace FENLEDEX.Views.Pages
                 loadingLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsLoading", source: previewImage));
                 loadingLayout.Triggers.Add(new DataTrigger(typeof(StackLayout))
                 {
-                    Binding = new Binding("IsFullScrean"),
+                    Binding = new Binding("IsZoom"),
                     Value = "true",
                     Setters =
                     {
