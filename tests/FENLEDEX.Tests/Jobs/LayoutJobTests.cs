@@ -245,6 +245,7 @@ namespace FENLEDEX.Tests.Jobs
                 return source;
             });
             var kept = OnMain(() => qr.QrCodeItem.UrlString);
+            var plain = Printed(vm).Bytes;
 
             foreach (var address in new[] { "", "www.example.com", "ftp://example.com/a", "mailto:a@example.com" })
             {
@@ -268,6 +269,8 @@ namespace FENLEDEX.Tests.Jobs
                 Assert.DoesNotContain("dialog", Phone.Screen());
                 Assert.Equal(address, OnMain(() => qr.QrCodeItem.UrlString));
             }
+            // The page's QR code item is printed once it has an address.
+            Assert.False(Printed(vm).Bytes.SequenceEqual(plain), "the QR code is not printed");
         }
 
         [Fact]

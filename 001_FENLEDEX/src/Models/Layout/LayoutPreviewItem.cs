@@ -159,15 +159,15 @@ namespace FENLEDEX.Models.Layout
             set => SetProperty(ref _shadowHeight, value);
         }
 
-        private double _decorationAreaWidth;
-        public double DecorationAreaWidth
+        private float _decorationAreaWidth;
+        public float DecorationAreaWidth
         {
             get => _decorationAreaWidth;
             set => SetProperty(ref _decorationAreaWidth, value);
         }
 
-        private double _decorationAreaHeight;
-        public double DecorationAreaHeight
+        private float _decorationAreaHeight;
+        public float DecorationAreaHeight
         {
             get => _decorationAreaHeight;
             set => SetProperty(ref _decorationAreaHeight, value);

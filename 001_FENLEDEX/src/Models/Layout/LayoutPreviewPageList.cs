@@ -186,8 +186,8 @@ namespace FENLEDEX.Models.Layout
             double scale = limit.IsEmpty ? 1 : Math.Min(limit.Width / paper.Width, limit.Height / paper.Height);
             item.ShadowWidth = paper.Width * scale;
             item.ShadowHeight = paper.Height * scale;
-            item.DecorationAreaWidth = item.ShadowWidth;
-            item.DecorationAreaHeight = item.ShadowHeight;
+            item.DecorationAreaWidth = (float)item.ShadowWidth;
+            item.DecorationAreaHeight = (float)item.ShadowHeight;
             item.DecorationAreaTranslationX = 0;
             item.DecorationAreaTranslationY = 0;
             item.DisplayScale = 1.0;

@@ -15,7 +15,7 @@ namespace FENLEDEX.Models.Layout.DecorationItem
         /// <summary>
         /// Side of the QR picture [px].
         /// </summary>
-        private const int QrCodeImageSize = 512;
+        public const int QrCodeImageSize = 512;
 
         private readonly PrintAttributes _printAttributes;
         private string _urlString;

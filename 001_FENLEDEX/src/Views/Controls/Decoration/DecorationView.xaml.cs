@@ -15,15 +15,14 @@ namespace FENLEDEX.Views.Controls.Decoration
     public partial class DecorationView : ContentView
     {
         /// <summary>
-        /// Setting a list runs ItemsSourceChanged, which hooks the collection's change events and,
-        /// for a first list, builds one child view per item.
+        /// Setting a list runs ItemsSourceChanged, which hooks the collection's change events and
+        /// builds one child view per item in place of the former list's.
         /// </summary>
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(
             nameof(ItemsSource), typeof(IList), typeof(DecorationView),
             propertyChanged: (bindableObject, oldValue, newValue) =>
             {
                 ((DecorationView) bindableObject).ItemsSourceChanged(bindableObject, oldValue as IList, newValue as IList);
-                ((DecorationView) bindableObject).ItemsSource = (IList) newValue;
             });
 
         /// <summary>
@@ -94,6 +93,8 @@ namespace FENLEDEX.Views.Controls.Decoration
 
         public DataTemplate ItemTemplate { get; set; }
 
+        private int _generation;
+
         public DecorationView()
         {
             DebugLog.Verbose(this, "️Called Constructor");
@@ -111,18 +112,9 @@ namespace FENLEDEX.Views.Controls.Decoration
 
         private void ItemsSourceChanged(BindableObject bindable, IList oldValue, IList newValue)
         {
-            // At callback time this already holds newValue, so clearing the list does nothing
-            // here.
-            if (ItemsSource is null)
+            // Drop the handler registered under this view's identifier on the former list
+            if (oldValue is LayerObsevableCollection<ILayerModel> registeredCollection)
             {
-                return;
-            }
-
-            // Drop any handler registered under this view's identifier
-            if (newValue is LayerObsevableCollection<ILayerModel> registeredCollection)
-            {
-                // Removing first keeps one handler per identifier when the same collection is
-                // assigned again.
                 registeredCollection.RemoveCollectionChangeWithId(ViewIdentifier);
             }
 
@@ -132,21 +124,29 @@ namespace FENLEDEX.Views.Controls.Decoration
                 newNotifyCollection.AddCollectionChangeWithId(ViewIdentifier, NotifyCollection_CollectionChanged);
             }
 
-            // Insert new elements
-            if (oldValue is null)
+            // The views are made again on the main thread from the list as it is then, so the
+            // changes queued before that are left out (_generation).
+            Device.BeginInvokeOnMainThread(() =>
             {
-                foreach (object item in newValue)
+                _generation++;
+                Children.Clear();
+                foreach (object item in newValue ?? new object[0])
                 {
-                    AddNewItemView(item);
+                    InsertNewItemView(item, Children.Count);
                 }
-            }
+            });
         }
 
         private void NotifyCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
             // Every change to Children made in response to the event runs on the main thread.
+            var generation = _generation;
             Device.BeginInvokeOnMainThread(() =>
             {
+                if (generation != _generation)
+                {
+                    return;
+                }
                 if (args.Action == NotifyCollectionChangedAction.Move)
                 {
                     View item = Children[args.OldStartingIndex];
@@ -185,18 +185,6 @@ namespace FENLEDEX.Views.Controls.Decoration
                         Children.RemoveAt(args.OldStartingIndex);
                     }
                 }
-            });
-        }
-
-        private void AddNewItemView(object context)
-        {
-            var view = CreateNewItemView(context);
-            // Created here but added on the main thread; InsertNewItemView has no dispatch because
-            // it only runs inside the change handler's main-thread block.
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                SetLayoutOptions(view);
-                Children.Add(view);
             });
         }
 
