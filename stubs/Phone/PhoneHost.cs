@@ -606,7 +606,8 @@ namespace Phone
             if (gesture != null)
             {
                 var view = (View)element;
-                tap = enabled ? () => gesture.SendTapped(view) : (Action)null;
+                // A tap fires every tap gesture of the view, as Android does.
+                tap = enabled ? () => view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(g => g.SendTapped(view)) : (Action)null;
             }
             var node = new Node { Depth = depth, Kind = element.GetType().Name, Id = AutomationId(element), Tap = tap, Note = enabled ? null : "disabled", Element = element as VisualElement };
             switch (element)

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using FENLEDEX.Common.NavigationService;
 using FENLEDEX.Library.Layout;
+using FENLEDEX.Library.PrintCapabilities;
 using FENLEDEX.Models.Layout;
 using FENLEDEX.Models.Layout.DecorationItem;
 using FENLEDEX.Models.Layout.LayoutSettingItem;
@@ -39,7 +40,13 @@ namespace FENLEDEX.Tests.Jobs
                 "\"RecentDisplaySurveyVersion\": \"1\", \"PrinterType\": \"QX10\" }");
             PhoneHost.SetAddresses("127.0.0.1", "http://127.0.0.1:9");
             Phone.Start(Root);
+            TipsOff();
         }
+
+        /// <summary>Tips off, as after "don't show again" on each layout's tips.</summary>
+        public static void TipsOff() =>
+            StubHost.Invoke(() => Array.ForEach(new[] { LayoutCategory.Single, LayoutCategory.Nup, LayoutCategory.Bookmark, LayoutCategory.Shuffle,
+                LayoutCategory.Combination, LayoutCategory.IdPhoto, LayoutCategory.Seal, LayoutCategory.SquareSingle, LayoutCategory.SquareNup }, TipsList.SetTipsToDisable));
 
         /// <summary>A 1600 x 1200 photo of one colour, as the camera app would save it.</summary>
         public string Photo(SKColor color)
@@ -207,6 +214,33 @@ namespace FENLEDEX.Tests.Jobs
             var source = Assert.IsType<LayoutStreamImageSource>(item.PreviewSource);
             var page = Decode(source.Stream(CancellationToken.None).Result);
             Assert.True(Share(page, IsOrange) > 0.5, "the preview page does not show the photo");
+        }
+
+        /// <summary>App settings' "show tips" brings back the tips the preview shows, until "don't show again" is
+        /// checked on them (the second time round, after they were dismissed).</summary>
+        [Fact]
+        public void TipsShowOnThePreviewUntilDismissedAndComeBackFromTheAppSettings()
+        {
+            for (var round = 0; round < 2; round++)
+            {
+                Phone.Tap("imageViewRightIcon");
+                Phone.Tap(LocalizeStrings.gl_Menu_AppSetting);
+                Phone.Tap(LocalizeStrings.gl_Menu_Show_Tips);
+                Phone.Tap(LocalizeStrings.gl_OK);
+                BackToHome();
+                SharePhoto(Orange);
+                Assert.Contains("popup TipsPopup", WaitFor("popup TipsPopup"));
+                Phone.Tap("ic_preview_right_nml.png");
+                Phone.Tap(LocalizeStrings.gl_Tips_Check_NoTipsAgain);
+                Assert.Contains("ic_common_checkbox_on", Phone.Screen());
+                Phone.Tap(LocalizeStrings.gl_OK);
+                BackToHome();
+                SharePhoto(Orange);
+                Phone.Wait(1);
+                Assert.DoesNotContain("popup TipsPopup", Phone.Screen());
+                BackToHome();
+            }
+            QX10Phone.TipsOff();
         }
 
         [Fact]

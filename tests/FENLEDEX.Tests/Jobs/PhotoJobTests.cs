@@ -168,15 +168,15 @@ namespace FENLEDEX.Tests.Jobs
             return file;
         }
 
-        /// <summary>What the app keeps after a first launch with a QX10 (licence, survey, introduction done), so
-        /// it starts on Home.</summary>
+        /// <summary>What the app keeps after a first launch with a QX10 (licence, survey, introduction done, the
+        /// single layout's tips dismissed), so it starts on Home.</summary>
         private static void AfterFirstLaunch(string data)
         {
             var prefs = Path.Combine(data, "data", "shared_prefs");
             Directory.CreateDirectory(prefs);
             File.WriteAllText(Path.Combine(prefs, "Default.json"),
                 "{ \"RecentDisplayEulaVersion\": \"1\", \"AnalyticsAgreement\": \"Agree\", \"RecentLaunchVersion\": \"" + Xamarin.Essentials.AppInfo.VersionString + "\", " +
-                "\"RecentDisplaySurveyVersion\": \"1\", \"PrinterType\": \"QX10\" }");
+                "\"RecentDisplaySurveyVersion\": \"1\", \"PrinterType\": \"QX10\", " + PrintJobTests.TipsOff + " }");
         }
     }
 

@@ -491,7 +491,7 @@ namespace FENLEDEX.Tests.Jobs
         public void Print_from_the_preview_reaches_the_printer()
         {
             using (var printer = new PrinterStandIn("QX10"))
-            using (var phone = new PhoneProcess(printer.Address))
+            using (var phone = new PhoneProcess(printer.Address, prepare: WithTipsOff))
             {
                 phone.RegisterByQr("QX10", "SPLQR:1$QX10$A1B2C3$PWD");
                 phone.Do("tap OK");
@@ -509,6 +509,15 @@ namespace FENLEDEX.Tests.Jobs
                 }
                 Assert.Empty(phone.Errors());
             }
+        }
+
+        /// <summary>The QX10 single layout's tips dismissed ("don't show again"), as the app keeps it in its preferences.</summary>
+        internal const string TipsOff = "\"TipsDisabledLayoutList\": \"{\\\"SquareSingle\\\":[0,1]}\"";
+
+        private static void WithTipsOff(string data)
+        {
+            Directory.CreateDirectory(Path.Combine(data, "data", "shared_prefs"));
+            File.WriteAllText(Path.Combine(data, "data", "shared_prefs", "Default.json"), "{ " + TipsOff + " }");
         }
 
         /// <summary>A red photo shared from the gallery opens the preview; its print button is tapped.</summary>
@@ -532,7 +541,7 @@ namespace FENLEDEX.Tests.Jobs
         public void Print_with_history_off_keeps_no_history()
         {
             using (var printer = new PrinterStandIn("QX10"))
-            using (var phone = new PhoneProcess(printer.Address))
+            using (var phone = new PhoneProcess(printer.Address, prepare: WithTipsOff))
             {
                 phone.RegisterByQr("QX10", "SPLQR:1$QX10$A1B2C3$PWD");
                 phone.Do("tap OK");

@@ -176,7 +176,16 @@ namespace FENLEDEX.Models.Layout
                 {LayoutCategory.Layout5, new List<TipsType>() },
                 {LayoutCategory.Layout6, new List<TipsType>() },
                 {LayoutCategory.Layout7, new List<TipsType>() },
-                {LayoutCategory.Layout8, new List<TipsType>() }
+                {LayoutCategory.Layout8, new List<TipsType>() },
+                {LayoutCategory.Single, new List<TipsType>() },
+                {LayoutCategory.Nup, new List<TipsType>() },
+                {LayoutCategory.Bookmark, new List<TipsType>() },
+                {LayoutCategory.Shuffle, new List<TipsType>() },
+                {LayoutCategory.Combination, new List<TipsType>() },
+                {LayoutCategory.IdPhoto, new List<TipsType>() },
+                {LayoutCategory.Seal, new List<TipsType>() },
+                {LayoutCategory.SquareSingle, new List<TipsType>() },
+                {LayoutCategory.SquareNup, new List<TipsType>() }
             };
         }
     }

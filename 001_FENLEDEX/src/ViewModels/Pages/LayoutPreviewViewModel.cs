@@ -1067,8 +1067,8 @@ namespace FENLEDEX.ViewModels.Pages
                         // (Code of another program stood here: order, perspective and rack-book
                         // layouts that this app does not have.) The preview is rebuilt from the new
                         // selection on the main thread, as it changes UI-bound collections; its pages
-                        // are made anew (as OnAppResumeFromBackgroundAsync does for new photos).
-                        Device.BeginInvokeOnMainThread(() => UpdatePreview(true, true, true, true, false));
+                        // are made anew, and on the first appearing the tips are shown.
+                        _ = OnAppResumeFromBackgroundAsync(true, true);
                     }
                     else
                     {
