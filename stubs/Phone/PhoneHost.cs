@@ -477,7 +477,8 @@ namespace Phone
         {
             for (Element e = element; e != null && !(e is Page); e = e.Parent)
             {
-                if (e is VisualElement visual && visual.InputTransparent)
+                // A layout around the element lets touches through to its children only where it cascades.
+                if (e is VisualElement visual && visual.InputTransparent && (e == element || !(e is Layout layout) || layout.CascadeInputTransparent))
                 {
                     return false;
                 }

@@ -434,12 +434,11 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        /// <summary>The photo on the page is tapped (the page view selects its photo item).</summary>
+        /// <summary>The photo on the page is tapped (its slot on the preview selects its photo item).</summary>
         private void SelectPhoto(LayoutPreviewViewModel vm)
         {
-            StubHost.Invoke(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.SelectedDecorationItem =
-                new LayoutPhotoItem { Index = 1, LayoutPage = vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage });
-            Phone.Settle();
+            Phone.Tap("DraggableItemView");
+            Assert.Equal(1, OnMain(() => Assert.IsType<LayoutPhotoItem>(vm.LayoutPreviewPageList.CurrentLayoutPreview.SelectedDecorationItem).Index));
         }
 
         [Fact]

@@ -199,6 +199,26 @@ namespace FENLEDEX.Models.Layout
                 paint.MaxCanvasWidth = paint.ContentsWidth;
                 paint.MaxCanvasHeight = paint.ContentsHeight;
             }
+            // one photo slot over each section of the page (Index: the section's ImageIndex); the views are centred,
+            // so the shift runs from the paper's centre. Slots are kept across layouts, so the selection stays.
+            var photos = item.DecorationItems.OfType<LayoutPhotoItem>().ToList();
+            var sections = layoutMap.ImageSections ?? new LayoutImageSection[0];
+            for (var i = 0; i < sections.Count; i++)
+            {
+                var photo = i < photos.Count ? photos[i] : new LayoutPhotoItem { RemovePhotoCommand = item.RemovePhotoCommand };
+                var rect = sections[i].ClipRect;
+                photo.Index = sections[i].ImageIndex;
+                photo.LayoutPage = item.LayoutPage;
+                photo.InitSizeFromOriginalSize(rect.X + rect.Width / 2 - paper.Width / 2, rect.Y + rect.Height / 2 - paper.Height / 2, rect.Width, rect.Height, (float)scale);
+                if (i >= photos.Count)
+                {
+                    item.AddItem(photo);
+                }
+            }
+            foreach (var extra in photos.Skip(sections.Count))
+            {
+                item.DecorationItems.Remove(extra);
+            }
         }
 
         /// <summary>

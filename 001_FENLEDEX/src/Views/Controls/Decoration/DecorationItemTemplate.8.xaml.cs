@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace FENLEDEX.Views.Controls.Decoration
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DecorationItemTemplate : ResourceDictionary
     {
-        public DecorationItemTemplate()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each call builds a fresh view with its own name scope, so every templated item can
         /// register "BaseLayout" without clashing with others.

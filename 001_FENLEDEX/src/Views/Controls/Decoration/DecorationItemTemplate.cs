@@ -42,17 +42,17 @@ namespace FENLEDEX.Views.Controls.Decoration {
 				return label;
 			});
 			Add("TextItemTemplate", TextItemTemplate);
-			global::Xamarin.Forms.DataTemplate LayoutPhotoItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
-				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
-				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
-				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
-				return image;
-			});
+			// The photo slot lies over its section of the page (DecorationItemTemplate.8), so a tap on the photo selects it.
+			global::Xamarin.Forms.DataTemplate LayoutPhotoItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadPhotoItemTemplate);
 			Add("LayoutPhotoItemTemplate", LayoutPhotoItemTemplate);
 			global::Xamarin.Forms.DataTemplate PaintItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
 				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
 				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
 				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				// An item that can't be selected lets touches through to the photo under it (as the XAML templates do).
+				global::Xamarin.Forms.DataTrigger trigger = new global::Xamarin.Forms.DataTrigger(typeof(global::FFImageLoading.Forms.CachedImage)) {Binding = new global::Xamarin.Forms.Binding("CanSelect"), Value = false};
+				trigger.Setters.Add(new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.InputTransparentProperty, Value = true});
+				image.Triggers.Add(trigger);
 				return image;
 			});
 			Add("PaintItemTemplate", PaintItemTemplate);
@@ -83,6 +83,10 @@ namespace FENLEDEX.Views.Controls.Decoration {
 				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
 				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
 				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
+				// An item that can't be selected lets touches through to the photo under it (as the XAML templates do).
+				global::Xamarin.Forms.DataTrigger trigger = new global::Xamarin.Forms.DataTrigger(typeof(global::FFImageLoading.Forms.CachedImage)) {Binding = new global::Xamarin.Forms.Binding("CanSelect"), Value = false};
+				trigger.Setters.Add(new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.InputTransparentProperty, Value = true});
+				image.Triggers.Add(trigger);
 				return image;
 			});
 			Add("CornerItemTemplate", CornerItemTemplate);
