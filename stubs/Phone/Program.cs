@@ -2,9 +2,9 @@
 // is its screen, printing what is shown after each command read from standard input (or from a script file).
 //
 //   dotnet run --project stubs/Phone -- [--data <dir>] [--printer 127.0.0.1] [--servers http://127.0.0.1:8080] [--script <file>]
-//       [--locale en-US]
+//       [--locale en-US] [--tablet]
 // --data: the phone's storage (default ~/phone-data; the app's log goes to <data>/logcat.txt); --locale: the phone's
-// language and region. Exceptions that escape the app are shown as "error:" lines and written in full to stderr.
+// language and region; --tablet: a tablet's screen (1600 x 2560 px, 800 dp wide) in place of the phone's. Exceptions that escape the app are shown as "error:" lines and written in full to stderr.
 //
 // Commands, one a line ('#' starts a comment line):
 //   tap <AutomationId or text>     what a finger there touches: buttons, tap gestures, list items (select),
@@ -46,8 +46,13 @@ namespace Phone
                     case "--servers": servers = value; i++; break;
                     case "--script": script = value; i++; break;
                     case "--locale": locale = value; i++; break;
+                    case "--tablet":
+                        Android.StubHost.ScreenWidthPixels = 1600;
+                        Android.StubHost.ScreenHeightPixels = 2560;
+                        Android.StubHost.Density = 2f;
+                        break;
                     default:
-                        Console.Error.WriteLine("usage: Phone [--data <dir>] [--printer <address>] [--servers <http://host:port>] [--script <file>] [--locale en-US]");
+                        Console.Error.WriteLine("usage: Phone [--data <dir>] [--printer <address>] [--servers <http://host:port>] [--script <file>] [--locale en-US] [--tablet]");
                         return 2;
                 }
             }

@@ -496,6 +496,26 @@ namespace FENLEDEX.Tests.Jobs
         }
 
         [Fact]
+        public void SwapFromThePhotoPutsTheChosenPhotoInItsPlace()
+        {
+            var folder = Path.Combine(_phone.Root, "sdcard", "Pictures", "Swap");
+            Directory.CreateDirectory(folder);
+            File.Move(_phone.Photo(SKColors.Blue), Path.Combine(folder, "blue.jpg"));
+            var vm = SharePhoto(Orange);
+            SelectPhoto(vm);
+            Phone.Tap("SwapPhoto");
+            WaitFor("page PhotoLocationSelectPage");
+            Phone.Tap(LocalizeStrings.gl_PhotoLocation_Local);
+            Phone.Tap("Swap");
+            Phone.Tap("Item 0");
+            Phone.Tap("ctl_photoSelect_ok");
+            WaitFor("page LayoutPreviewPage");
+            Phone.Wait(1);
+            var source = Assert.IsType<LayoutStreamImageSource>(OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.PreviewSource));
+            Assert.True(Share(Decode(source.Stream(CancellationToken.None).Result), c => c.Blue > 200 && c.Red < 60) > 0.5, "the page does not show the chosen photo");
+        }
+
+        [Fact]
         public void TextAndStampChosenInTheMenuAreAddedToThePage()
         {
             var vm = SharePhoto(Orange);
