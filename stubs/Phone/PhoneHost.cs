@@ -218,7 +218,8 @@ namespace Phone
             Settle();
         }
 
-        /// <summary>Types text into the entry, editor or search bar with that AutomationId (or placeholder).</summary>
+        /// <summary>Types text into the entry, editor or search bar with that AutomationId (or placeholder); a
+        /// number into a slider moves it there.</summary>
         public void Type(string target, string text)
         {
             var type = OnScreen(target, n => n.Type, "takes no text");
@@ -650,6 +651,16 @@ namespace Phone
                 case CheckBox check:
                     node.Text = check.IsChecked ? "checked" : "unchecked";
                     node.Tap = enabled ? () => check.IsChecked = !check.IsChecked : (Action)null;
+                    break;
+                case Slider slider:
+                    // Typing a number moves the thumb there (a drag: started, the value, completed).
+                    node.Text = slider.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    node.Type = enabled ? t =>
+                    {
+                        ((ISliderController)slider).SendDragStarted();
+                        slider.Value = double.Parse(t, System.Globalization.CultureInfo.InvariantCulture);
+                        ((ISliderController)slider).SendDragCompleted();
+                    } : (Action<string>)null;
                     break;
                 case Picker picker:
                     node.Text = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null;

@@ -9,7 +9,8 @@
 // Commands, one a line ('#' starts a comment line):
 //   tap <AutomationId or text>     what a finger there touches: buttons, tap gestures, list items (select),
 //                                  switches (toggle), dialog buttons; also by the listed kind ("tap Item 3")
-//   type <AutomationId> <text>     into an entry, editor, search bar (a picker: chooses that item); a target
+//   type <AutomationId> <text>     into an entry, editor, search bar (a picker: chooses that item; a slider:
+//                                  moves to that number, "type Slider 3" for the first one); a target
 //                                  with spaces (a placeholder) is quoted: type "Printer ID" ABC123
 //   back                           the Back key
 //   wait <seconds>                 lets the app run on

@@ -271,40 +271,41 @@ namespace FENLEDEX.Tests.Jobs
         [Fact]
         public void QrCodeTakesOnlyHttpAndHttpsAddresses()
         {
-            var vm = SharePhoto(Orange);
-            var qr = OnMain(() =>
+            // The QR code tool is on the menu of a CP printer's papers.
+            var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
+            StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
+            try
             {
-                var source = vm.QrCodeSettingDataSource;
-                source.QrCodeItem = new QrCodeItem(new PrintAttributes(vm.LayoutSettingDataSource.PrintSettings.Attributes));
-                return source;
-            });
-            var kept = OnMain(() => qr.QrCodeItem.UrlString);
-            var plain = Printed(vm).Bytes;
-
-            foreach (var address in new[] { "", "www.example.com", "ftp://example.com/a", "mailto:a@example.com" })
-            {
-                StubHost.Invoke(() =>
+                var vm = SharePhoto(Orange);
+                var plain = Printed(vm).Bytes;
+                Phone.Tap("QrCode");
+                var qr = Decoration<QrCodeItem>(vm);
+                foreach (var address in new[] { "", "www.example.com", "ftp://example.com/a", "mailto:a@example.com" })
                 {
-                    qr.UrlText = address;
-                    qr.OnUrlEditOkCommand.Execute(null);
-                });
-                Assert.Contains("dialog", WaitFor("dialog"));
-                Phone.Tap("OK");
-                Assert.Equal(kept, OnMain(() => qr.QrCodeItem.UrlString));
-            }
-            foreach (var address in new[] { "http://example.com/a", "https://example.com/b?c=d" })
-            {
-                StubHost.Invoke(() =>
+                    Phone.Type(LocalizeStrings.gl_Setting_QRCode_Edit_URL_Enter_Here, address);
+                    Phone.Tap("OK");
+                    Assert.Contains(LocalizeStrings.ms_QRCode_Edit_Error_Invalid_URL, WaitFor("dialog"));
+                    Phone.Tap("OK");
+                    Assert.Equal(string.Empty, OnMain(() => qr.UrlString));
+                }
+                foreach (var address in new[] { "http://example.com/a", "https://example.com/b?c=d" })
                 {
-                    qr.UrlText = address;
-                    qr.OnUrlEditOkCommand.Execute(null);
-                });
-                Phone.Settle();
-                Assert.DoesNotContain("dialog", Phone.Screen());
-                Assert.Equal(address, OnMain(() => qr.QrCodeItem.UrlString));
+                    Phone.Type(LocalizeStrings.gl_Setting_QRCode_Edit_URL_Enter_Here, address);
+                    Phone.Tap("OK");
+                    Assert.DoesNotContain("dialog", Phone.Screen());
+                    Assert.Equal(address, OnMain(() => qr.UrlString));
+                    // The QR code's settings: its address is edited again.
+                    Phone.Tap("UrlInput");
+                }
+                Phone.Tap("Cancel");
+                // The page's QR code item is printed once it has an address.
+                Assert.False(Printed(vm).Bytes.SequenceEqual(plain), "the QR code is not printed");
             }
-            // The page's QR code item is printed once it has an address.
-            Assert.False(Printed(vm).Bytes.SequenceEqual(plain), "the QR code is not printed");
+            finally
+            {
+                BackToHome();
+                StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.QX10);
+            }
         }
 
         [Fact]
@@ -449,8 +450,9 @@ namespace FENLEDEX.Tests.Jobs
             var plain = Printed(vm).GetPixel(400, 400);
             SelectPhoto(vm);
             Phone.Tap("PhotoAdjust");
-            var adjust = Assert.IsType<LayoutPhotoAdjustViewModel>(CurrentViewModel);
-            StubHost.Invoke(() => adjust.BrightnessValue = 3);
+            Assert.IsType<LayoutPhotoAdjustViewModel>(CurrentViewModel);
+            // The first slider is the brightness.
+            Phone.Type("Slider", "3");
             Phone.Tap("OK");
             Phone.Wait(1);
             Assert.Contains("page LayoutPreviewPage", Phone.Screen());
@@ -486,11 +488,10 @@ namespace FENLEDEX.Tests.Jobs
             SelectPhoto(vm);
             Assert.Equal(OperationItemKey.SelectedImageList, OnMain(() => vm.LayoutSettingDataSource.CurrentListKey));
             Phone.Tap("Triming");
-            var trimming = Assert.IsType<LayoutTrimmingViewModel>(CurrentViewModel);
+            Assert.IsType<LayoutTrimmingViewModel>(CurrentViewModel);
             var matrix = OnMain(() => form.Matrix);
-            StubHost.Invoke(() => trimming.Rotate90Command.Execute(null));
-            StubHost.Invoke(() => trimming.DoneCommand.Execute(null));
-            Phone.Settle();
+            Phone.Tap(LocalizeStrings.gl_Trimming_Image_Rotation90);
+            Phone.Tap("OK");
             Assert.Same(vm, CurrentViewModel);
             Assert.NotSame(matrix, OnMain(() => form.Matrix));
         }
@@ -563,10 +564,10 @@ namespace FENLEDEX.Tests.Jobs
 
             StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
             Phone.Tap("Corner");
-            StubHost.Invoke(() => vm.CornerSettingDataSource.Corner = vm.CornerSettingDataSource.CornerMax);
+            Phone.Type("Slider", OnMain(() => vm.CornerSettingDataSource.CornerMax).ToString(System.Globalization.CultureInfo.InvariantCulture));
             Assert.True(IsOrange(plain.GetPixel(2, 2)));
             Assert.False(IsOrange(Printed(vm).GetPixel(2, 2)), "the corner is not rounded");
-            StubHost.Invoke(() => vm.CornerSettingDataSource.Corner = vm.CornerSettingDataSource.CornerMin);
+            Phone.Type("Slider", OnMain(() => vm.CornerSettingDataSource.CornerMin).ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
             Phone.Tap("Overcoat");

@@ -208,7 +208,15 @@ namespace FENLEDEX.ViewModels.Pages
                     PaintSettingDataSource.IsPaintEdit = true;
                     break;
                 case OperationItemKey.QrCode:
-                    QrCodeSettingDataSource.IsEditQrCode = true;
+                    // The page's QR code is edited; without one, URL input starts (the SettingMode handler adds the item).
+                    if (currentItem.GetQrCodeItem() is QrCodeItem pageQrCode)
+                    {
+                        QrCodeSettingDataSource.QrCodeItem = pageQrCode;
+                    }
+                    else
+                    {
+                        QrCodeSettingDataSource.SettingMode = QrCodeSettingMode.UrlInput;
+                    }
                     break;
                 case OperationItemKey.Corner:
                     CornerSettingDataSource.IsEditing = true;
