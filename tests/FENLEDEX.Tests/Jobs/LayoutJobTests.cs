@@ -308,6 +308,33 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
+        /// <summary>Border off lays the page out again with the photo over the whole paper (another layout of the
+        /// library's data), on a CP printer's postcard.</summary>
+        [Fact]
+        public void BorderOffChosenInTheMenuPrintsThePhotoToTheEdges()
+        {
+            var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
+            StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
+            try
+            {
+                var vm = SharePhoto(Orange);
+                Phone.Tap("Borderless");
+                Phone.Tap("False");
+                // The page is laid out again off the main thread.
+                Phone.Wait(1);
+                Assert.False(IsOrange(Printed(vm).GetPixel(616, 20)), "a border is expected");
+                Phone.Tap("True");
+                Phone.Wait(1);
+                Assert.True(IsOrange(Printed(vm).GetPixel(616, 20)), "the photo does not reach the edge");
+                Phone.Tap("False");
+            }
+            finally
+            {
+                BackToHome();
+                StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.QX10);
+            }
+        }
+
         [Fact]
         public void PaintUndoRedoTakesBackOnlyTheStrokesOfThisPenSession()
         {
