@@ -48,13 +48,21 @@ namespace FENLEDEX.Tests.Jobs
             StubHost.Invoke(() => Array.ForEach(new[] { LayoutCategory.Single, LayoutCategory.Nup, LayoutCategory.Bookmark, LayoutCategory.Shuffle,
                 LayoutCategory.Combination, LayoutCategory.IdPhoto, LayoutCategory.Seal, LayoutCategory.SquareSingle, LayoutCategory.SquareNup }, TipsList.SetTipsToDisable));
 
-        /// <summary>A 1600 x 1200 photo of one colour, as the camera app would save it.</summary>
-        public string Photo(SKColor color)
+        /// <summary>A 1600 x 1200 photo of one colour (or bottom's below the middle), as the camera app would save it.</summary>
+        public string Photo(SKColor color, SKColor? bottom = null)
         {
-            var path = Path.Combine(Root, "photo-" + color.ToString().TrimStart('#') + ".jpg");
+            var path = Path.Combine(Root, "photo-" + color.ToString().TrimStart('#') + bottom?.ToString().TrimStart('#') + ".jpg");
             using (var bitmap = new SKBitmap(1600, 1200))
             {
                 bitmap.Erase(color);
+                if (bottom != null)
+                {
+                    using (var canvas = new SKCanvas(bitmap))
+                    {
+                        canvas.ClipRect(SKRect.Create(0, 600, 1600, 600));
+                        canvas.Clear(bottom.Value);
+                    }
+                }
                 using (var file = File.Create(path))
                 {
                     bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 95);
@@ -508,19 +516,22 @@ namespace FENLEDEX.Tests.Jobs
         }
 
         [Fact]
-        public void TrimmingOpenedFromThePhotoHandsItsMatrixBack()
+        public void TrimmingOpenedFromThePhotoTurnsItOnThePage()
         {
-            var vm = SharePhoto(Orange);
-            var form = OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage.ImageForms[0]);
+            // Orange above, blue below: the left side of the page shows both before the turn, one after it.
+            var vm = SharePhoto(_phone.Photo(Orange, SKColors.Blue));
+            var page = Printed(vm);
+            Assert.NotEqual(IsOrange(page.GetPixel(page.Width / 4, page.Height / 4)), IsOrange(page.GetPixel(page.Width / 4, page.Height * 3 / 4)));
             SelectPhoto(vm);
             Assert.Equal(OperationItemKey.SelectedImageList, OnMain(() => vm.LayoutSettingDataSource.CurrentListKey));
             Phone.Tap("Triming");
             Assert.IsType<LayoutTrimmingViewModel>(CurrentViewModel);
-            var matrix = OnMain(() => form.Matrix);
             Phone.Tap(LocalizeStrings.gl_Trimming_Image_Rotation90);
             Phone.Tap("OK");
             Assert.Same(vm, CurrentViewModel);
-            Assert.NotSame(matrix, OnMain(() => form.Matrix));
+            page = Printed(vm);
+            Assert.Equal(IsOrange(page.GetPixel(page.Width / 4, page.Height / 4)), IsOrange(page.GetPixel(page.Width / 4, page.Height * 3 / 4)));
+            Assert.NotEqual(IsOrange(page.GetPixel(page.Width / 4, page.Height / 2)), IsOrange(page.GetPixel(page.Width * 3 / 4, page.Height / 2)));
         }
 
         [Fact]

@@ -8,27 +8,33 @@ using Rectangle = Xamarin.Forms.Rectangle;
 namespace FENLEDEX.Views.Controls
 {
     /// <summary>
-    /// Shows the photo of BaseImageForm for trimming: the bitmap is drawn into BitmapRect through
-    /// Matrix. Scale, Rotation and Translation are the trimming values of the image (not of this
-    /// view) and are kept in two-way bindings with the view model.
+    /// Shows the photo of BaseImageForm for trimming: the bitmap is drawn into BitmapRect (the image's
+    /// rectangle, DefaultImageRect) through Matrix. Scale, Rotation and Translation are the trimming values
+    /// of the image (not of this view) and are kept in two-way bindings with the view model; a change of
+    /// one makes Matrix again: scale and rotation about the bitmap's centre, then the translation.
     /// </summary>
     public class TouchManipulationView : SKCanvasView
     {
         public static readonly BindableProperty DefaultImageRectProperty =
-            BindableProperty.Create(nameof(DefaultImageRect), typeof(Rectangle), typeof(TouchManipulationView), Rectangle.Zero, propertyChanged: Redraw);
+            BindableProperty.Create(nameof(DefaultImageRect), typeof(Rectangle), typeof(TouchManipulationView), Rectangle.Zero,
+                propertyChanged: (bindable, oldValue, newValue) =>
+                {
+                    var rect = (Rectangle)newValue;
+                    ((TouchManipulationView)bindable).BitmapRect = new SKRect((float)rect.Left, (float)rect.Top, (float)rect.Right, (float)rect.Bottom);
+                });
 
         public static readonly BindableProperty BaseImageFormProperty =
             BindableProperty.Create(nameof(BaseImageForm), typeof(ImageForm), typeof(TouchManipulationView), null,
                 propertyChanged: (bindable, oldValue, newValue) => ((TouchManipulationView)bindable).LoadBitmap());
 
         public static new readonly BindableProperty ScaleProperty =
-            BindableProperty.Create(nameof(Scale), typeof(float), typeof(TouchManipulationView), 1f, BindingMode.TwoWay, propertyChanged: Redraw);
+            BindableProperty.Create(nameof(Scale), typeof(float), typeof(TouchManipulationView), 1f, BindingMode.TwoWay, propertyChanged: UpdateMatrix);
 
         public static new readonly BindableProperty RotationProperty =
-            BindableProperty.Create(nameof(Rotation), typeof(float), typeof(TouchManipulationView), 0f, BindingMode.TwoWay, propertyChanged: Redraw);
+            BindableProperty.Create(nameof(Rotation), typeof(float), typeof(TouchManipulationView), 0f, BindingMode.TwoWay, propertyChanged: UpdateMatrix);
 
         public static readonly BindableProperty TranslationProperty =
-            BindableProperty.Create(nameof(Translation), typeof(PointF), typeof(TouchManipulationView), PointF.Empty, BindingMode.TwoWay, propertyChanged: Redraw);
+            BindableProperty.Create(nameof(Translation), typeof(PointF), typeof(TouchManipulationView), PointF.Empty, BindingMode.TwoWay, propertyChanged: UpdateMatrix);
 
         public static readonly BindableProperty MatrixProperty =
             BindableProperty.Create(nameof(Matrix), typeof(SKMatrix), typeof(TouchManipulationView), SKMatrix.CreateIdentity(), BindingMode.TwoWay, propertyChanged: Redraw);
@@ -58,6 +64,16 @@ namespace FENLEDEX.Views.Controls
         private static void Redraw(BindableObject bindable, object oldValue, object newValue)
         {
             ((SKCanvasView)bindable).InvalidateSurface();
+        }
+
+        private static void UpdateMatrix(BindableObject bindable, object oldValue, object newValue)
+        {
+            var view = (TouchManipulationView)bindable;
+            var centerX = view.BitmapRect.MidX;
+            var centerY = view.BitmapRect.MidY;
+            view.Matrix = SKMatrix.CreateScale(view.Scale, view.Scale, centerX, centerY)
+                .PostConcat(SKMatrix.CreateRotationDegrees(view.Rotation, centerX, centerY))
+                .PostConcat(SKMatrix.CreateTranslation(view.Translation.X, view.Translation.Y));
         }
 
         private void LoadBitmap()
