@@ -189,6 +189,12 @@ namespace Phone
                     var parts = quoted > 0 ? new[] { arg.Substring(1, quoted - 1), arg.Substring(quoted + 1).Trim() } : arg.Split(' ', 2);
                     Type(parts[0], parts.Length > 1 ? parts[1] : string.Empty);
                     break;
+                case "drag":
+                    // drag <target> x,y x,y ...: the points are fractions of the element's width and height
+                    var points = arg.Split(' ').Reverse().TakeWhile(w => w.Contains(',')).Reverse().ToList();
+                    Drag(arg.Substring(0, arg.Length - string.Join(" ", points).Length).Trim().Trim('"'), points.Select(w => w.Split(','))
+                        .Select(xy => new Point(double.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture))).ToArray());
+                    break;
                 case "back": Back(); break;
                 case "wait":
                     if (!double.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var seconds))
@@ -224,6 +230,33 @@ namespace Phone
         {
             var type = OnScreen(target, n => n.Type, "takes no text");
             OnMain(() => AsTheApp(() => type(text)));
+            Settle();
+        }
+
+        /// <summary>A finger is put down on the element at the first point (fractions of its width and height), moved
+        /// through the others and lifted there: the element's touch-tracking effect (an effect with OnTouchAction(Element,
+        /// TouchActionEventArgs), which the app's platform code would call) gets Pressed, Moved and Released.</summary>
+        public void Drag(string target, params Point[] points)
+        {
+            var drag = OnScreen<Action<Point[]>>(target, n =>
+            {
+                var effect = n.Element?.Effects.FirstOrDefault(e => e.GetType().GetMethod("OnTouchAction") != null);
+                return effect == null || !Touchable(n.Element) ? null : (Action<Point[]>)(at =>
+                {
+                    var touch = effect.GetType().GetMethod("OnTouchAction");
+                    var args = touch.GetParameters()[1].ParameterType;
+                    var types = Enum.GetValues(args.GetConstructors()[0].GetParameters()[1].ParameterType).Cast<object>().ToDictionary(t => t.ToString());
+                    // Pressed at the first point, Moved to each of the others, Released at the last.
+                    for (var i = 0; i <= at.Length; i++)
+                    {
+                        var point = at[Math.Min(i, at.Length - 1)];
+                        var type = types[i == 0 ? "Pressed" : i == at.Length ? "Released" : "Moved"];
+                        var location = new Point(point.X * n.Element.Width, point.Y * n.Element.Height);
+                        touch.Invoke(effect, new object[] { n.Element, Activator.CreateInstance(args, 1L, type, location, i < at.Length) });
+                    }
+                });
+            }, "takes no drag");
+            OnMain(() => AsTheApp(() => drag(points)));
             Settle();
         }
 

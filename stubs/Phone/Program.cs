@@ -12,6 +12,8 @@
 //   type <AutomationId> <text>     into an entry, editor, search bar (a picker: chooses that item; a slider:
 //                                  moves to that number, "type Slider 3" for the first one); a target
 //                                  with spaces (a placeholder) is quoted: type "Printer ID" ABC123
+//   drag <target> x,y x,y ...      a finger drawn over the element (a paint layer: "drag SkiaPaintView 0.2,0.5
+//                                  0.8,0.5"); the points are fractions of its width and height
 //   back                           the Back key
 //   wait <seconds>                 lets the app run on
 //   share <picture file>           another app shares the picture with the app (ACTION_SEND)

@@ -1,5 +1,6 @@
 // Stand-in for SkiaSharp.Views.Forms.SKCanvasView (SkiaSharp.Views.Forms package): a view whose drawing
-// is painted into a real SKSurface of its size, one pixel per unit (no scaling). Painting is
+// is painted into a real SKSurface of its size in the screen's pixels (its units times the screen's density,
+// Device.Info's pixel size over its scaled size; 1 without a screen). Painting is
 // synchronous: InvalidateSurface and each new size paint at once on the calling thread. The surface is
 // kept between paints, as the platform keeps its bitmap.
 using System;
@@ -15,7 +16,7 @@ namespace SkiaSharp.Views.Forms
 
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
-        /// <summary>The pixel size of the surface: Width by Height, rounded; empty before layout.</summary>
+        /// <summary>The pixel size of the surface: Width by Height in pixels, rounded; empty before layout.</summary>
         public SKSize CanvasSize
         {
             get
@@ -58,8 +59,17 @@ namespace SkiaSharp.Views.Forms
 
         private SKImageInfo CanvasInfo()
         {
-            var width = Width > 0 ? (int)Math.Round(Width) : 0;
-            var height = Height > 0 ? (int)Math.Round(Height) : 0;
+            double density = 1;
+            try
+            {
+                density = Device.Info.PixelScreenSize.Width / Device.Info.ScaledScreenSize.Width;
+            }
+            catch (InvalidOperationException)
+            {
+                // no screen (Forms not started)
+            }
+            var width = Width > 0 ? (int)Math.Round(Width * density) : 0;
+            var height = Height > 0 ? (int)Math.Round(Height * density) : 0;
             return new SKImageInfo(width, height, SKImageInfo.PlatformColorType, SKAlphaType.Premul);
         }
     }

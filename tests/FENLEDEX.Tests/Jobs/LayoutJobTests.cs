@@ -347,21 +347,19 @@ namespace FENLEDEX.Tests.Jobs
         public void PaintUndoRedoTakesBackOnlyTheStrokesOfThisPenSession()
         {
             var vm = SharePhoto(Orange);
+            var plain = Printed(vm).Bytes;
             var strokes = OnMain(() => vm.PaintSettingDataSource.PaintItem.Polylines);
-            var first = new PaintPolyline();
-            var second = new PaintPolyline();
-            var third = new PaintPolyline();
+            Action stroke = () => Phone.Drag("SkiaPaintView", new Xamarin.Forms.Point(0.2, 0.3), new Xamarin.Forms.Point(0.5, 0.4), new Xamarin.Forms.Point(0.8, 0.3));
             // A stroke drawn before the pen session started can't be undone in it.
             Phone.Tap("Paint");
             Phone.Tap("Pen");
-            StubHost.Invoke(() => strokes.Add(first));
+            stroke();
             Phone.Tap("OK");
+            var first = Assert.Single(OnMain(() => strokes.ToArray()));
+            Assert.False(Printed(vm).Bytes.SequenceEqual(plain), "the stroke is not printed");
             Phone.Tap("Pen");
-            StubHost.Invoke(() =>
-            {
-                strokes.Add(second);
-                strokes.Add(third);
-            });
+            stroke();
+            stroke();
             Assert.True(vm.IsUndo);
             Assert.False(vm.IsRedo);
 
@@ -372,12 +370,12 @@ namespace FENLEDEX.Tests.Jobs
             Assert.True(vm.IsRedo);
 
             Phone.Tap("OnRedoCommand");
-            Assert.Equal(new[] { first, second }, OnMain(() => strokes.ToArray()));
+            Assert.Equal(2, OnMain(() => strokes.Count));
             Assert.True(vm.IsUndo);
             Assert.True(vm.IsRedo);
 
             // A new stroke drops what is left to redo.
-            StubHost.Invoke(() => strokes.Add(new PaintPolyline()));
+            stroke();
             Assert.False(vm.IsRedo);
             Phone.Tap("OK");
         }

@@ -45,15 +45,32 @@ namespace FENLEDEX.Views.Controls.Decoration {
 			// The photo slot lies over its section of the page (DecorationItemTemplate.8), so a tap on the photo selects it.
 			global::Xamarin.Forms.DataTemplate LayoutPhotoItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadPhotoItemTemplate);
 			Add("LayoutPhotoItemTemplate", LayoutPhotoItemTemplate);
+			// The paint layer takes the pen's strokes while a pen is chosen (the XAML's "Painting" template).
 			global::Xamarin.Forms.DataTemplate PaintItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
-				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
-				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
-				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
-				// An item that can't be selected lets touches through to the photo under it (as the XAML templates do).
-				global::Xamarin.Forms.DataTrigger trigger = new global::Xamarin.Forms.DataTrigger(typeof(global::FFImageLoading.Forms.CachedImage)) {Binding = new global::Xamarin.Forms.Binding("CanSelect"), Value = false};
-				trigger.Setters.Add(new global::Xamarin.Forms.Setter {Property = global::Xamarin.Forms.VisualElement.InputTransparentProperty, Value = true});
-				image.Triggers.Add(trigger);
-				return image;
+				global::FENLEDEX.Views.Controls.SkiaPaintView paintView = new global::FENLEDEX.Views.Controls.SkiaPaintView {IsTouchEnabled = true, BackgroundColor = global::Xamarin.Forms.Color.Transparent, HorizontalOptions = global::Xamarin.Forms.LayoutOptions.FillAndExpand, VerticalOptions = global::Xamarin.Forms.LayoutOptions.FillAndExpand};
+				paintView.SetBinding(global::Xamarin.Forms.VisualElement.WidthRequestProperty, new global::Xamarin.Forms.Binding("ContentsWidth", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::Xamarin.Forms.VisualElement.HeightRequestProperty, new global::Xamarin.Forms.Binding("ContentsHeight", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::FENLEDEX.Views.Controls.SkiaPaintView.LineWidthProperty, new global::Xamarin.Forms.Binding("PenSize", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::FENLEDEX.Views.Controls.SkiaPaintView.LineColorProperty, new global::Xamarin.Forms.Binding("CurrentColor", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::FENLEDEX.Views.Controls.SkiaPaintView.CompletedPolylinesProperty, new global::Xamarin.Forms.Binding("Polylines", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::FENLEDEX.Views.Controls.SkiaPaintView.ScaleFactorProperty, new global::Xamarin.Forms.Binding("Scale", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::FENLEDEX.Views.Controls.SkiaPaintView.MaxCanvasWidthProperty, new global::Xamarin.Forms.Binding("MaxCanvasWidth", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::FENLEDEX.Views.Controls.SkiaPaintView.MaxCanvasHeightProperty, new global::Xamarin.Forms.Binding("MaxCanvasHeight", global::Xamarin.Forms.BindingMode.OneWay));
+				paintView.SetBinding(global::FENLEDEX.Views.Controls.SkiaPaintView.PaintModeProperty, new global::Xamarin.Forms.Binding("PaintMode", global::Xamarin.Forms.BindingMode.OneWay));
+				// Each pen sets blur and eraser; with no pen the layer lets touches through.
+				foreach (var (mode, blur, eraser) in new[] {
+					(global::FENLEDEX.Models.Layout.DecorationItem.PaintMode.NomalPen, false, false),
+					(global::FENLEDEX.Models.Layout.DecorationItem.PaintMode.BurredPen, true, false),
+					(global::FENLEDEX.Models.Layout.DecorationItem.PaintMode.EraserPen, false, true) }) {
+					global::Xamarin.Forms.DataTrigger trigger = new global::Xamarin.Forms.DataTrigger(typeof(global::FENLEDEX.Views.Controls.SkiaPaintView)) {Binding = new global::Xamarin.Forms.Binding("PaintMode", global::Xamarin.Forms.BindingMode.OneWay), Value = mode};
+					trigger.Setters.Add(new global::Xamarin.Forms.Setter {Property = global::FENLEDEX.Views.Controls.SkiaPaintView.IsBlurEnabledProperty, Value = blur});
+					trigger.Setters.Add(new global::Xamarin.Forms.Setter {Property = global::FENLEDEX.Views.Controls.SkiaPaintView.IsEraserEnabledProperty, Value = eraser});
+					paintView.Triggers.Add(trigger);
+				}
+				global::Xamarin.Forms.DataTrigger noPen = new global::Xamarin.Forms.DataTrigger(typeof(global::FENLEDEX.Views.Controls.SkiaPaintView)) {Binding = new global::Xamarin.Forms.Binding("PaintMode", global::Xamarin.Forms.BindingMode.OneWay), Value = global::FENLEDEX.Models.Layout.DecorationItem.PaintMode.None};
+				noPen.Setters.Add(new global::Xamarin.Forms.Setter {Property = global::FENLEDEX.Views.Controls.SkiaPaintView.IsTouchEnabledProperty, Value = false});
+				paintView.Triggers.Add(noPen);
+				return paintView;
 			});
 			Add("PaintItemTemplate", PaintItemTemplate);
 			global::Xamarin.Forms.DataTemplate StaticItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
