@@ -90,6 +90,8 @@ namespace FENLEDEX.Tests.Jobs
                 phone.Do("tap Square single");
                 phone.Do("tap OK");
                 phone.Do("tap " + LocalizeStrings.gl_PhotoLocation_Use_WebService);
+                // The services are fetched behind a progress dialog.
+                phone.WaitFor(new[] { "Photo service 0009" }, 15);
                 phone.Do("tap Photo service 0009");
                 Assert.Contains("page EulaPage \"" + LocalizeStrings.gl_WebService_Terms_Title + "\"", phone.Screen);
                 phone.Do("tap ctl_eula_agree");
