@@ -317,24 +317,33 @@ namespace FENLEDEX.Tests.Jobs
         }
 
         /// <summary>Border off lays the page out again with the photo over the whole paper (another layout of the
-        /// library's data), on a CP printer's postcard.</summary>
+        /// library's data); the background colour fills the border (a CP printer's postcard).</summary>
         [Fact]
-        public void BorderOffChosenInTheMenuPrintsThePhotoToTheEdges()
+        public void BorderAndBackgroundChosenInTheMenuChangeThePrintedEdge()
         {
             var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
             StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
             try
             {
                 var vm = SharePhoto(Orange);
+                Func<SKColor> edge = () =>
+                {
+                    // The page is laid out again off the main thread.
+                    Phone.Wait(1);
+                    return Printed(vm).GetPixel(616, 20);
+                };
                 Phone.Tap("Borderless");
                 Phone.Tap("False");
-                // The page is laid out again off the main thread.
-                Phone.Wait(1);
-                Assert.False(IsOrange(Printed(vm).GetPixel(616, 20)), "a border is expected");
+                Assert.Equal(SKColors.White, edge());
                 Phone.Tap("True");
-                Phone.Wait(1);
-                Assert.True(IsOrange(Printed(vm).GetPixel(616, 20)), "the photo does not reach the edge");
+                Assert.True(IsOrange(edge()), "the photo does not reach the edge");
                 Phone.Tap("False");
+                // Back to the menu, then the background colour.
+                Phone.Back();
+                Phone.Tap("BorderColor");
+                Phone.Tap("Black");
+                Assert.Equal(SKColors.Black, edge());
+                Phone.Tap("White");
             }
             finally
             {
@@ -568,7 +577,9 @@ namespace FENLEDEX.Tests.Jobs
             var withText = Printed(vm).Bytes;
             Assert.False(withText.SequenceEqual(plain), "the text is not printed");
 
-            StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
+            // A tap beside the selected text (the tap area over the preview) deselects it.
+            Phone.Tap("OK");
+            Phone.Tap("DecorationView");
             Phone.Tap("Stamp");
             Assert.Equal(OperationItemKey.StampList, OnMain(() => menu.CurrentListKey));
             var chosen = OnMain(() => menu.StampItems.First());
@@ -598,17 +609,18 @@ namespace FENLEDEX.Tests.Jobs
             Assert.Equal("2024/05/06", Decoration<DateItem>(vm).DateText);
             Phone.Tap("None");
 
-            StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
+            Phone.Back();
             Phone.Tap("Corner");
             Phone.Type("Slider", OnMain(() => vm.CornerSettingDataSource.CornerMax).ToString(System.Globalization.CultureInfo.InvariantCulture));
             Assert.True(IsOrange(plain.GetPixel(2, 2)));
             Assert.False(IsOrange(Printed(vm).GetPixel(2, 2)), "the corner is not rounded");
             Phone.Type("Slider", OnMain(() => vm.CornerSettingDataSource.CornerMin).ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-            StubHost.Invoke(() => vm.DeselectAllItemCommand.Execute(null));
+            Phone.Back();
             Phone.Tap("Overcoat");
             Phone.Tap("OVERCOAT_1");
             Assert.Equal(FENLEDEX.Library.PrintCapabilities.OvercoatType.OVERCOAT_1, Decoration<OvercoatItem>(vm).OvercoatType);
+            // Back to no overcoat for the next tests (the overcoat's "None", after the colour type's).
             StubHost.Invoke(() => vm.OvercoatSettingDataSource.SelectOvercoatItem = vm.OvercoatSettingDataSource.LayoutOvercoatItems.Single(i => i.ItemKey == "None"));
         }
     }
