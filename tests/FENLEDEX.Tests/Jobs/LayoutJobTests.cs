@@ -280,9 +280,7 @@ namespace FENLEDEX.Tests.Jobs
         public void QrCodeTakesOnlyHttpAndHttpsAddresses()
         {
             // The QR code tool is on the menu of a CP printer's papers.
-            var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
-            StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
-            try
+            OnCP2ndG(() =>
             {
                 var vm = SharePhoto(Orange);
                 var plain = Printed(vm).Bytes;
@@ -308,12 +306,7 @@ namespace FENLEDEX.Tests.Jobs
                 Phone.Tap("Cancel");
                 // The page's QR code item is printed once it has an address.
                 Assert.False(Printed(vm).Bytes.SequenceEqual(plain), "the QR code is not printed");
-            }
-            finally
-            {
-                BackToHome();
-                StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.QX10);
-            }
+            });
         }
 
         /// <summary>Border off lays the page out again with the photo over the whole paper (another layout of the
@@ -321,9 +314,7 @@ namespace FENLEDEX.Tests.Jobs
         [Fact]
         public void BorderAndBackgroundChosenInTheMenuChangeThePrintedEdge()
         {
-            var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
-            StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
-            try
+            OnCP2ndG(() =>
             {
                 var vm = SharePhoto(Orange);
                 Func<SKColor> edge = () =>
@@ -344,12 +335,7 @@ namespace FENLEDEX.Tests.Jobs
                 Phone.Tap("Black");
                 Assert.Equal(SKColors.Black, edge());
                 Phone.Tap("White");
-            }
-            finally
-            {
-                BackToHome();
-                StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.QX10);
-            }
+            });
         }
 
         [Fact]
@@ -443,9 +429,7 @@ namespace FENLEDEX.Tests.Jobs
         public void ReshuffleLaysThePageOutAgainAndUndoRedoStepThroughTheLayouts()
         {
             // The shuffle layout is a CP printer's tile.
-            var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
-            StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
-            try
+            OnCP2ndG(() =>
             {
                 var folder = Directory.CreateDirectory(Path.Combine(_phone.Root, "sdcard", "Pictures", "Mixed")).FullName;
                 File.Move(_phone.Photo(SKColors.Purple), Path.Combine(folder, "purple.jpg"));
@@ -468,10 +452,21 @@ namespace FENLEDEX.Tests.Jobs
                 Assert.Same(first, page());
                 Phone.Tap("ReShuffleRedoCommand");
                 Assert.Same(second, page());
+            });
+        }
+
+        /// <summary>Runs a test part with a CP printer (CP2ndG) chosen, then back to Home and the QX10 (Home rebuilds its
+        /// tiles for a printer type chosen while it shows).</summary>
+        private void OnCP2ndG(Action part)
+        {
+            var printer = FENLEDEX.App.ApplicationCurrentDataModel.PrinterDataModel;
+            StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP2ndG);
+            try
+            {
+                part();
             }
             finally
             {
-                // Home rebuilds its tiles for a printer type chosen while it shows.
                 BackToHome();
                 StubHost.Invoke(() => printer.CurrentPrinterType = FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.QX10);
             }
