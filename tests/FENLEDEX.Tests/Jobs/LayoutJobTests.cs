@@ -500,7 +500,7 @@ namespace FENLEDEX.Tests.Jobs
         }
 
         [Fact]
-        public void ShareMenuSavesThePageIntoThePhonesPictures()
+        public void ShareMenuSavesThePageIntoThePicturesAndSendsItToOtherApps()
         {
             SharePhoto(Orange);
             var pictures = Path.Combine(_phone.Root, "sdcard", "Pictures");
@@ -515,6 +515,19 @@ namespace FENLEDEX.Tests.Jobs
             {
                 Assert.True(Share(page, IsOrange) > 0.5, "the saved picture does not show the photo");
             }
+
+            // "Open in": the phone's share sheet gets the picture to send.
+            Phone.Tap("ctl_preview_export");
+            WaitFor(LocalizeStrings.gl_Preview_Share_OpenIn);
+            Phone.Tap(LocalizeStrings.gl_Preview_Share_OpenIn);
+            var chooser = StubHost.ExternalActivities.Last();
+            var send = (global::Android.Content.Intent)chooser.Intent.GetParcelableExtra(global::Android.Content.Intent.ExtraIntent);
+            Assert.Equal(global::Android.Content.Intent.ActionSend, send.Action);
+            using (var page = SKBitmap.Decode(global::Android.App.Application.Context.ContentResolver.OpenInputStream((global::Android.Net.Uri)send.GetParcelableExtra(global::Android.Content.Intent.ExtraStream))))
+            {
+                Assert.True(Share(page, IsOrange) > 0.5, "the shared picture does not show the photo");
+            }
+            Phone.Back();
         }
 
         [Fact]
