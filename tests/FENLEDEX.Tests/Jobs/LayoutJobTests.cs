@@ -621,7 +621,8 @@ namespace FENLEDEX.Tests.Jobs
             Phone.Tap("Corner");
             Phone.Type("Slider", OnMain(() => vm.CornerSettingDataSource.CornerMax).ToString(System.Globalization.CultureInfo.InvariantCulture));
             Assert.True(IsOrange(plain.GetPixel(2, 2)));
-            Assert.False(IsOrange(Printed(vm).GetPixel(2, 2)), "the corner is not rounded");
+            // The cut corner shows the paper (a QX layout has no border colour).
+            Assert.Equal(SKColors.White, Printed(vm).GetPixel(2, 2));
             Phone.Type("Slider", OnMain(() => vm.CornerSettingDataSource.CornerMin).ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             Phone.Back();

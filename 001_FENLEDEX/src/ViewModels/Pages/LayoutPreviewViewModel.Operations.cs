@@ -111,7 +111,8 @@ namespace FENLEDEX.ViewModels.Pages
             cornerItem.PhotoRects = map.GetDisplayImageRect()
                 .Select(r => new Rectangle(r.imageRect.X, r.imageRect.Y, r.imageRect.Width, r.imageRect.Height))
                 .ToList();
-            cornerItem.MaskColor = map.BorderColor;
+            // the corners show the border colour; a layout without one (QX) shows the white paper
+            cornerItem.MaskColor = map.BorderColor.IsEmpty ? System.Drawing.Color.White : map.BorderColor;
             cornerItem.CornerRadiusRatio = CornerItem.ToCornerRadiusRatio(attributes.CornerRadius);
         }
 
