@@ -78,6 +78,17 @@ namespace FENLEDEX.Views.Controls
         }
 
         /// <summary>
+        /// The trimming values as a matrix for a photo drawn into rect: scaled and turned about the
+        /// rect's centre, then moved (TouchManipulationView hands it back as the trimming matrix).
+        /// </summary>
+        internal static SKMatrix TrimmingMatrix(SKRect rect, float scale, float rotation, PointF translation)
+        {
+            return SKMatrix.CreateScale(scale, scale, rect.MidX, rect.MidY)
+                .PostConcat(SKMatrix.CreateRotationDegrees(rotation, rect.MidX, rect.MidY))
+                .PostConcat(SKMatrix.CreateTranslation(translation.X, translation.Y));
+        }
+
+        /// <summary>
         /// The photo is placed centred on DefaultImageRect, then turned, scaled and moved by the
         /// trimming values.
         /// </summary>
@@ -90,15 +101,12 @@ namespace FENLEDEX.Views.Controls
                 return;
             }
             float pixelScale = (float)(canvas.DeviceClipBounds.Width / Width);
-            var rect = DefaultImageRect;
+            var rect = new SKRect((float)DefaultImageRect.Left, (float)DefaultImageRect.Top, (float)DefaultImageRect.Right, (float)DefaultImageRect.Bottom);
+            var matrix = TrimmingMatrix(rect, Scale <= 0 ? 1f : Scale, Rotation, Translation);
             canvas.Save();
             canvas.Scale(pixelScale);
-            canvas.Translate((float)rect.Center.X + Translation.X, (float)rect.Center.Y + Translation.Y);
-            canvas.RotateDegrees(Rotation);
-            canvas.Scale(Scale <= 0 ? 1f : Scale);
-            float halfWidth = (float)rect.Width / 2;
-            float halfHeight = (float)rect.Height / 2;
-            canvas.DrawBitmap(_bitmap, new SKRect(-halfWidth, -halfHeight, halfWidth, halfHeight));
+            canvas.Concat(ref matrix);
+            canvas.DrawBitmap(_bitmap, rect);
             canvas.Restore();
         }
     }

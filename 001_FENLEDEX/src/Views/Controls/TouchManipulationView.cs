@@ -11,7 +11,7 @@ namespace FENLEDEX.Views.Controls
     /// Shows the photo of BaseImageForm for trimming: the bitmap is drawn into BitmapRect (the image's
     /// rectangle, DefaultImageRect) through Matrix. Scale, Rotation and Translation are the trimming values
     /// of the image (not of this view) and are kept in two-way bindings with the view model; a change of
-    /// one makes Matrix again: scale and rotation about the bitmap's centre, then the translation.
+    /// one makes Matrix again (PhotoAdjustView.TrimmingMatrix).
     /// </summary>
     public class TouchManipulationView : SKCanvasView
     {
@@ -69,11 +69,7 @@ namespace FENLEDEX.Views.Controls
         private static void UpdateMatrix(BindableObject bindable, object oldValue, object newValue)
         {
             var view = (TouchManipulationView)bindable;
-            var centerX = view.BitmapRect.MidX;
-            var centerY = view.BitmapRect.MidY;
-            view.Matrix = SKMatrix.CreateScale(view.Scale, view.Scale, centerX, centerY)
-                .PostConcat(SKMatrix.CreateRotationDegrees(view.Rotation, centerX, centerY))
-                .PostConcat(SKMatrix.CreateTranslation(view.Translation.X, view.Translation.Y));
+            view.Matrix = PhotoAdjustView.TrimmingMatrix(view.BitmapRect, view.Scale, view.Rotation, view.Translation);
         }
 
         private void LoadBitmap()
