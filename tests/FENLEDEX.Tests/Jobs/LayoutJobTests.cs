@@ -97,7 +97,8 @@ namespace FENLEDEX.Tests.Jobs
 
         private PhoneHost Phone => _phone.Phone;
 
-        private static T OnMain<T>(Func<T> read)
+        /// <summary>Reads a value on the phone's main thread.</summary>
+        internal static T OnMain<T>(Func<T> read)
         {
             T value = default(T);
             StubHost.Invoke(() => value = read());

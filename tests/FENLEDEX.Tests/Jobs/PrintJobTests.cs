@@ -206,6 +206,16 @@ namespace FENLEDEX.Tests.Jobs
                 { PrintProgressViewModel.InitializeParamPrintSettingsKey, settings },
             }, false));
 
+        /// <summary>Registers the QX10 that is out of paper and prints the colours on it until the print pauses.</summary>
+        private static async Task<((List<HistoryImage> Images, List<PrintAttributes> Settings, SKSize Size) Job, PrintProgressViewModel Progress)> PrintUntilPaused(PrinterStandIn printer)
+        {
+            await Register(printer, PrinterType.QX10);
+            var job = Layout(PrinterType.QX10, LayoutType.Square_Single, PaperType.SB, Colors);
+            await Print(job.Images, job.Settings);
+            Assert.True(PrinterStandIn.Until(() => Progress()?.ProgressState == (int)PrintProgressViewModel.PrintProgressStateType.Pause, 60), File.ReadAllText(printer.Log));
+            return (job, Progress());
+        }
+
         /// <summary>The print progress screen's view model while it is shown, else null.</summary>
         private static PrintProgressViewModel Progress()
         {
@@ -314,12 +324,7 @@ namespace FENLEDEX.Tests.Jobs
         {
             using (var printer = new PrinterStandIn("QX10", error: "paper"))
             {
-                await Register(printer, PrinterType.QX10);
-                var job = Layout(PrinterType.QX10, LayoutType.Square_Single, PaperType.SB, Colors);
-
-                await Print(job.Images, job.Settings);
-                Assert.True(PrinterStandIn.Until(() => Progress()?.ProgressState == (int)PrintProgressViewModel.PrintProgressStateType.Pause, 60), File.ReadAllText(printer.Log));
-                var progress = Progress();
+                var (_, progress) = await PrintUntilPaused(printer);
                 await AppFixture.OnMain(() =>
                 {
                     progress.OnCancel.Execute(null);
@@ -337,12 +342,7 @@ namespace FENLEDEX.Tests.Jobs
         {
             using (var printer = new PrinterStandIn("QX10", error: "paper"))
             {
-                await Register(printer, PrinterType.QX10);
-                var job = Layout(PrinterType.QX10, LayoutType.Square_Single, PaperType.SB, Colors);
-
-                await Print(job.Images, job.Settings);
-                Assert.True(PrinterStandIn.Until(() => Progress()?.ProgressState == (int)PrintProgressViewModel.PrintProgressStateType.Pause, 60), File.ReadAllText(printer.Log));
-                var progress = Progress();
+                var (job, progress) = await PrintUntilPaused(printer);
                 OnMain(() =>
                 {
                     progress.OnSleep();

@@ -35,13 +35,6 @@ namespace FENLEDEX.Tests.Jobs
             _tablet = tablet;
         }
 
-        private static T OnMain<T>(Func<T> read)
-        {
-            T value = default(T);
-            StubHost.Invoke(() => value = read());
-            return value;
-        }
-
         /// <summary>MainActivity gives a tablet the tablet preview page: the shared photo is laid out on it, a tap
         /// on the photo selects it and its trimming opens.</summary>
         [Fact]
@@ -55,17 +48,17 @@ namespace FENLEDEX.Tests.Jobs
                 phone.Wait(0.2);
             }
             Assert.Contains("page LayoutPreviewPage_Tablet", phone.Screen());
-            var vm = Assert.IsType<LayoutPreviewViewModel>(OnMain(() => NavigationService.Instance.CurrentPage?.BindingContext));
-            while (!OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview?.PreviewSource != null) && DateTime.UtcNow < end)
+            var vm = Assert.IsType<LayoutPreviewViewModel>(LayoutJobTests.OnMain(() => NavigationService.Instance.CurrentPage?.BindingContext));
+            while (!LayoutJobTests.OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview?.PreviewSource != null) && DateTime.UtcNow < end)
             {
                 phone.Wait(0.2);
             }
-            Assert.True(OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.DecorationAreaWidth > 0), "the preview area has no size");
+            Assert.True(LayoutJobTests.OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.DecorationAreaWidth > 0), "the preview area has no size");
 
             phone.Tap("DraggableItemView");
-            Assert.IsType<LayoutPhotoItem>(OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.SelectedDecorationItem));
+            Assert.IsType<LayoutPhotoItem>(LayoutJobTests.OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.SelectedDecorationItem));
             phone.Tap("Triming");
-            Assert.IsType<LayoutTrimmingViewModel>(OnMain(() => NavigationService.Instance.CurrentPage?.BindingContext));
+            Assert.IsType<LayoutTrimmingViewModel>(LayoutJobTests.OnMain(() => NavigationService.Instance.CurrentPage?.BindingContext));
         }
     }
 }
