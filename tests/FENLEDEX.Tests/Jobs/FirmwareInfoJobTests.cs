@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using FENLEDEX.Models.Printer;
 using FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup;
+using FENLEDEX.Resources.Localize;
 using SkiaSharp;
 using Xunit;
 
@@ -86,13 +87,13 @@ namespace FENLEDEX.Tests.Jobs
         {
             private readonly Process _process;
 
-            public Printer(string model, string address)
+            public Printer(string model, string address, int battery = 100)
             {
                 Address = address;
                 Out = Path.Combine(Path.GetTempPath(), "fenledex-fwprinter-" + Guid.NewGuid().ToString("N"));
                 var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
                 foreach (var arg in new[] { Path.Combine(Root, "stubs", "Printer", "bin", "Debug", "net10.0", "Printer.dll"), "--model", model, "--id", "ABCA1B2C3",
-                    "--password", "PWDA1B2C3", "--battery", "100", "--firmware", "1.0.0.0", "--out", Out, "--bind", address, "--stdin-exit" })
+                    "--password", "PWDA1B2C3", "--battery", battery.ToString(), "--firmware", "1.0.0.0", "--out", Out, "--bind", address, "--stdin-exit" })
                 {
                     info.ArgumentList.Add(arg);
                 }
@@ -162,15 +163,15 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        /// <summary>First launch with a CP1500: EULA, survey (agreed), walkthrough skipped, the printer registered by its QR code.</summary>
-        private static string[] FirstLaunchCp(string folder)
+        /// <summary>First launch with a CP1500 (or the model given): EULA, survey (agreed), walkthrough skipped, the printer registered by its QR code.</summary>
+        private static string[] FirstLaunchCp(string folder, string model = "CP1500")
         {
             var qr = Path.Combine(folder, "qr.png");
             var pixels = new ZXing.BarcodeWriterPixelData
             {
                 Format = ZXing.BarcodeFormat.QR_CODE,
                 Options = new ZXing.Common.EncodingOptions { Width = 300, Height = 300, Margin = 2 },
-            }.Write("SPLQR:1$CP1500$A1B2C3$PWD");
+            }.Write("SPLQR:1$" + model + "$A1B2C3$PWD");
             using (var bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888)))
             {
                 System.Runtime.InteropServices.Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
@@ -179,7 +180,9 @@ namespace FENLEDEX.Tests.Jobs
                     bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
                 }
             }
-            return new[] { "tap ctl_eula_agree", "tap Agree", "tap Skip", "tap CP1500", "tap OK", "tap OK", "camera " + qr, "tap OK", "wait 5", "tap OK", "wait 2" };
+            // The quick start guide is paged through to its last page (the QX10's has seven), which has OK.
+            return new[] { "tap ctl_eula_agree", "tap Agree", "tap Skip", "tap " + model }.Concat(Enumerable.Repeat("tap ic_preview_right_nml.png", 6))
+                .Concat(new[] { "tap OK", "tap OK", "camera " + qr, "tap OK", "wait 5", "tap OK", "wait 2" }).ToArray();
         }
 
         private static string NewFolder()
@@ -189,15 +192,18 @@ namespace FENLEDEX.Tests.Jobs
             return folder;
         }
 
-        [Fact]
-        public void Firmware_from_the_catalogue_reaches_the_printer()
+        [Theory]
+        [InlineData("CP", "CP1500", "3302", "32F2", 100, "127.0.0.46")]
+        [InlineData("QX10", "QX10", "32F2", "3302", 100, "127.0.0.49")]
+        [InlineData("QX10", "QX10", "32F2", "3302", 40, "127.0.0.50")]
+        public void Firmware_from_the_catalogue_reaches_the_printer(string standIn, string model, string usbId, string otherUsbId, int battery, string address)
         {
             var folder = NewFolder();
-            using (var printer = new Printer("CP", "127.0.0.46"))
+            using (var printer = new Printer(standIn, address, battery))
             using (var servers = new Servers(8146))
             {
-                // The catalogue offers 1.1.0.0 for the CP1500 (USB id 3302): the file ends with its version, size and a spare word.
-                var firmware = Directory.CreateDirectory(Path.Combine(servers.Folder, "firmware", "3302")).FullName;
+                // The catalogue offers 1.1.0.0 for the printer's model (CP1500: USB id 3302, QX10: 32f2): the file ends with its version, size and a spare word.
+                var firmware = Directory.CreateDirectory(Path.Combine(servers.Folder, "firmware", usbId)).FullName;
                 var payload = Enumerable.Range(0, 10000).Select(i => (byte)i).ToArray();
                 File.WriteAllBytes(Path.Combine(firmware, "1.1.0.0.cnn"), payload.Concat(new byte[] { (byte)'1', (byte)'1', (byte)'0', (byte)'0' })
                     .Concat(BitConverter.GetBytes(payload.Length)).Concat(new byte[4]).ToArray());
@@ -205,27 +211,34 @@ namespace FENLEDEX.Tests.Jobs
                 {
                     File.WriteAllText(Path.Combine(firmware, page + ".html"), "<html><body>" + page + "</body></html>");
                 }
-                // The QX10's entry (USB id 32f2), listed first, is newer: the entry of the printer's own model is the one taken.
-                File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(servers.Folder, "firmware", "32F2")).FullName, "1.2.0.0.cnn"), new byte[16]);
+                // The other model's entry is newer: the entry of the printer's own model is the one taken.
+                File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(servers.Folder, "firmware", otherUsbId)).FullName, "1.2.0.0.cnn"), new byte[16]);
 
                 // Home offers the update (the printer reports 1.0.0.0): declined, that version is skipped; then the Information
                 // menu's firmware item takes the user through the update, and then finds nothing newer.
                 var data = Path.Combine(folder, "phone");
-                var screens = Phone(data, printer.Address, servers.Address, FirstLaunchCp(folder).Concat(new[]
+                var screens = Phone(data, printer.Address, servers.Address, FirstLaunchCp(folder, model).Concat(new[]
                 {
-                    "tap Cancel", "tap OK", "tap imageViewRightIcon", "tap Firmware update", "wait 2", "tap OK",
-                    "tap Firmware update changes", "back", "tap Next", "tap Agree", "tap Firmware update download", "wait 3",
-                    "tap OK", "wait 5", "tap OK", "tap Firmware update", "wait 2",
+                    "tap Cancel", "tap OK", "tap imageViewRightIcon", "tap " + LocalizeStrings.gl_Menu_Firmup, "wait 2", "tap OK",
+                    "tap " + LocalizeStrings.gl_Firmup_Changes, "back", "tap Next", "tap Agree", "tap " + LocalizeStrings.gl_Firmup_Download, "wait 3",
+                    "tap OK", "wait 5", "tap OK", "tap " + LocalizeStrings.gl_Menu_Firmup, "wait 2",
                 }).ToArray());
 
                 Assert.Contains("change.html", screens);
                 Assert.Contains("eula.html", screens);
                 Assert.Contains("caution.html", screens);
-                Assert.Contains("Firmware update transfer completed", screens);
-                Assert.True(Until(() => File.ReadAllText(printer.Log).Contains("the printer now reports version 1.1.0.0"), 5), File.ReadAllText(printer.Log) + screens);
                 Assert.Contains("\"FirmUpdateSkipVersion\": \"1.1.0.0\"", File.ReadAllText(Path.Combine(data, "data", "shared_prefs", "Default.json")));
+                if (battery < 50)
+                {
+                    // The QX10 takes an update only at its two upper battery levels: nothing is sent.
+                    Assert.Contains(LocalizeStrings.ms_Firmup_Battery_Error, screens);
+                    Assert.DoesNotContain("StartFirmup", File.ReadAllText(printer.Log));
+                    return;
+                }
+                Assert.Contains(LocalizeStrings.gl_Firmup_Transfer_Completed_Title, screens);
+                Assert.True(Until(() => File.ReadAllText(printer.Log).Contains("the printer now reports version 1.1.0.0"), 5), File.ReadAllText(printer.Log) + screens);
                 // Checked again from the menu right after the transfer, the version sent counts: nothing to update.
-                Assert.Contains(FENLEDEX.Resources.Localize.LocalizeStrings.ms_Firmup_Not_Required, screens);
+                Assert.Contains(LocalizeStrings.ms_Firmup_Not_Required, screens);
             }
         }
 
@@ -278,7 +291,7 @@ namespace FENLEDEX.Tests.Jobs
                 var data = Path.Combine(folder, "phone");
                 var screens = Phone(data, printer.Address, servers.Address, FirstLaunchCp(folder).Concat(new[] { "tap Yes", "screen" }).ToArray());
 
-                Assert.Contains(FENLEDEX.Resources.Localize.LocalizeStrings.ms_Prompt_VersionUp, screens);
+                Assert.Contains(LocalizeStrings.ms_Prompt_VersionUp, screens);
                 Assert.Contains("other app on top: store: Intent { act=android.intent.action.VIEW dat=market://details?id=jp.co.selnevel.ic.photolayout", screens);
             }
         }

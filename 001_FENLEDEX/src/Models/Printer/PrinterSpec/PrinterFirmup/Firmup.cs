@@ -521,23 +521,36 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
                         return false;
                 }
             }
+            else if (printer.PrinterType == PrinterTypeConstans.PrinterType.QX10)
+            {
+                // QX10 (levels 0 to 3) accepts only its two upper levels, yellow and full.
+                switch (printer.CurrentBatteryLevel)
+                {
+                    case PrinterConstants.BatteryLevelType.Level2:
+                    case PrinterConstants.BatteryLevelType.Level3:
+                        return true;
+                    default:
+                        return false;
+                }
+            }
             else
             {
-                // Other Selphy Version
+                // Other printer types
                 DebugLog.Info(this, "Not Supported.");
                 return false;
             }
         }
 
         /// <summary>
-        /// Only the CP900 needs the separate ExecuteFirmup step after the transfer.
+        /// The CP900 and the QX10 need the separate ExecuteFirmup step after the transfer.
         /// </summary>
         private bool NeedsExecute(PrinterTypeConstans.PrinterType printerType)
         {
             switch (printerType)
             {
                 case PrinterTypeCP900:
-                    // CP900
+                case PrinterTypeConstans.PrinterType.QX10:
+                    // CP900, QX10
                     return true;
                 case PrinterTypeCP1500:
                     return false;
