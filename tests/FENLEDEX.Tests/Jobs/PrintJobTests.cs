@@ -485,28 +485,60 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        /// <summary>Job 1 from the start: a QX10 registered by its QR code, a photo shared from the gallery, the preview's
-        /// print button; the printer gets the layout that was shown (the page kept in the print history), at its size.</summary>
+        /// <summary>Job 1 from the start: a QX10 registered by its QR code, three photos of the phone chosen for the single
+        /// layout, the preview's print button right away (no page swiped): the printer gets the three pages with those
+        /// photos, at the size of the pages kept in the print history, which lists them.</summary>
         [Fact]
         public void Print_from_the_preview_reaches_the_printer()
         {
+            var colors = new[] { Colors[0], Colors[1], new SKColor(30, 160, 60) };
             using (var printer = new PrinterStandIn("QX10"))
-            using (var phone = new PhoneProcess(printer.Address, prepare: WithTipsOff))
+            using (var phone = new PhoneProcess(printer.Address, prepare: data =>
+            {
+                WithTipsOff(data);
+                for (var i = 0; i < colors.Length; i++)
+                {
+                    var photo = Path.Combine(data, "sdcard", "Pictures", "Trip", "trip" + i + ".jpg");
+                    Directory.CreateDirectory(Path.GetDirectoryName(photo));
+                    using (var bitmap = new SKBitmap(1600, 1200))
+                    using (var file = File.Create(photo))
+                    {
+                        bitmap.Erase(colors[i]);
+                        bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 95);
+                    }
+                }
+            }))
             {
                 phone.RegisterByQr("QX10", "SPLQR:1$QX10$A1B2C3$PWD");
                 phone.Do("tap OK");
-                SharePhotoAndPrint(phone);
-                Assert.True(PrinterStandIn.Until(() => printer.Pages.Length == 1, 60), phone.Screen + File.ReadAllText(printer.Log));
+                phone.Do("tap Square single");
+                phone.Do("tap OK");
+                phone.Do("tap " + LocalizeStrings.gl_PhotoLocation_Local);
+                phone.Do("tap Trip");
+                for (var i = 0; i < colors.Length; i++)
+                {
+                    phone.Do("tap Item " + i);
+                }
+                phone.Do("tap ctl_photoSelect_ok");
+                phone.WaitFor(new[] { "page LayoutPreviewPage" }, 30);
+                phone.Do("tap ctl_preview_print");
+                Assert.True(PrinterStandIn.Until(() => printer.Pages.Length == 3 && File.ReadAllText(printer.Log).Contains("session closed"), 90), phone.Screen + File.ReadAllText(printer.Log));
                 phone.WaitFor(new[] { "page LayoutPreviewPage" }, 30);
                 Assert.DoesNotContain("PrintProgressPage", phone.Screen);
 
-                var kept = Assert.Single(Directory.GetFiles(Path.Combine(phone.Data, "data", "files", "Documents", ".Print", "History"), "*.jpg"));
-                using (var shown = SKBitmap.Decode(kept))
-                using (var printed = SKBitmap.Decode(printer.Pages[0]))
+                var kept = Directory.GetFiles(Path.Combine(phone.Data, "data", "files", "Documents", ".Print", "History"), "*.jpg");
+                Assert.Equal(3, kept.Length);
+                using (var shown = SKBitmap.Decode(kept[0]))
                 {
-                    Assert.Equal((shown.Width, shown.Height), (printed.Width, printed.Height));
-                    Assert.True(TestPhoto.Near(printed.GetPixel(printed.Width / 2, printed.Height / 2), Colors[0]));
+                    var printed = printer.Pages.Select(SKBitmap.Decode).ToList();
+                    Assert.All(printed, p => Assert.Equal((shown.Width, shown.Height), (p.Width, p.Height)));
+                    Assert.All(colors, c => Assert.Contains(printed, p => TestPhoto.Near(p.GetPixel(p.Width / 2, p.Height / 2), c)));
+                    printed.ForEach(p => p.Dispose());
                 }
+                phone.Do("back");
+                phone.Do("tap imageViewRightIcon");
+                phone.Do("tap " + LocalizeStrings.gl_Menu_PrintHistory);
+                Assert.Equal(3, phone.Screen.Split('\n').Count(l => l.Contains(typeof(HistoryImage).FullName)));
                 Assert.Empty(phone.Errors());
             }
         }

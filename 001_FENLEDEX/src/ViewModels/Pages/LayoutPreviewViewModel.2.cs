@@ -929,6 +929,9 @@ namespace FENLEDEX.ViewModels.Pages
                     item.IsEnableSelectPhotoArea = IsEnableSelectPhotoArea;
                     item.IsEnableDeletePhoto = IsEnableDeletePhoto;
                     LayoutPreviewPageList.Items.Add(item);
+                    // The new page keeps the settings it was laid out with, so it prints before it was ever shown.
+                    PrintSettings newPageSettings = LayoutSettingDataSource.PrintSettings;
+                    LayoutPreviewPageList.LoadPrintSettingForPage(position, ref newPageSettings);
                 }
             }
 
