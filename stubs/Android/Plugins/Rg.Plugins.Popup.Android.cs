@@ -1,6 +1,6 @@
 // Stand-in for the Android part of Rg.Plugins.Popup: its start-up call, Back on a shown popup (the page
 // may keep it, otherwise it closes), the popup platform (a popup's renderer goes over the activity's
-// window, the page laid out to the screen) and the popup page renderer base class.
+// window, the page laid out to the screen; a removal ends on the window's next message) and the popup page renderer base class.
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -66,8 +66,16 @@ namespace Rg.Plugins.Popup.Droid.Impl
             var renderer = Platform.GetRenderer(page);
             if (renderer != null)
             {
-                (renderer.View.Parent as ViewGroup)?.RemoveView(renderer.View);
+                var parent = renderer.View.Parent as ViewGroup;
+                parent?.RemoveView(renderer.View);
                 renderer.Dispose();
+                if (parent != null)
+                {
+                    // the platform finishes the removal on the window's next message (the caller's await yields)
+                    var removed = new TaskCompletionSource<bool>();
+                    parent.Post(() => removed.SetResult(true));
+                    return removed.Task;
+                }
             }
             return Task.CompletedTask;
         }

@@ -619,9 +619,11 @@ namespace FENLEDEX.Tests.Jobs
                 phone.Do("tap " + LocalizeStrings.gl_PrintHistory_Print);
                 Assert.True(PrinterStandIn.Until(() => File.ReadAllText(printer.Log).Contains("session closed"), 60), phone.Screen + File.ReadAllText(printer.Log));
                 AssertPrinted(printer, job.Size, Colors[0]);
-                // the print screen closes by itself after the finish, back on the history
+                // the print screen closes by itself after the finish, back on the history with its bar (back, selection)
                 phone.WaitFor(new[] { "page PrintHistoryPage" }, 30);
                 Assert.DoesNotContain("PrintProgressPage", phone.Screen);
+                Assert.Contains("#imageViewBack", phone.Screen);
+                Assert.Contains("Button \"" + LocalizeStrings.gl_PrintHistory_SelectItem + "\" #textRight", phone.Screen);
                 Assert.Empty(phone.Errors());
             }
         }
