@@ -2,7 +2,7 @@
 // application object, starts the launcher activity through the Android stand-in's activity manager, on its one
 // main thread) and is the screen: it lists what the shown page, popups and dialogs hold, and passes on the
 // user's taps, typing, Back and the phone's events (a shared picture, the camera, a tapped push notification,
-// a link opened from the browser). The program (Program.cs) and the tests drive the app through this class.
+// a link opened from the browser, another app installed). The program (Program.cs) and the tests drive the app through this class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -208,6 +208,7 @@ namespace Phone
                 case "push": Push(arg); break;
                 case "launch": Launch(); break;
                 case "open": Open(arg); break;
+                case "install": Install(arg); break;
                 case "screen": break;
                 default: throw new PhoneException("unknown command: " + words[0]);
             }
@@ -368,6 +369,33 @@ namespace Phone
                 external.Finish();
             }
             StartFromPhone(new Intent(Intent.ActionView, Uri.Parse(url)).AddCategory(Intent.CategoryBrowsable));
+        }
+
+        /// <summary>Apps the phone can have installed (install): what each declares in its manifest, the activity that
+        /// takes the actions (with data of the schemes).</summary>
+        public static readonly IReadOnlyDictionary<string, (string Activity, string[] Actions, string[] Schemes)> Installable =
+            new Dictionary<string, (string, string[], string[])>
+            {
+                // the companion printing app the "CP" printer type prints through (it takes the pictures shared to it)
+                ["jp.co.selnevel.bsd.ad.pixmaprint"] = ("jp.co.selnevel.bsd.ad.pixmaprint.EulaActivity", new[] { Intent.ActionSendMultiple }, new[] { "canonij1photos" }),
+            };
+
+        /// <summary>Another app is installed on the phone (for this run): the app's package queries find it and its
+        /// intents reach it (it shows as an app on top).</summary>
+        public void Install(string package)
+        {
+            if (!Installable.TryGetValue(package, out var app))
+            {
+                throw new PhoneException("no app " + package + " to install (known: " + string.Join(", ", Installable.Keys) + ")");
+            }
+            OnMain(() =>
+            {
+                if (!StubHost.InstalledApps.Any(a => a.Package == package))
+                {
+                    StubHost.InstalledApps.Add(new InstalledApp(package, app.Activity, app.Actions, app.Schemes));
+                }
+            });
+            Settle();
         }
 
         private void StartFromPhone(Intent intent)

@@ -22,6 +22,8 @@
 //                                  and its notification is tapped
 //   launch                         the app's icon on the launcher is tapped
 //   open <url>                     the browser opens a link of the app (canonicspl://... sign-in callback)
+//   install <package id>           another app is installed on the phone for this run (the companion printing
+//                                  app jp.co.selnevel.bsd.ad.pixmaprint, which the "CP" printer type prints through)
 //   screen                         prints the screen again
 //   quit
 using System;
