@@ -290,8 +290,8 @@ namespace FENLEDEX.Library.PrintCapabilities
                             }
                         }
                     }
-                    // Square layouts use the frame list for paper SB, which is the B2B frames plus
-                    // None. Other layouts use the list for P, which is every FrameType.
+                    // Square layouts use the frame list for paper SB, other layouts the list for P;
+                    // both are every FrameType.
                     if (category.IsSquareLayout())
                     {
                         foreach (FrameType type in PaperType.SB.GetFrameList())

@@ -62,8 +62,8 @@ namespace FENLEDEX.Library.PrintCapabilities
         }
        
         /// <summary>
-        /// The six paper types listed get every FrameType. Any other paper, including None, gets
-        /// only None and B2BFrame_1 to _5.
+        /// The paper types listed get every FrameType: the built-in frames are for the square tab
+        /// paper SB (the QX10's). Any other paper, including None, gets only None and B2BFrame_1 to _5.
         /// </summary>
         public static List<FrameType> GetFrameList(this PaperType paperType)
         {
@@ -77,6 +77,7 @@ namespace FENLEDEX.Library.PrintCapabilities
                 case PaperType.LH:
                 case PaperType.SL:
                 case PaperType.KG:
+                case PaperType.SB:
                     foreach (FrameType s in Enum.GetValues(typeof(FrameType)))
                     {
                         list.Add(s);

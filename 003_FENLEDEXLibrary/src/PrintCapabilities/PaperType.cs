@@ -8,7 +8,9 @@ namespace FENLEDEX.Library.PrintCapabilities
     /// a number is a name of its own; a member set to another member (A = B) is another spelling
     /// that callers use for B. ToString() picks among the names of one number by searching a sorted
     /// table, so which name it returns depends on the order of all members: they are listed by
-    /// number, and within one number the numbered name stands where that search lands first.
+    /// number, and within one number the numbered name stands where that search lands first (the
+    /// spellings Paper100_2L, HAGAKI_ORIENTATION_RIGHT and Paper500_7L stand out of that order so
+    /// that it does).
     /// Adding or moving members can change that, so check ToString() of every numbered member
     /// after a change. The QX10 tab papers also go by HAGAKI_ORIENTATION_* (overcoat binaries).
     /// </remarks>
@@ -29,11 +31,18 @@ namespace FENLEDEX.Library.PrintCapabilities
         L = 2,
         Card = C,
         /// <summary>
+        /// FrameList offers built-in frames for Paper100_2L through Paper500_7L, compared by number:
+        /// the QX10's tab papers (SB to RightTabPaper), which the frame pictures are made for. The
+        /// numbers between them are papers no layout of this app uses.
+        /// </summary>
+        Paper100_2L = SB,
+        /// <summary>
         /// カード
         /// </summary>
         C = 3,
         S = 4,
         H = 5,
+        HAGAKI_ORIENTATION_RIGHT = RightTabPaper,
         LH = 6,
         SL = 7,
         KG = 8,
@@ -52,9 +61,9 @@ namespace FENLEDEX.Library.PrintCapabilities
         TopTabPaper = 14,
         HAGAKI_ORIENTATION_LEFT = LeftTabPaper,
         LeftTabPaper = 15,
-        HAGAKI_ORIENTATION_RIGHT = RightTabPaper,
         RightTabPaper = 16,
         PostLargePrintableArea = 17,
+        Paper500_7L = RightTabPaper,
         LLargePrintableArea = 18,
         TwoL = 19,
         HAGAKI_WITH_LEFT_BINDING = 20,
@@ -88,10 +97,5 @@ namespace FENLEDEX.Library.PrintCapabilities
         HerinoriB = 52,
         HerinoriL = 53,
         HerinoriKG = 54,
-        /// <summary>
-        /// FrameList offers built-in frames for Paper100_2L through Paper500_7L, compared by number.
-        /// </summary>
-        Paper100_2L = 55,
-        Paper500_7L = 56,
     }
 }

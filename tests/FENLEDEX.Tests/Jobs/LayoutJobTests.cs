@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -632,6 +633,40 @@ namespace FENLEDEX.Tests.Jobs
             Assert.Equal(FENLEDEX.Library.PrintCapabilities.OvercoatType.OVERCOAT_1, Decoration<OvercoatItem>(vm).OvercoatType);
             // Back to no overcoat for the next tests (the overcoat's "None", after the colour type's).
             StubHost.Invoke(() => vm.OvercoatSettingDataSource.SelectOvercoatItem = vm.OvercoatSettingDataSource.LayoutOvercoatItems.Single(i => i.ItemKey == "None"));
+        }
+
+        /// <summary>A frame of the QX10's menu is put on the page (its view over the preview) and printed with its
+        /// picture over the whole printed page; None takes it off.</summary>
+        [Fact]
+        public void FrameChosenInTheMenuIsPrintedWithItsPicture()
+        {
+            var vm = SharePhoto(Orange);
+            Func<(SKBitmap Page, FrameItem Frame)> print = () =>
+            {
+                SKBitmap page = null;
+                FrameItem frame = null;
+                vm.RenderImageAsync((stream, token, attributes) => page = page ?? SKBitmap.Decode(stream),
+                    runAction: (items, attributes) => frame = frame ?? items.OfType<FrameItem>().SingleOrDefault()).Wait();
+                return (page, frame);
+            };
+            Phone.Tap("Frame");
+            Phone.Tap("Frame_03");
+            var chosen = OnMain(() => vm.LayoutSettingDataSource.LayoutOperationItems.Single(i => i.ItemKey == "Frame_03"));
+            var item = Decoration<FrameItem>(vm);
+            Assert.Equal(chosen.PrintImageName, item.ImageName);
+            Func<Xamarin.Forms.Element, IEnumerable<Xamarin.Forms.Element>> views = null;
+            views = e => new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(views));
+            Assert.Contains(OnMain(() => views(NavigationService.Instance.CurrentPage).ToList()), v => v is Xamarin.Forms.Image && v.BindingContext == item);
+            var printed = print();
+            Assert.Same(item, printed.Frame);
+            using (var picture = SKBitmap.Decode(printed.Frame.LoadImage()))
+            {
+                Assert.Equal((printed.Page.Width, printed.Page.Height), (picture.Width, picture.Height));
+            }
+
+            Phone.Tap("None");
+            Assert.Null(Decoration<FrameItem>(vm));
+            Assert.Null(print().Frame);
         }
     }
 }

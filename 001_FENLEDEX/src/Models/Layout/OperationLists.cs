@@ -372,8 +372,9 @@ namespace FENLEDEX.Models.Layout
 
             // The range check relies on the PaperType enum declaring Paper100_2L through
             // Paper500_7L as one contiguous block. Reordering that enum changes which papers get
-            // built-in frames.
-            var paperType = _printSettings.GetValue<PaperType>(AttributeKey.TabOrientation);
+            // built-in frames. The tab orientation is the paper (the QX10's tab papers), kept under
+            // PaperType.
+            var paperType = _printSettings.GetValue<PaperType>(AttributeKey.PaperType);
             if (paperType >= PaperType.Paper100_2L && paperType <= PaperType.Paper500_7L)
             {
                 // This must run before AddB2BFrame. Otherwise the B2B items, whose image names are

@@ -722,6 +722,7 @@ namespace FENLEDEX.ViewModels.Pages
                 HasBlankAtCurrentPage = LayoutPreviewPageList.CurrentLayoutPreview.LayoutPage.HasBlank();
                 UpdateDateItem(LayoutPreviewPageList.CurrentLayoutPreview);
                 UpdateCornerItem(LayoutPreviewPageList.CurrentLayoutPreview);
+                UpdateFrameItem(LayoutPreviewPageList.CurrentLayoutPreview);
             }
             catch (Exception e)
             {
@@ -922,6 +923,7 @@ namespace FENLEDEX.ViewModels.Pages
                     LayoutPreviewPageList.SetPreviewAreaInfo(item, newLayoutPage.LayoutMap, renderer.RenderOption);
                     UpdateDateItem(item);
                     UpdateCornerItem(item);
+                    UpdateFrameItem(item);
 
                     // 操作許可の動的変更
                     item.IsEnableDragSwap = IsEnableDragSwap;

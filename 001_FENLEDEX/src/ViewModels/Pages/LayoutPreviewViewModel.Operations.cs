@@ -116,6 +116,47 @@ namespace FENLEDEX.ViewModels.Pages
             cornerItem.CornerRadiusRatio = CornerItem.ToCornerRadiusRatio(attributes.CornerRadius);
         }
 
+        /// <summary>
+        /// ページの枠を印刷設定 (FrameType) に合わせる: 枠なしなら外し、ありなら枠一覧の画像を印刷範囲いっぱいに置く。
+        /// </summary>
+        private void UpdateFrameItem(LayoutPreviewItem item)
+        {
+            if (item?.LayoutPage == null)
+            {
+                return;
+            }
+
+            var printSettings = _layoutSettingDataSource.PrintSettings;
+            var frameType = new PrintAttributes(printSettings.Attributes).FrameType;
+            // 枠の画像は枠一覧 (FrameList) の項目のもの: 内蔵の枠はフチの幅の画像、B2B 枠はファイル
+            string imageName = null;
+            if (frameType != FrameType.None)
+            {
+                var frameList = LayoutOperationListGetter.GetList(printSettings, OperationItemKey.FrameList.ToString());
+                imageName = frameList.Items.FirstOrDefault(i => i.ItemKey == frameType.ToString())?.PrintImageName;
+                LayoutOperationListGetter.ReleaseList(frameList);
+            }
+
+            var frameItem = item.DecorationItems.OfType<BaseDecorationItem>().FirstOrDefault(i => i is FrameItem || i is B2BFrameItem);
+            if (frameItem != null && frameItem.ImageName != imageName)
+            {
+                item.DecorationItems.Remove(frameItem);
+                frameItem = null;
+            }
+            if (string.IsNullOrEmpty(imageName))
+            {
+                return;
+            }
+            if (frameItem == null)
+            {
+                frameItem = frameType >= FrameType.B2BFrame_1 ? new B2BFrameItem() : (BaseDecorationItem)new FrameItem();
+                frameItem.ImageName = imageName;
+                item.AddItem(frameItem);
+            }
+            var printingRect = item.LayoutPage.LayoutMap.PrintingRect;
+            frameItem.InitSizeFromOriginalSize(0, 0, printingRect.Width, printingRect.Height, item.GetPaintItem().PreviewRetio);
+        }
+
         #endregion ----- 日付・角丸 -----
 
         #region ----- 設定パネルの操作 -----

@@ -137,6 +137,7 @@ namespace FENLEDEX.ViewModels.Pages
                         // The date and corner panels are refreshed last so they reflect the page
                         // chosen above.
                         UpdateCornerItem(LayoutPreviewPageList.CurrentLayoutPreview);
+                        UpdateFrameItem(LayoutPreviewPageList.CurrentLayoutPreview);
                     }
                 }
             }

@@ -73,12 +73,8 @@ namespace FENLEDEX.Views.Controls.Decoration {
 				return paintView;
 			});
 			Add("PaintItemTemplate", PaintItemTemplate);
-			global::Xamarin.Forms.DataTemplate StaticItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
-				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
-				image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationHandleImageStyle"]);
-				image.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("RotateHandlerIconPath", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
-				return image;
-			});
+			// Fixed items drawn from their picture (a frame over the page): the picture of ImageName in the item's size (DecorationItemTemplate.4).
+			global::Xamarin.Forms.DataTemplate StaticItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadImageItemTemplate);
 			Add("StaticItemTemplate", StaticItemTemplate);
 			global::Xamarin.Forms.DataTemplate DateItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
 				global::Xamarin.Forms.Label label = new global::Xamarin.Forms.Label();
