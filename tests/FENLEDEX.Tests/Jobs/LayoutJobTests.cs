@@ -311,6 +311,35 @@ namespace FENLEDEX.Tests.Jobs
             });
         }
 
+        /// <summary>The QR code's size (S, XL) gives its side on the printed page; both read back to the address.</summary>
+        [Fact]
+        public void QrCodeSizeChosenInTheToolSetsThePrintedSide()
+        {
+            OnCP2ndG(() =>
+            {
+                const string address = "https://example.com/size";
+                var vm = SharePhoto(SKColors.White);
+                Phone.Tap("QrCode");
+                Phone.Type(LocalizeStrings.gl_Setting_QRCode_Edit_URL_Enter_Here, address);
+                Phone.Tap("OK");
+                Func<string, int> printedSide = size =>
+                {
+                    Phone.Tap("QrCodeSize");
+                    Phone.Tap(size);
+                    var page = Printed(vm);
+                    var rgb = page.Pixels.SelectMany(c => new[] { c.Red, c.Green, c.Blue }).ToArray();
+                    var reader = new ZXing.BarcodeReaderGeneric { Options = { TryHarder = true } };
+                    Assert.Equal(address, reader.Decode(new ZXing.RGBLuminanceSource(rgb, page.Width, page.Height, ZXing.RGBLuminanceSource.BitmapFormat.RGB24))?.Text);
+                    // the dark modules' extent across the page
+                    var columns = Enumerable.Range(0, page.Width).Where(x => Enumerable.Range(0, page.Height).Any(y => page.GetPixel(x, y).Red < 128)).ToList();
+                    return columns.Last() - columns.First();
+                };
+                var small = printedSide("Small");
+                var large = printedSide("Oversize");
+                Assert.True(large > small * 3 / 2, $"the XL code ({large} px) is not larger than the S code ({small} px)");
+            });
+        }
+
         /// <summary>Border off lays the page out again with the photo over the whole paper (another layout of the
         /// library's data); the background colour fills the border (a CP printer's postcard).</summary>
         [Fact]

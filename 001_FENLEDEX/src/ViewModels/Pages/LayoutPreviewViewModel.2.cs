@@ -534,8 +534,8 @@ namespace FENLEDEX.ViewModels.Pages
                     {
                         var item = new QrCodeItem(new PrintAttributes(_layoutSettingDataSource.PrintSettings.Attributes));
                         item.UrlString = QrCodeSettingDataSource.UrlText;
-                        // 用紙の中央に QR コードの画像の大きさで置く (スタンプと同じ。プレビューはページの表示倍率で)
-                        item.InitSizeFromOriginalSize(0, 0, QrCodeItem.QrCodeImageSize, QrCodeItem.QrCodeImageSize, currentItem.GetPaintItem().PreviewRetio);
+                        // 用紙の中央に QR コードのサイズ (画像の大きさ) で置く (スタンプと同じ。プレビューはページの表示倍率で)
+                        item.InitSizeFromOriginalSize(0, 0, item.QrCodeImageSize, item.QrCodeImageSize, currentItem.GetPaintItem().PreviewRetio);
                         currentItem.AddItem(item);
                         QrCodeSettingDataSource.QrCodeItem = item;
                         LayoutPreviewPageList.CurrentLayoutPreview.SelectedDecorationItem = item;

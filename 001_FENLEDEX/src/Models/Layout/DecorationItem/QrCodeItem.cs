@@ -13,9 +13,26 @@ namespace FENLEDEX.Models.Layout.DecorationItem
     public class QrCodeItem : BaseDecorationItem
     {
         /// <summary>
-        /// Side of the QR picture [px].
+        /// Side of the QR code on the page and of its picture [px of the printed page], by the
+        /// chosen size: each size holds the modules it allows (MaxDimension) at about 8 px a module.
         /// </summary>
-        public const int QrCodeImageSize = 512;
+        public int QrCodeImageSize
+        {
+            get
+            {
+                switch (_selectQrCodeSize)
+                {
+                    case QrCodeSize.Small:
+                        return 256;
+                    case QrCodeSize.Middle:
+                        return 352;
+                    case QrCodeSize.Large:
+                        return 448;
+                    default:
+                        return 544;
+                }
+            }
+        }
 
         private readonly PrintAttributes _printAttributes;
         private string _urlString;
@@ -47,7 +64,18 @@ namespace FENLEDEX.Models.Layout.DecorationItem
         public QrCodeSize SelectQrCodeSize
         {
             get => _selectQrCodeSize;
-            set => SetProperty(ref _selectQrCodeSize, value);
+            set
+            {
+                if (SetProperty(ref _selectQrCodeSize, value))
+                {
+                    UpdateQrCodeImage();
+                    // A QR code on the page keeps its centre and takes the side of the new size.
+                    if (0f < OriginalWidth)
+                    {
+                        InitSizeFromOriginalSize(OriginalTranslationX, OriginalTranslationY, QrCodeImageSize, QrCodeImageSize, PreviewRetio);
+                    }
+                }
+            }
         }
 
         /// <summary>
