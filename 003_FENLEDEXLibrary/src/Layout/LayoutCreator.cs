@@ -403,12 +403,15 @@ namespace FENLEDEX.Library.Layout
 		{
 			Borderless borderless;
 			BorderWidthType borderWidthType;
+			// the photo size in its frame (Crop without attributes, as the page count is taken)
+			var fittingMethod = FittingMethod.Crop;
 			if (attributes != null)
 			{
-				// Both keys must be present when attributes are given; a missing key throws
+				// These keys must be present when attributes are given; a missing key throws
 				// KeyNotFoundException.
 				borderless = (Borderless)Enum.Parse(typeof(Borderless), attributes[AttributeKey.Borderless]);
 				borderWidthType = (BorderWidthType)Enum.Parse(typeof(BorderWidthType), attributes[AttributeKey.BorderWidthType]);
+				fittingMethod = (FittingMethod)Enum.Parse(typeof(FittingMethod), attributes[AttributeKey.FittingMethod]);
 			}
 			else
 			{
@@ -436,7 +439,7 @@ namespace FENLEDEX.Library.Layout
 			else
 			{
 				// 上記以外
-				layouter = new FixedLayouter(layoutInfo, FittingMethod.Crop);
+				layouter = new FixedLayouter(layoutInfo, fittingMethod);
 				// Set before the image list so the layouter can pad unfilled frames with the
 				// template.
 				layouter.SetEmptyImageTemplate(_emptyImageTemplate);

@@ -369,6 +369,30 @@ namespace FENLEDEX.Tests.Jobs
             });
         }
 
+        /// <summary>Photo size: Crop fills the photo's slot (a CP printer's postcard), Inside shows the whole photo
+        /// with the paper beside it.</summary>
+        [Fact]
+        public void PhotoSizeChosenInTheMenuChangesHowThePhotoFillsItsSlot()
+        {
+            OnCP2ndG(() =>
+            {
+                var vm = SharePhoto(Orange);
+                Func<double> photo = () =>
+                {
+                    // The page is laid out again off the main thread.
+                    Phone.Wait(1);
+                    return Share(Printed(vm), IsOrange);
+                };
+                var crop = photo();
+                Phone.Tap("FittingMethod");
+                Phone.Tap("Inside");
+                var inside = photo();
+                Assert.True(inside < crop - 0.03, $"the whole photo inside its slot covers {inside:P0} of the page, cropped {crop:P0}");
+                Phone.Tap("Crop");
+                Assert.Equal(crop, photo(), 3);
+            });
+        }
+
         [Fact]
         public void PaintUndoRedoTakesBackOnlyTheStrokesOfThisPenSession()
         {

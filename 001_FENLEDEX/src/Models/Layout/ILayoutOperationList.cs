@@ -67,7 +67,8 @@ namespace FENLEDEX.Models.Layout
         PhotoAdjust,
         OvercoatColorTypeList,
         SelectedQrCodeList,
-        QrCodeSizeList
+        QrCodeSizeList,
+        FittingMethodList
     }
 
     /// <summary>

@@ -316,6 +316,7 @@ namespace FENLEDEX.ViewModels.Pages
             OperationItemKey.FrameList,
             OperationItemKey.FilterList,
             OperationItemKey.DateTypeList,
+            OperationItemKey.FittingMethodList,
         };
 
         /// <summary>
