@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -310,6 +311,35 @@ namespace FENLEDEX.Tests.Jobs
             });
         }
 
+        /// <summary>The QR code's size (S, XL) gives its side on the printed page; both read back to the address.</summary>
+        [Fact]
+        public void QrCodeSizeChosenInTheToolSetsThePrintedSide()
+        {
+            OnCP2ndG(() =>
+            {
+                const string address = "https://example.com/size";
+                var vm = SharePhoto(SKColors.White);
+                Phone.Tap("QrCode");
+                Phone.Type(LocalizeStrings.gl_Setting_QRCode_Edit_URL_Enter_Here, address);
+                Phone.Tap("OK");
+                Func<string, int> printedSide = size =>
+                {
+                    Phone.Tap("QrCodeSize");
+                    Phone.Tap(size);
+                    var page = Printed(vm);
+                    var rgb = page.Pixels.SelectMany(c => new[] { c.Red, c.Green, c.Blue }).ToArray();
+                    var reader = new ZXing.BarcodeReaderGeneric { Options = { TryHarder = true } };
+                    Assert.Equal(address, reader.Decode(new ZXing.RGBLuminanceSource(rgb, page.Width, page.Height, ZXing.RGBLuminanceSource.BitmapFormat.RGB24))?.Text);
+                    // the dark modules' extent across the page
+                    var columns = Enumerable.Range(0, page.Width).Where(x => Enumerable.Range(0, page.Height).Any(y => page.GetPixel(x, y).Red < 128)).ToList();
+                    return columns.Last() - columns.First();
+                };
+                var small = printedSide("Small");
+                var large = printedSide("Oversize");
+                Assert.True(large > small * 3 / 2, $"the XL code ({large} px) is not larger than the S code ({small} px)");
+            });
+        }
+
         /// <summary>Border off lays the page out again with the photo over the whole paper (another layout of the
         /// library's data); the background colour fills the border (a CP printer's postcard).</summary>
         [Fact]
@@ -336,6 +366,30 @@ namespace FENLEDEX.Tests.Jobs
                 Phone.Tap("Black");
                 Assert.Equal(SKColors.Black, edge());
                 Phone.Tap("White");
+            });
+        }
+
+        /// <summary>Photo size: Crop fills the photo's slot (a CP printer's postcard), Inside shows the whole photo
+        /// with the paper beside it.</summary>
+        [Fact]
+        public void PhotoSizeChosenInTheMenuChangesHowThePhotoFillsItsSlot()
+        {
+            OnCP2ndG(() =>
+            {
+                var vm = SharePhoto(Orange);
+                Func<double> photo = () =>
+                {
+                    // The page is laid out again off the main thread.
+                    Phone.Wait(1);
+                    return Share(Printed(vm), IsOrange);
+                };
+                var crop = photo();
+                Phone.Tap("FittingMethod");
+                Phone.Tap("Inside");
+                var inside = photo();
+                Assert.True(inside < crop - 0.03, $"the whole photo inside its slot covers {inside:P0} of the page, cropped {crop:P0}");
+                Phone.Tap("Crop");
+                Assert.Equal(crop, photo(), 3);
             });
         }
 
@@ -632,6 +686,40 @@ namespace FENLEDEX.Tests.Jobs
             Assert.Equal(FENLEDEX.Library.PrintCapabilities.OvercoatType.OVERCOAT_1, Decoration<OvercoatItem>(vm).OvercoatType);
             // Back to no overcoat for the next tests (the overcoat's "None", after the colour type's).
             StubHost.Invoke(() => vm.OvercoatSettingDataSource.SelectOvercoatItem = vm.OvercoatSettingDataSource.LayoutOvercoatItems.Single(i => i.ItemKey == "None"));
+        }
+
+        /// <summary>A frame of the QX10's menu is put on the page (its view over the preview) and printed with its
+        /// picture over the whole printed page; None takes it off.</summary>
+        [Fact]
+        public void FrameChosenInTheMenuIsPrintedWithItsPicture()
+        {
+            var vm = SharePhoto(Orange);
+            Func<(SKBitmap Page, FrameItem Frame)> print = () =>
+            {
+                SKBitmap page = null;
+                FrameItem frame = null;
+                vm.RenderImageAsync((stream, token, attributes) => page = page ?? SKBitmap.Decode(stream),
+                    runAction: (items, attributes) => frame = frame ?? items.OfType<FrameItem>().SingleOrDefault()).Wait();
+                return (page, frame);
+            };
+            Phone.Tap("Frame");
+            Phone.Tap("Frame_03");
+            var chosen = OnMain(() => vm.LayoutSettingDataSource.LayoutOperationItems.Single(i => i.ItemKey == "Frame_03"));
+            var item = Decoration<FrameItem>(vm);
+            Assert.Equal(chosen.PrintImageName, item.ImageName);
+            Func<Xamarin.Forms.Element, IEnumerable<Xamarin.Forms.Element>> views = null;
+            views = e => new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(views));
+            Assert.Contains(OnMain(() => views(NavigationService.Instance.CurrentPage).ToList()), v => v is Xamarin.Forms.Image && v.BindingContext == item);
+            var printed = print();
+            Assert.Same(item, printed.Frame);
+            using (var picture = SKBitmap.Decode(printed.Frame.LoadImage()))
+            {
+                Assert.Equal((printed.Page.Width, printed.Page.Height), (picture.Width, picture.Height));
+            }
+
+            Phone.Tap("None");
+            Assert.Null(Decoration<FrameItem>(vm));
+            Assert.Null(print().Frame);
         }
     }
 }
