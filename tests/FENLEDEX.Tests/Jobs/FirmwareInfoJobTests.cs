@@ -214,14 +214,14 @@ namespace FENLEDEX.Tests.Jobs
                 var screens = Phone(data, printer.Address, servers.Address, FirstLaunchCp(folder).Concat(new[]
                 {
                     "tap Cancel", "tap OK", "tap imageViewRightIcon", "tap Firmware update", "wait 2", "tap OK",
-                    "tap Firmware update changes", "back", "tap Next", "tap Agree", "tap Firmware update download", "wait 3",
+                    "tap " + FENLEDEX.Resources.Localize.LocalizeStrings.gl_Firmup_Changes, "back", "tap Next", "tap Agree", "tap " + FENLEDEX.Resources.Localize.LocalizeStrings.gl_Firmup_Download, "wait 3",
                     "tap OK", "wait 5", "tap OK", "tap Firmware update", "wait 2",
                 }).ToArray());
 
                 Assert.Contains("change.html", screens);
                 Assert.Contains("eula.html", screens);
                 Assert.Contains("caution.html", screens);
-                Assert.Contains("Firmware update transfer completed", screens);
+                Assert.Contains(FENLEDEX.Resources.Localize.LocalizeStrings.gl_Firmup_Transfer_Completed_Title, screens);
                 Assert.True(Until(() => File.ReadAllText(printer.Log).Contains("the printer now reports version 1.1.0.0"), 5), File.ReadAllText(printer.Log) + screens);
                 Assert.Contains("\"FirmUpdateSkipVersion\": \"1.1.0.0\"", File.ReadAllText(Path.Combine(data, "data", "shared_prefs", "Default.json")));
                 // Checked again from the menu right after the transfer, the version sent counts: nothing to update.
