@@ -255,7 +255,7 @@ namespace FENLEDEX.Tests.Jobs
                 Assert.Contains("other app on top: browser: Intent { act=android.intent.action.VIEW dat=" + Servers + "/en/privacy/apps.html", screens);
                 Assert.Contains("page AppSettingPage", screens);
                 Assert.Contains("Label \"Save print history\"\n    Switch \"off\"", screens);
-                Assert.Contains("page WalkThroughPage \"CP1500 ink\"", screens);
+                Assert.Contains("page WalkThroughPage \"" + FENLEDEX.Resources.Localize.LocalizeStrings.gl_Manual_CP1500_Ink_Title + "\"", screens);
                 Assert.Contains(Servers + "/P001/", screens);
                 Assert.Contains("page WalkThroughPage  [stack: HomePage > InfomationMenuPage > WalkThroughPage]", screens);
                 // The consent given at first launch is withdrawn on the survey page; the save-history switch, tapped off, is kept.
@@ -314,7 +314,7 @@ namespace FENLEDEX.Tests.Jobs
                 Assert.True(withdrawn > 0, screens);
                 Assert.Contains("analytics: fenledex_manual_select str_manual=CP1500_Ink", screens.Substring(0, withdrawn));
                 Assert.DoesNotContain("analytics:", screens.Substring(withdrawn));
-                Assert.Contains("page WalkThroughPage \"CP1500 ink\"", screens.Substring(withdrawn));
+                Assert.Contains("page WalkThroughPage \"" + FENLEDEX.Resources.Localize.LocalizeStrings.gl_Manual_CP1500_Ink_Title + "\"", screens.Substring(withdrawn));
             }
         }
 
