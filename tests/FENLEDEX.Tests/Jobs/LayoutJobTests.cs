@@ -613,7 +613,7 @@ namespace FENLEDEX.Tests.Jobs
             var plain = Printed(vm);
 
             Phone.Tap("DateType");
-            Phone.Tap("Ymd");
+            Phone.Tap(LocalizeStrings.gl_Date_Format_YMD);
             // The date glyph pictures are blank placeholders: the date's text is what can be checked.
             Assert.Equal("2024/05/06", Decoration<DateItem>(vm).DateText);
             Phone.Tap("None");
