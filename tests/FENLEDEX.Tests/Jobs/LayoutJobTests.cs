@@ -322,6 +322,10 @@ namespace FENLEDEX.Tests.Jobs
                 Phone.Tap("QrCode");
                 Phone.Type(LocalizeStrings.gl_Setting_QRCode_Edit_URL_Enter_Here, address);
                 Phone.Tap("OK");
+                // The placed code is tapped: its own menu (Edit URL, Size) opens its panel in that mode.
+                Phone.Back();
+                Phone.Tap("CachedImage");
+                Assert.IsType<QrCodeItem>(OnMain(() => vm.LayoutPreviewPageList.CurrentLayoutPreview.SelectedDecorationItem));
                 Func<string, int> printedSide = size =>
                 {
                     Phone.Tap("QrCodeSize");
@@ -669,7 +673,10 @@ namespace FENLEDEX.Tests.Jobs
             Phone.Tap("DateType");
             Phone.Tap(LocalizeStrings.gl_Date_Format_YMD);
             // The date glyph pictures are blank placeholders: the date's text is what can be checked.
-            Assert.Equal("2024/05/06", Decoration<DateItem>(vm).DateText);
+            var date = Decoration<DateItem>(vm);
+            Assert.Equal("2024/05/06", date.DateText);
+            // The preview draws it in the page's corner.
+            Assert.Contains(PageViews(), v => v is FENLEDEX.Views.Controls.Decoration.DateDrawView view && view.BindingContext == date && OnMain(() => view.DateText) == "2024/05/06");
             Phone.Tap("None");
 
             Phone.Back();
@@ -686,6 +693,14 @@ namespace FENLEDEX.Tests.Jobs
             Assert.Equal(FENLEDEX.Library.PrintCapabilities.OvercoatType.OVERCOAT_1, Decoration<OvercoatItem>(vm).OvercoatType);
             // Back to no overcoat for the next tests (the overcoat's "None", after the colour type's).
             StubHost.Invoke(() => vm.OvercoatSettingDataSource.SelectOvercoatItem = vm.OvercoatSettingDataSource.LayoutOvercoatItems.Single(i => i.ItemKey == "None"));
+        }
+
+        /// <summary>The views of the current page, at every level.</summary>
+        private static List<Xamarin.Forms.Element> PageViews()
+        {
+            Func<Xamarin.Forms.Element, IEnumerable<Xamarin.Forms.Element>> views = null;
+            views = e => new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(views));
+            return OnMain(() => views(NavigationService.Instance.CurrentPage).ToList());
         }
 
         /// <summary>A frame of the QX10's menu is put on the page (its view over the preview) and printed with its
@@ -707,9 +722,7 @@ namespace FENLEDEX.Tests.Jobs
             var chosen = OnMain(() => vm.LayoutSettingDataSource.LayoutOperationItems.Single(i => i.ItemKey == "Frame_03"));
             var item = Decoration<FrameItem>(vm);
             Assert.Equal(chosen.PrintImageName, item.ImageName);
-            Func<Xamarin.Forms.Element, IEnumerable<Xamarin.Forms.Element>> views = null;
-            views = e => new[] { e }.Concat(((Xamarin.Forms.IElementController)e).LogicalChildren.SelectMany(views));
-            Assert.Contains(OnMain(() => views(NavigationService.Instance.CurrentPage).ToList()), v => v is Xamarin.Forms.Image && v.BindingContext == item);
+            Assert.Contains(PageViews(), v => v is Xamarin.Forms.Image && v.BindingContext == item);
             var printed = print();
             Assert.Same(item, printed.Frame);
             using (var picture = SKBitmap.Decode(printed.Frame.LoadImage()))

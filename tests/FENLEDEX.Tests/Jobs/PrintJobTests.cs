@@ -440,9 +440,9 @@ namespace FENLEDEX.Tests.Jobs
             try
             {
                 PrinterService.Instance.SwitchCurrentPrinterType(PrinterType.CPIS);
-                var job = Layout(PrinterType.CPIS, LayoutType.Nup_4, PaperType.L, Colors.Take(1).ToArray());
+                var job = Layout(PrinterType.CPIS, LayoutType.Nup_4, PaperType.P, Colors.Take(1).ToArray());
                 var service = PrintHistoryService.Instance;
-                service.PrintSettingAttributes = TestPhoto.Settings(PrinterType.CPIS, LayoutType.Nup_4, PaperType.L).Attributes;
+                service.PrintSettingAttributes = TestPhoto.Settings(PrinterType.CPIS, LayoutType.Nup_4, PaperType.P).Attributes;
                 using (var page = File.OpenRead(job.Images[0].Path))
                 {
                     service.AddHistoryImage(page);

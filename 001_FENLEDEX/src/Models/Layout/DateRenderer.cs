@@ -15,7 +15,7 @@ namespace FENLEDEX.Models.Layout
         /// <summary>
         /// Height of the glyphs as a part of the shorter side of the bounds.
         /// </summary>
-        private const float GlyphHeightRatio = 0.05f;
+        public const float GlyphHeightRatio = 0.05f;
 
         public void DrawDateText(string text, SKCanvas canvas, AffineMatrix pageMatrix, SKRect bounds)
         {

@@ -196,6 +196,14 @@ namespace FENLEDEX.ViewModels.Pages
                 return;
             }
 
+            // 選ばれた QR コードの一覧の項目 (キーは QrCodeSettingMode) はそのコードの設定パネルをそのモードで開く
+            if (LayoutSettingDataSource.CurrentListKey == OperationItemKey.SelectedQrCodeList && currentItem.SelectedDecorationItem is QrCodeItem selectedQrCodeItem)
+            {
+                QrCodeSettingDataSource.QrCodeItem = selectedQrCodeItem;
+                QrCodeSettingDataSource.SettingMode = (QrCodeSettingMode)Enum.Parse(typeof(QrCodeSettingMode), item.ItemKey);
+                return;
+            }
+
             if (item.ItemKey == null || !Enum.IsDefined(typeof(OperationItemKey), item.ItemKey))
             {
                 return;

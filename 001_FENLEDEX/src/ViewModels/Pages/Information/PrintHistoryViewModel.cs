@@ -670,6 +670,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 					{
 						break;
 					}
+					case PaperType.P:
 					case PaperType.L:
 					case PaperType.KG:
 					{
@@ -699,6 +700,11 @@ namespace FENLEDEX.ViewModels.Pages.Information
 						{
 							str = LocalizeStrings.gl_Confirm_Reprint_Paper_C;
 						}
+						break;
+					}
+					case PaperType.C:
+					{
+						str = LocalizeStrings.gl_Confirm_Reprint_Paper_C;
 						break;
 					}
 					default:

@@ -6,7 +6,8 @@ namespace FENLEDEX.Views.Controls.Decoration
 {
     /// <summary>
     /// Draws the date text of a date decoration. DateBounds is given in BaseSize units and is
-    /// scaled to the view; the text is aligned in it by the horizontal and vertical positions.
+    /// scaled to the view; the text, as high as the printed glyphs (DateRenderer), is aligned in it
+    /// by the horizontal and vertical positions.
     /// Nothing is drawn while IsInvalid is true.
     /// </summary>
     public class DateDrawView : SKCanvasView
@@ -95,7 +96,7 @@ namespace FENLEDEX.Views.Controls.Decoration
                 return;
             }
 
-            using (var paint = new SKPaint { IsAntialias = true, Color = new SKColor(0xFF, 0x8C, 0x1A), TextSize = rect.Height })
+            using (var paint = new SKPaint { IsAntialias = true, Color = new SKColor(0xFF, 0x8C, 0x1A), TextSize = System.Math.Min(rect.Width, rect.Height) * FENLEDEX.Models.Layout.DateRenderer.GlyphHeightRatio })
             {
                 float textWidth = paint.MeasureText(DateText);
                 float x = rect.Left;

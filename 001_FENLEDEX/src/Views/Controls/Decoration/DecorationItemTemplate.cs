@@ -76,14 +76,8 @@ namespace FENLEDEX.Views.Controls.Decoration {
 			// Fixed items drawn from their picture (a frame over the page): the picture of ImageName in the item's size (DecorationItemTemplate.4).
 			global::Xamarin.Forms.DataTemplate StaticItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadImageItemTemplate);
 			Add("StaticItemTemplate", StaticItemTemplate);
-			global::Xamarin.Forms.DataTemplate DateItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
-				global::Xamarin.Forms.Label label = new global::Xamarin.Forms.Label();
-				label.SetAppThemeColor(global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.Black, global::Xamarin.Forms.Color.White);
-				label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("DateTimeString"));
-				label.SetBinding(global::Xamarin.Forms.Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.Binding("HorizontalTextAlignment"));
-				label.SetBinding(global::Xamarin.Forms.Label.FontAttributesProperty, new global::Xamarin.Forms.Binding("FontAttributes"));
-				return label;
-			});
+			// The date drawn in the page's corner from the item's text and bounds (DecorationItemTemplate.4).
+			global::Xamarin.Forms.DataTemplate DateItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadDateItemTemplate);
 			Add("DateItemTemplate", DateItemTemplate);
 			global::Xamarin.Forms.DataTemplate QrCodeItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {
 				global::FFImageLoading.Forms.CachedImage image = new global::FFImageLoading.Forms.CachedImage();
