@@ -435,7 +435,10 @@ namespace FENLEDEX.Tests.Jobs
         [Fact]
         public async Task Companion_app_printer_gets_the_picture_by_share_intent()
         {
-            var app = new InstalledApp("jp.co.selnevel.bsd.ad.pixmaprint", "jp.co.selnevel.bsd.ad.pixmaprint.EulaActivity", new[] { Intent.ActionSendMultiple }, new[] { "canonij1photos" });
+            // the companion app as the phone host installs it (install jp.co.selnevel.bsd.ad.pixmaprint)
+            const string package = "jp.co.selnevel.bsd.ad.pixmaprint";
+            var manifest = global::Phone.PhoneHost.Installable[package];
+            var app = new InstalledApp(package, manifest.Activity, manifest.Actions, manifest.Schemes);
             StubHost.InstalledApps.Add(app);
             try
             {
