@@ -265,7 +265,7 @@ namespace FENLEDEX
             string recentLaunchDateTime = PreferenceUtil.Load("RecentLaunchDateTime", string.Empty);
             // The stamp is written in UTC with the same fixed format that TryParseExact reads
             // back. It is saved at the end, so the next launch compares against this one.
-            string currentLaunchDateTime = now.ToString(DateTimeStringFormat);
+            string currentLaunchDateTime = now.ToString(DateTimeStringFormat, CultureInfo.InvariantCulture);
             DebugLog.Info(this, "Recent app launch date:" + recentLaunchDateTime + " (now:" + currentLaunchDateTime + ")");
 
             // 起動時刻前回記録取り出し
