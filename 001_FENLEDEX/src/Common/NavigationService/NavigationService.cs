@@ -467,6 +467,7 @@ namespace FENLEDEX.Common.NavigationService
                         CurrentPage?.Navigation?.RemovePage(page);
                     }
 
+                    lastStackPages.RemoveAt(lastStackPages.Count - 1);
                     await CurrentPage?.Navigation?.PopAsync(true);
                 }
             }
