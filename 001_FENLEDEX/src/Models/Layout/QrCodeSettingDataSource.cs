@@ -242,8 +242,8 @@ namespace FENLEDEX.Models.Layout
                     _selectQrCodeSettingItem = null;
                     // The size item is matched by the enum name of the item's size; with no list
                     // or no match, SelectQrCodeSizeItem ignores the null and keeps its old value.
-                    SelectQrCodeSizeItem = LayoutQrCodeSizeItems?.FirstOrDefault(item => item.ItemKey == qrCodeItem.SelectQrCodeSize.ToString());
                     UrlText = qrCodeItem.UrlString;
+                    SelectQrCodeSizeItem = LayoutQrCodeSizeItems?.FirstOrDefault(item => item.ItemKey == qrCodeItem.SelectQrCodeSize.ToString());
                     break;
             }
         }
@@ -365,7 +365,7 @@ namespace FENLEDEX.Models.Layout
             {
                 // Setting the same item again is ignored; the paired null-then-item writes in
                 // OnSelectedSizeItem rely on the null being dropped here.
-                if (value == null || value == _selectQrCodeSizeItem)
+                if (value == null || value == _selectQrCodeSizeItem || _qrCodeItem == null)
                 {
                     return;
                 }
