@@ -397,7 +397,7 @@ namespace FENLEDEX.Models.Photo
                     hasReachedEnd = children == null || children?.Count < ItemCountPerPage;
 
                     // Response not found
-                    if (children == null)
+                    if (children == null && childrenAll != null)
                     {
                         return (new List<ICloudPhoto>(), hasReachedEnd);
                     }
