@@ -404,8 +404,8 @@ namespace FENLEDEX.Models.Photo
             TempSelectedPhotos = new ObservableCollection<IPhoto>(tmpOutdatedPhotos);
             if (PhotoSelectionService.Instance.SwappingPhoto != null)
             {
-                // Assumes at least one photo survived; First throws on an empty list.
-                SwappingPhoto = tmpOutdatedPhotos.First();
+                // Keeps the current swapping photo when no photo survived.
+                SwappingPhoto = tmpOutdatedPhotos.FirstOrDefault() ?? SwappingPhoto;
             }
             else
             {
