@@ -424,8 +424,12 @@ namespace FENLEDEX.Models.PrintHistory
                     // history.
                     var jsonPath = file.FullName.Replace(".jpg", ".json");
                     if (FileEx.Exists(jsonPath)) {
-                        var history = CreateHistoryImage(file.Name, file.FullName, file.Length, jsonPath);
-                        imageList.Add(history);
+                        try {
+                            var history = CreateHistoryImage(file.Name, file.FullName, file.Length, jsonPath);
+                            imageList.Add(history);
+                        } catch (Exception ex) {
+                            DebugLog.Error(this, ex);
+                        }
                     }
                 }
             } catch (Exception e) {
