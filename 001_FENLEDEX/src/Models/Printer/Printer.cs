@@ -198,7 +198,7 @@ namespace FENLEDEX.Models.Printer
                     if (filePath == null) throw new ArgumentNullException("filePath");
 
                     using (var srcBmp = SKBitmap.Decode(filePath))
-                    using (var dstBmp = new SKBitmap(srcBmp.Width, srcBmp.Height))
+                    using (var dstBmp = (angle == Angle.Rotate90 || angle == Angle.Rotate270) ? new SKBitmap(srcBmp.Height, srcBmp.Width) : new SKBitmap(srcBmp.Width, srcBmp.Height))
                     {
                         using (var dstCanvas = new SKCanvas(dstBmp))
                         {
