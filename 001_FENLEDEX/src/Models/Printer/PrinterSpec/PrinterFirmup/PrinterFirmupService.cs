@@ -811,7 +811,8 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
                         else
                         {
                             // 古い方のバージョンは削除して、新規に追加する。
-                            DeleteFirmwareDetail(firmupDetail);
+                            DeleteFirmwareFile(firmupDetail);
+                            _firmwareList.Remove(firmupDetail);
 
                             _firmwareList.Add(firmwareDetail);
                         }
@@ -920,7 +921,8 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
                                         Id = id,
                                         ExtVersion = extVersion,
                                         FileSize = file.Length,
-                                        FirmwareFilePath = file.FullName
+                                        FirmwareFilePath = file.FullName,
+                                        PrinterType = printer.Key
                                     };
                                     UpdateFirmList(firmDetail);
 
