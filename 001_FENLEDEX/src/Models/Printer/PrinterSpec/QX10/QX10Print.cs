@@ -400,6 +400,7 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.QX10
                         // 印刷ページ設定に失敗
                         // 印刷中断
                         this._printResult.Result = PrinterConstants.PrintResultType.GeneralError;
+                        break;
                     }
                 }
             }
