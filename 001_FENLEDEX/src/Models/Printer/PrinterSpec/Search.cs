@@ -76,8 +76,9 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
         {
             // Each call replaces the previous cancel source, so CancelSearch reaches only the most
             // recently started search.
-            _cancelSource = new CancellationTokenSource();
-            CancellationToken cancelToken = _cancelSource.Token;
+            CancellationTokenSource cancelSource = new CancellationTokenSource();
+            _cancelSource = cancelSource;
+            CancellationToken cancelToken = cancelSource.Token;
 
             return Task.Run(async () =>
             {
@@ -92,10 +93,12 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
                     await SearchAndUpdatePrinter(printerType, searchAddress, OnFind, cancelToken);
                 }
 
-                // CancelSearch may already have disposed and cleared the source, hence the
-                // null-conditional call.
-                _cancelSource?.Dispose();
-                _cancelSource = null;
+                // CancelSearch or a newer search may already have cleared or replaced the source,
+                // so only this search's own source is released here.
+                if (Interlocked.CompareExchange(ref _cancelSource, null, cancelSource) == cancelSource)
+                {
+                    cancelSource.Dispose();
+                }
 
                 // End log
                 DebugLog.End(this);
@@ -282,7 +285,7 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
 
                 byte[] readBuffer = udp.Receive();
 
-                readDataSize = _receiveBuffer.Length;
+                readDataSize = readBuffer.Length;
                 if (readDataSize < 1)
                 {
                     break;
@@ -321,12 +324,13 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
                 {
                     // _receiveBuffer is replaced with the extracted reply. A null result means the
                     // reply did not match the expected header, and reading stops.
-                    _receiveBuffer = PrinterUtil.Extract(originalBuffer, readBuffer, originalBuffer.Length);
-                    if(_receiveBuffer == null)
+                    byte[] extracted = PrinterUtil.Extract(originalBuffer, readBuffer, originalBuffer.Length);
+                    if(extracted == null)
                     {
                         DebugLog.Info(this, "Invalid CPNP header.");
                         break;
                     }
+                    _receiveBuffer = extracted;
 
                     // The payload size is big-endian in header bytes 12 to 15. For example, bytes
                     // 00 00 01 04 give 260, so the reply is complete once 276 bytes (260 plus the
