@@ -122,9 +122,9 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
                 udp = DependencyService.Get<IUdpClientEx>(DependencyFetchTarget.NewInstance);
                 udp.Open(Timeout, Timeout);
 
-                // searchCount grows only on SocketException. Any other exception leaves the loop
-                // through the outer catch with the MAC unconfirmed. The loop also ends after the
-                // first complete reply, whether or not its MAC matches.
+                // searchCount grows on a SocketException or a reply that fails to parse. Any other
+                // exception leaves the loop through the outer catch with the MAC unconfirmed. The
+                // loop also ends after the first complete reply, whether or not its MAC matches.
                 while (searchCount < RetryCount)
                 {
                     try
@@ -170,6 +170,7 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
                             }
                             break;
                         }
+                        searchCount++;
                     }
                     catch (SocketException)
                     {
@@ -276,7 +277,7 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
 
                 byte[] readBuffer = udp.Receive();
 
-                readDataSize = _receiveBuffer.Length;
+                readDataSize = readBuffer.Length;
                 if (readDataSize < 1)
                 {
                     break;
@@ -311,12 +312,13 @@ namespace FENLEDEX.Models.Printer.PrinterSpec
 
                 if (bufferTotalSize >= originalBuffer.Length)
                 {
-                    _receiveBuffer = PrinterUtil.Extract(originalBuffer, readBuffer, originalBuffer.Length);
-                    if (_receiveBuffer == null)
+                    byte[] extracted = PrinterUtil.Extract(originalBuffer, readBuffer, originalBuffer.Length);
+                    if (extracted == null)
                     {
                         DebugLog.Info(this, "Invalid CPNP header.");
                         break;
                     }
+                    _receiveBuffer = extracted;
 
                     // Same big-endian size as in the search: bytes 00 00 01 04 give 260, so 276
                     // counted bytes complete the reply.
