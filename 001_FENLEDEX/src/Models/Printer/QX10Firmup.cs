@@ -132,12 +132,16 @@ namespace FENLEDEX.Models.Printer
                     return PrinterConstatns.FirmupResultType.GeneralError;
                 }
 
-                // When the firm file cannot be opened, ret keeps Success from CheckFirmup and no
-                // data is sent.
+                // When the firm file cannot be opened, no data is sent and FirmFileError is
+                // returned.
                 if (_trans.OpenFirmFile(firmdataResourceId))
                 {
                     ret = FirmupLooper(cancelToken);
                     _trans.CloseFirmFile();
+                }
+                else
+                {
+                    ret = PrinterConstatns.FirmupResultType.FirmFileError;
                 }
 
             }
@@ -304,7 +308,12 @@ namespace FENLEDEX.Models.Printer
                 {
                     cancelToken.ThrowIfCancellationRequested();
                     cpnpConnected = _trans.GetStatus();
-                    DebugLog.Info(this, cpnpConnected.ToString());
+                    DebugLog.Info(this, cpnpConnected?.ToString() ?? string.Empty);
+
+                    if (cpnpConnected == null)
+                    {
+                        throw new Models.Printer.QX10Exception("connection error (3)");
+                    }
 
                     // After execute, the loop polls until the device reports this status. It only
                     // stops on cancellation or an exception.
