@@ -117,8 +117,8 @@ namespace FENLEDEX.Models.Printer
                 // closed in finally.
                 udpClient = DependencyService.Get<IUdpClientEx>(DependencyFetchTarget.NewInstance);
                 udpClient.Open(Timeout, Timeout);
-                // Only SocketException counts as a retry; a reply that fails to parse leaves retry
-                // unchanged and the probe is sent again.
+                // A SocketException or a reply that fails to parse counts as a retry, and the probe
+                // is sent again until the retries are used up.
                 while (retry < RetryCount)
                 {
                     try
@@ -148,6 +148,7 @@ namespace FENLEDEX.Models.Printer
                             }
                             break;
                         }
+                        retry++;
                     }
                     catch (SocketException)
                     {
