@@ -167,7 +167,7 @@ namespace FENLEDEX.Models.Printer
             // must be 'Y'.
             int mod = index % cnt;
 
-            if (!passchars[(int)PassphraseIndex.ErrorDetection].Equals(UsableCharas[mod]))
+            if (mod < 0 || !passchars[(int)PassphraseIndex.ErrorDetection].Equals(UsableCharas[mod]))
             {
                 return false;
             }
