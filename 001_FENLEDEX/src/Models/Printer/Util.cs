@@ -120,9 +120,9 @@ namespace FENLEDEX.Models.Printer
             long retValue = 0;
             for (int i = 0; i < length; i++)
             {
-                // The shift is done in int before widening, so a fourth byte of 0x80 or more still
-                // comes out negative.
-                retValue += bytesToConvert[position + i] << i * 8;
+                // The shift is done in long, so a fourth byte of 0x80 or more stays positive
+                // and up to eight bytes are placed little-endian.
+                retValue += (long)bytesToConvert[position + i] << i * 8;
             }
             return retValue;
         }
