@@ -30,7 +30,7 @@ namespace FENLEDEX.Models.Renderer {
 				var textSize = renderer.GetTextSize(text, fontSize, attribute);
 				// If the start already overflows, every step is negated and the loop shrinks
 				// instead of grows.
-				if(requestHeight < textSize.Height || limitWidth < textSize.Width ) {
+				if(requestHeight < textSize.Height || (0.0f < limitWidth && limitWidth < textSize.Width) ) {
 					isIncrease = false;
 					decreaseConst *= -1;
 					increaseConst *= -1;
@@ -121,7 +121,7 @@ namespace FENLEDEX.Models.Renderer {
 			if (isIncrease) {
 				result = drawHeight < requestHeight && (limitWidth <= 0.0f || drawWidth < limitWidth);
 			} else {
-				result = (requestHeight < drawHeight || limitWidth < drawWidth);
+				result = (requestHeight < drawHeight || (0.0f < limitWidth && limitWidth < drawWidth));
 			}
 
 			return result;
