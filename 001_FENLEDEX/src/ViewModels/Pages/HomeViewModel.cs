@@ -324,7 +324,7 @@ namespace FENLEDEX.ViewModels.Pages
             // When the startup check has already finished, a fresh check is run; otherwise the
             // startup check is awaited on a worker thread and its result is reused. Either way, a
             // firmware prompt takes precedence over the voice action.
-            if (_firmUpdateTask?.IsCompleted ?? false) {
+            if (_firmUpdateTask?.IsCompleted ?? true) {
                 isExecuteUpdate = await ShowFirmVersionUpNotifyAsNeeded();
             }
             else {
