@@ -532,14 +532,17 @@ namespace FENLEDEX.ViewModels.Pages.Information
             // 画面スリープを滅止
             Models.AppInfo.AppInfo.SetKeepScreen(true);
 
+            bool isUpdated = false;
+            ConnectToWifiResultType result = ConnectToWifiResultType.Faild;
+			PrinterData printer = null;
+
+			try
+			{
             // プリンタに接続中メッセージ表示
             await NavigationService.Instance.ShowProgressDialog(LocalizeStrings.ms_Connect_Printer);
 
-            bool isUpdated = false;
-            ConnectToWifiResultType result = ConnectToWifiResultType.Faild;
-
 			// 選択中プリンタの設定情報
-			PrinterData printer = PrinterService.Instance.GetCurrentPrinter(ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType);
+			printer = PrinterService.Instance.GetCurrentPrinter(ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType);
 
 			// ネットワーク通信で失敗したときにダイアログが戻ってこないように別スレッドで処理する
 			await Task.Run(async () =>
@@ -579,14 +582,19 @@ namespace FENLEDEX.ViewModels.Pages.Information
 							// タイマー開始
 							progressDialogTimer.Start();
 
+							try
+							{
 							// プリンタから情報を取得する
 							var updated = await PrinterService.Instance.UpdateAsync();
 
 							isUpdated = updated;
-
+							}
+							finally
+							{
 							// タイマー停止
 							progressDialogTimer.Stop();
 							progressDialogTimer.Dispose();
+							}
 					}
 						else
 						{
@@ -609,7 +617,9 @@ namespace FENLEDEX.ViewModels.Pages.Information
 					}
 
 				});
-
+			}
+			finally
+			{
 			// プログレスダイアログを閉じる
 			await NavigationService.Instance.DissmissProgressDialog(false);
 
@@ -618,6 +628,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 
 			// バックグラウンドタスクの破棄
 			Models.AppInfo.AppInfo.EndBackgroundTask(taskId);
+			}
 
 			// ユーザがキャンセルした場合
 			if (result == ConnectToWifiResultType.Canceled)
