@@ -614,10 +614,12 @@ namespace FENLEDEX.ViewModels.Pages.Information
 									{ "PrintSettingsKey", new List<PrintAttributes>() { new PrintAttributes(PrintHistoryService.Instance.PrintSettingAttributes, PrinterType.Common) } }
 								};
 
+							// The preview closes on this page before the print screen covers it.
+							PreviewInfo = null;
 							await NavigationService.Instance.PushModalAsync<PrintProgressViewModel>(paramDict);
 						}
 					}
-				}, TaskScheduler.FromCurrentSynchronizationContext());
+				}, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
 			}, async (t, e) =>
 			{
 				await NavigationService.Instance.DissmissProgressDialog(false);
