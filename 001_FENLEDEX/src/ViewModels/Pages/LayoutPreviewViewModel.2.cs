@@ -333,7 +333,7 @@ namespace FENLEDEX.ViewModels.Pages
                         }
                         currentItem.IsEnableSelectItems = false;
                         IsUndoRedoVisible = true;
-                        _paintUndoRedoHandler.SetOperationalUndoLimit(PaintSettingDataSource.PaintItem.Polylines.Count);
+                        _paintUndoRedoHandler.SetOperationalUndoLimit(PaintSettingDataSource.PaintItem.Polylines?.Count ?? 0);
                         break;
 
                     case PaintSettingMode.Clear:

@@ -166,7 +166,7 @@ namespace FENLEDEX.ViewModels.Pages
         {
             if (PaintSettingDataSource.PaintItem != null)
             {
-                IsUndo = _paintUndoRedoHandler.IsUndoEnabled(PaintSettingDataSource.PaintItem.Polylines.Count);
+                IsUndo = _paintUndoRedoHandler.IsUndoEnabled(PaintSettingDataSource.PaintItem.Polylines?.Count ?? 0);
             }
             else
             {
