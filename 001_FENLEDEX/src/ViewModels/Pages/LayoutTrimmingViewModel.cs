@@ -730,7 +730,10 @@ namespace FENLEDEX.ViewModels.Pages
         /// </summary>
         private void ExecuteReset()
         {
-            // Only the matrix is reset here. Scale, Rotation and Translation keep their values.
+            // Resets the matrix together with Scale, Rotation and Translation.
+            this.Translation = new PointF();
+            this.Rotation = 0;
+            this.Scale = DefaultScale;
             this.SkiaMatrix = SKMatrix.CreateIdentity();
 
             SetFitFillButtonVisibleToDefault();
