@@ -496,18 +496,19 @@ namespace FENLEDEX.ViewModels.Pages
 
                 await OnIndicatorStart();
 
-                // UpdateLocations runs inside Task.Run and sets the bound Locations property from
-                // a worker thread.
-                await Task.Run(() => {
-                    var services = _cloudPhotoProvider?.EnumCloudServices();
-                    if (services?.Any() ?? false) {
-                        UpdateLocations(services);
+                // The service list is fetched inside Task.Run; UpdateLocations then sets the bound
+                // Locations property back on the calling thread.
+                var services = await Task.Run(() => {
+                    var result = _cloudPhotoProvider?.EnumCloudServices()?.ToList();
+                    if (result?.Any() ?? false) {
+                        return result;
                     }
                     else {
                         // WebServiceが取得できなかった場合
                         throw new ApplicationException("WebService Nothing.");
                     }
                 });
+                UpdateLocations(services);
 
                 await OnIndicatorEnd();
             }
