@@ -911,6 +911,8 @@ namespace FENLEDEX.ViewModels.Pages
             // ボタン押下処理中は、OpenVoiceInteractionからの遷移を禁止する
             App.ApplicationCurrentDataModel.ApplicationLinkDataModel.BeginIgnoringOpenVoiceInteraction();
 
+            try
+            {
             var photo = item as IPhoto;
             bool isSkipSizeCheck = false;
             if (photo?.LocationId != "Local")
@@ -932,8 +934,12 @@ namespace FENLEDEX.ViewModels.Pages
             {
                 await OnSingleTappedItem(photo);
             }
+            }
+            finally
+            {
             // ボタン押下処理中は、OpenVoiceInteractionからの遷移を禁止する 解除
             App.ApplicationCurrentDataModel.ApplicationLinkDataModel.EndIgnoringOpenVoiceInteraction();
+            }
         }
 
         /// <summary>
