@@ -691,6 +691,13 @@ namespace FENLEDEX.ViewModels.Pages
                 }
                 else if (firmwareDownloadStatus == PrinterFirmupServiceConstants.FirmupDownloadStatus.Cancel) {
                     DebugLog.Info(this, "Called FirmwareDownloadCompleted() but FirmupDownloadStatus is Canceled.");
+                    // A cancel that reaches here was not confirmed by the user, such as a timeout.
+                    // It is handled like a download error.
+                    if (await NavigationService.Instance.DisplayAlertAsync(LocalizeStrings.ms_Firmup_DL_Error, LocalizeStrings.ms_Stop, LocalizeStrings.ms_Retry)) {
+                        Abort();
+                    } else {
+                        DownloadFirmware();
+                    }
                 }
                 else {
                     // エラー処理
