@@ -104,6 +104,7 @@ namespace FENLEDEX.ViewModels.Pages
         private Timer _scaningStopTimer = new Timer(QrCodeScanTimeoutInterval);
         private PrinterTypeConstans.PrinterType _printerType;
         private bool _isNoBack;
+        private bool _isClosing;
         public QRCodeReaderViewModel()
         {
             // On a CP1300 the hardware back button is ignored for the whole lifetime of this page.
@@ -228,6 +229,7 @@ namespace FENLEDEX.ViewModels.Pages
             // Blocks the back button until the pop finishes, so a back press cannot start a second
             // pop alongside this one.
             _isNoBack = true;
+            _isClosing = true;
             IsScanning = false;
             IsAnalyzing = false;
             
@@ -257,6 +259,7 @@ namespace FENLEDEX.ViewModels.Pages
         {
             // Same guard as the scan path: back is ignored until this pop completes.
             _isNoBack = true;
+            _isClosing = true;
             IsScanning = false;
             IsAnalyzing = false;
 
@@ -280,6 +283,11 @@ namespace FENLEDEX.ViewModels.Pages
         /// </summary>
         private void OnCancel(bool isTimeout = false)
         {
+            if (_isClosing)
+            {
+                return;
+            }
+            _isClosing = true;
             IsScanning = false;
             IsAnalyzing = false;
 
