@@ -84,9 +84,9 @@ namespace FENLEDEX.ViewModels.Pages
             set
             {
                 // Out-of-range values are silently ignored, so prev on page 0 stays put. The check
-                // allows value == Count, one past the last page, and that index has no step
-                // header. Example with 7 QX10 pages: 7 is accepted, and IsLastPage stays true.
-                if (!((0 <= value) && (value <= PageItems.Count)))
+                // rejects value == Count, one past the last page, since that index has no step
+                // header. Example with 7 QX10 pages: 7 is ignored, and next on the last page stays put.
+                if (!((0 <= value) && (value < PageItems.Count)))
                 {
                     return;
                 }
