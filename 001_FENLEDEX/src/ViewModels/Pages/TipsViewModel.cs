@@ -92,9 +92,9 @@ namespace FENLEDEX.ViewModels.Pages
             }
             set
             {
-                // As in the quick start guide, this accepts value == Count, one past the last tip.
+                // Unlike the quick start guide, this accepts only positions of existing tips.
                 // Unlike that guide, there is no step header to update here.
-                if (!((0 <= value) && (value <= PageItems.Count)))
+                if (!((0 <= value) && (value < PageItems.Count)))
                 {
                     return;
                 }
