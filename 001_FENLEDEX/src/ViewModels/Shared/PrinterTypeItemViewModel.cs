@@ -157,8 +157,8 @@ namespace FENLEDEX.ViewModels.Shared
         }
 
         /// <summary>
-        /// Reads private flags that raise no change notification, so a binding is not told when
-        /// PrinterViewModelPropertyChanged sets a flag to false.
+        /// Reads private flags; PrinterViewModelPropertyChanged raises the change notification for
+        /// this property when it sets a flag to false.
         /// </summary>
         public bool IsUseNewPrinterVisible
         {
@@ -428,7 +428,10 @@ namespace FENLEDEX.ViewModels.Shared
                         // being set again never shows it; it can only be turned off after
                         // construction.
                         if (printerViewModel.CurrentQX10Printer == null)
+                        {
                             IsUseNewPrinterQX10Visible = false;
+                            RaisePropertyChanged(nameof(IsUseNewPrinterVisible));
+                        }
 
                         // The description is rebuilt only for the item whose type matches the
                         // changed printer.
@@ -442,7 +445,10 @@ namespace FENLEDEX.ViewModels.Shared
                         // Same rule for CP1500: clearing the printer hides the option for good on
                         // this item.
                         if (printerViewModel.CurrentCP2ndGPrinter == null)
+                        {
                             IsUseNewPrinterCP1500Visible = false;
+                            RaisePropertyChanged(nameof(IsUseNewPrinterVisible));
+                        }
 
                         if (PrinterType == PrinterType.CP1500)
                             PrinterDescription = GetDescription();
