@@ -36,9 +36,8 @@ namespace FENLEDEX.Views.Controls
 
                 if (value)
                 {
-                    // Not awaited. A second true while the loop is still running does not write a
-                    // new value, so the property system raises no change and no second loop
-                    // starts.
+                    // Not awaited. StartAnimation returns at once while a loop is already running,
+                    // so no second loop starts.
                     StartAnimation();
                 }
             }
@@ -49,7 +48,27 @@ namespace FENLEDEX.Views.Controls
             Source = LoaderImage;
         }
 
+        private bool _isAnimating;
+
         private async Task StartAnimation()
+        {
+            if (_isAnimating)
+            {
+                return;
+            }
+
+            _isAnimating = true;
+            try
+            {
+                await RunAnimationLoop();
+            }
+            finally
+            {
+                _isAnimating = false;
+            }
+        }
+
+        private async Task RunAnimationLoop()
         {
             while (IsRunning)
             {
