@@ -63,6 +63,7 @@ namespace FENLEDEX.Views.Controls.Decoration
             var deleteButton = new CustomVisualButton();
             deleteButton.SetBinding(CustomVisualButton.CommandProperty, "DeleteCommand");
             deleteButton.Style = this.FindStyle("DecorationDeleteHandleStyle");
+            deleteButton.IsVisible = false;
             var deleteImage = new Image
             {
                 Style = this.FindStyle("DecorationDeleteHandleImageStyle")
@@ -70,7 +71,7 @@ namespace FENLEDEX.Views.Controls.Decoration
             deleteButton.SetValue(CustomVisualButton.ButtonVisualProperty, deleteImage);
 
             // The delete button shows only when the item is selected and neither handle is being
-            // dragged; otherwise it keeps its default visibility.
+            // dragged; otherwise it stays hidden.
             var deleteTrigger = new MultiTrigger(typeof(CustomVisualButton));
             deleteTrigger.Conditions.Add(CreateCondition("IsSelect", null, "True"));
             deleteTrigger.Conditions.Add(CreateCondition("IsRotating", rotationHandle, "False"));
