@@ -292,7 +292,7 @@ namespace FENLEDEX.Views.Controls.Decoration {
 					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.WidthProportional);
 					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
 					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("OperationItemVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
-					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationDeleteHandleStyle"]);
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationDeleteHandleImageStyle"]);
 					{
 						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
 						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
@@ -309,7 +309,7 @@ namespace FENLEDEX.Views.Controls.Decoration {
 					image.SetValue(global::Xamarin.Forms.AbsoluteLayout.LayoutFlagsProperty, global::Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional | global::Xamarin.Forms.AbsoluteLayoutFlags.HeightProportional);
 					image.SetValue(global::Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
 					image.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, new global::Xamarin.Forms.Binding("OperationItemVisible", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
-					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleStyle"]);
+					image.SetValue(global::Xamarin.Forms.VisualElement.StyleProperty, this["DecorationRotateHandleImageStyle"]);
 					{
 						global::Xamarin.Forms.TapGestureRecognizer tap = new global::Xamarin.Forms.TapGestureRecognizer();
 						tap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("OperationCommand", source: global::Xamarin.Forms.RelativeBindingSource.TemplatedParent));
