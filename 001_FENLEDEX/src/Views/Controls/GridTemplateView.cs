@@ -189,6 +189,11 @@ namespace FENLEDEX.Views.Controls
             // A null list leaves the grid as it is.
             if (ItemsSource == null)
                 return;
+            _grid.Children.Clear();
+            _grid.RowDefinitions.Clear();
+            _grid.ColumnDefinitions.Clear();
+            _rowCount = 0;
+            _columnCount = 0;
 
             foreach (var item in newValue)
             {
