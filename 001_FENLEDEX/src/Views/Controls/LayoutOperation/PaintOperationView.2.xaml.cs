@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 using FENLEDEX.Models;
 using FENLEDEX.Models.Layout;
 using System;
+using System.Threading.Tasks;
 using FENLEDEX.Views.Behavior;
 using FENLEDEX.Resources.Localize;
 using CarouselView.FormsPlugin.Abstractions;
@@ -343,10 +344,11 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
 
             // スクロールが左端にあるときか右端にあるかどうか
             var isScrollLeft = e.ScrollX == 0.0 ? true : false;
-            // At the right end the visible edge, ScrollX plus this view's width, meets the item
-            // grid's width; both sides are rounded so sub-pixel layout values still match, e.g.
-            // grid 620.4 and 300 + 320.2 both round to 620.
-            var isScrollRight = Math.Round(PaintSettingItemGrid.Width) == Math.Round(e.ScrollX + Width) ? true : false;
+            // At the right end the visible edge, ScrollX plus the scroll view's width, meets the
+            // content width; both sides are rounded so sub-pixel layout values still match, e.g.
+            // content 620.4 and 300 + 320.2 both round to 620.
+            var scrollView = (ScrollView)sender;
+            var isScrollRight = Math.Round(scrollView.ContentSize.Width) == Math.Round(e.ScrollX + scrollView.Width) ? true : false;
 
             // スクロールの値によってメモリを表示するか制御する
             if (ScrollLeft.Opacity == 0.0 && ScrollRight.Opacity == 0.0)
@@ -362,10 +364,11 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
                 if (ScrollLeft.Opacity != (isScrollLeft ? 0 : 1) ||
                     ScrollRight.Opacity != (isScrollRight ? 0 : 1))
                 {
-                    // Only the indicator on the side just reached is faded out, and its opacity is
-                    // forced to 0 after the fade so the next check sees an exact 0.
-                    await (isScrollLeft ? ScrollLeft : ScrollRight).FadeTo(0);
-                    (isScrollLeft ? ScrollLeft : ScrollRight).Opacity = 0;
+                    // Each indicator is faded to the state matching its side, and its opacity is
+                    // forced to that exact value after the fade so the next check sees it.
+                    await Task.WhenAll(ScrollLeft.FadeTo(isScrollLeft ? 0 : 1), ScrollRight.FadeTo(isScrollRight ? 0 : 1));
+                    ScrollLeft.Opacity = isScrollLeft ? 0 : 1;
+                    ScrollRight.Opacity = isScrollRight ? 0 : 1;
                 }
             }
         }
@@ -391,7 +394,8 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
             // スクロールが左端にあるときか右端にあるかどうか
             var isScrollLeft = scrollX == 0.0 ? true : false;
             // Same right-end test as in the scroll handler, using the clamped offset.
-            var isScrollRight = Math.Round(PaintSettingItemGrid.Width) == Math.Round(scrollX + Width) ? true : false;
+            var scrollView = (ScrollView)sender;
+            var isScrollRight = Math.Round(scrollView.ContentSize.Width) == Math.Round(scrollX + scrollView.Width) ? true : false;
 
             // スクロールの値によってメモリを表示するか制御する
             if (ScrollLeft.Opacity == 0.0 && ScrollRight.Opacity == 0.0)
