@@ -168,11 +168,14 @@ namespace FENLEDEX.Views.Controls
                 progressView.FlashingTimer = new System.Timers.Timer(AnimationTimeInterval);
                 progressView.FlashingTimer.Elapsed += (sender, e) =>
                 {
-                    BlinkMark(progressView.YellowMark, fadeFlag);
-                    BlinkMark(progressView.MagentaMark, fadeFlag);
-                    BlinkMark(progressView.CyanMark, fadeFlag);
-                    BlinkMark(progressView.GrayMark, fadeFlag);
-                    fadeFlag = !fadeFlag;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        BlinkMark(progressView.YellowMark, fadeFlag);
+                        BlinkMark(progressView.MagentaMark, fadeFlag);
+                        BlinkMark(progressView.CyanMark, fadeFlag);
+                        BlinkMark(progressView.GrayMark, fadeFlag);
+                        fadeFlag = !fadeFlag;
+                    });
                 };
                 progressView.FlashingTimer.Start();
             }
@@ -185,8 +188,11 @@ namespace FENLEDEX.Views.Controls
                 progressView.FlashingTimer = new System.Timers.Timer(AnimationTimeInterval);
                 progressView.FlashingTimer.Elapsed += (sender, e) =>
                 {
-                    BlinkMark(progressView.ColorMarks[progressColorIndex], fadeFlag);
-                    fadeFlag = !fadeFlag;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        BlinkMark(progressView.ColorMarks[progressColorIndex], fadeFlag);
+                        fadeFlag = !fadeFlag;
+                    });
                 };
                 progressView.FlashingTimer.Start();
             }
