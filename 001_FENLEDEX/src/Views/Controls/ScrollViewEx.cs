@@ -15,7 +15,7 @@ namespace FENLEDEX.Views.Controls
         public void DraggingStartedEvent()
         {
             DebugLog.Info(this, "DraggingStartedEvent");
-            DraggingStarted(this, new EventArgs());
+            DraggingStarted?.Invoke(this, new EventArgs());
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace FENLEDEX.Views.Controls
         public void WillEndDraggingEvent()
         {
             DebugLog.Info(this, "WillEndDraggingEvent");
-            WillEndDragging(this, new EventArgs());
+            WillEndDragging?.Invoke(this, new EventArgs());
         }
 
     }
