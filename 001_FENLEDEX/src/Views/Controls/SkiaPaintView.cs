@@ -271,6 +271,16 @@ namespace FENLEDEX.Views.Controls
             Effects.Add(_touchEffect);
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            NotifyUpdatePaintSurface -= SkiaPaintView_NotifyUpdatePaintSurface;
+            if (Parent != null && _canvasView != null)
+            {
+                NotifyUpdatePaintSurface += SkiaPaintView_NotifyUpdatePaintSurface;
+            }
+        }
+
         /// <summary>
         /// The finalizer only detaches the touch effect; the rest is released by Dispose.
         /// </summary>
@@ -395,7 +405,7 @@ namespace FENLEDEX.Views.Controls
                     // Clear, then scale, then completed strokes before in-progress ones, so
                     // strokes under way are drawn on top.
                     canvas.Clear();
-                    canvas.Scale(ScaleFactor);
+                    canvas.Scale(ScaleFactor.Equals(0) ? 1 : ScaleFactor);
 
                     PaintRenderer.DrawPaint(canvas, CompletedPolylines);
                     PaintRenderer.DrawPaint(canvas, _inProgressPolylines.Values);
