@@ -61,9 +61,15 @@ namespace FENLEDEX.Views.Converter
                     System.IO.Stream resourceStream = value as System.IO.Stream;
                     if (resourceStream != null)
                     {
-                        // The same stream instance is returned on every load, so a second load
-                        // gets a stream that was already read.
-                        imageSource = ImageSource.FromStream(() => resourceStream);
+                        // The stream is read once here, and every load gets a fresh stream over
+                        // those bytes.
+                        byte[] resourceBytes;
+                        using (System.IO.MemoryStream buffer = new System.IO.MemoryStream())
+                        {
+                            resourceStream.CopyTo(buffer);
+                            resourceBytes = buffer.ToArray();
+                        }
+                        imageSource = ImageSource.FromStream(() => new System.IO.MemoryStream(resourceBytes));
                     }
                 }
             }
