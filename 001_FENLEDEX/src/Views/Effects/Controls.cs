@@ -301,9 +301,8 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            // A new ControlEffect is added on every change, with no check for one already in
-            // Effects. After several changes, Effects holds several instances.
-            element.Effects.Add(new ControlEffect());
+            // A ControlEffect is added only when Effects does not already hold one.
+            AddControlEffect(element);
             // The value is already current, so writing it again raises no second change and the
             // handler does not recurse.
             SetTouchDownCommand(element, (ICommand)newValue);
@@ -315,7 +314,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetTouchUpOutsideCommand(element, (ICommand)newValue);
         }
 
@@ -326,7 +325,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetTouchUpInsideCommand(element, (ICommand)newValue);
         }
 
@@ -338,7 +337,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetHilighted(element, (bool)newValue);
         }
         static void OnChangedBackGroundImageName(BindableObject bindableView, object oldValue, object newValue)
@@ -348,7 +347,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetBackGroundImageName(element, (string)newValue);
         }
         static void OnChangedHilightBackGroundImageName(BindableObject bindableView, object oldValue, object newValue)
@@ -358,7 +357,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetHilightBackGroundImageName(element, (string)newValue);
         }
         static void OnChangedBackGroundImageStream(BindableObject bindableView, object oldValue, object newValue)
@@ -368,7 +367,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetBackGroundImageStream(element, (System.IO.Stream)newValue);
         }
         static void OnChangedHighlightBackGroundImageStream(BindableObject bindableView, object oldValue, object newValue)
@@ -378,7 +377,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetHighlightBackGroundImageStream(element, (System.IO.Stream)newValue);
         }
         static void OnChangedDisableBackGroundImageName(BindableObject bindableView, object oldValue, object newValue)
@@ -388,7 +387,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetDisableBackGroundImageName(element, (string)newValue);
         }
         static void OnChangedShowImageShadow(BindableObject bindableView, object oldValue, object newValue)
@@ -401,7 +400,7 @@ namespace FENLEDEX.Views.Effects
                 return;
             }
 
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetShowImageShadow(element, (bool)newValue);
         }
         static void OnChangedButtonTextColor(BindableObject bindableView, object oldValue, object newValue)
@@ -411,7 +410,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetButtonTextColor(element, (Color)newValue);
         }
         static void OnChangedButtonHilightedTextColor(BindableObject bindableView, object oldValue, object newValue)
@@ -421,7 +420,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetButtonHilightTextColor(element, (Color)newValue);
         }
         static void OnChangedButtonDisableTextColor(BindableObject bindableView, object oldValue, object newValue)
@@ -431,7 +430,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetButonDisableTextColor(element, (Color)newValue);
         }
         static void OnChangedButtonContentEdgeInsets(BindableObject bindableView, object oldValue, object newValue)
@@ -441,7 +440,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetButtonContentEdgeInsets(element, (Thickness)newValue);
         }
         static void OnChangedLabelMaxLines(BindableObject bindableView, object oldValue, object newValue)
@@ -451,7 +450,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetLabelMaxLines(element, (int)newValue);
         }
         static void OnChangedLabelTextColor(BindableObject bindableView, object oldValue, object newValue)
@@ -461,7 +460,7 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetLabelTextColor(element, (Color)newValue);
         }
         static void OnChangedLabelHilightedTextColor(BindableObject bindableView, object oldValue, object newValue)
@@ -471,8 +470,19 @@ namespace FENLEDEX.Views.Effects
             {
                 return;
             }
-            element.Effects.Add(new ControlEffect());
+            AddControlEffect(element);
             SetLabelHilightedTextColor(element, (Color)newValue);
+        }
+        private static void AddControlEffect(Element element)
+        {
+            foreach (var effect in element.Effects)
+            {
+                if (effect is ControlEffect)
+                {
+                    return;
+                }
+            }
+            element.Effects.Add(new ControlEffect());
         }
         #endregion
 
