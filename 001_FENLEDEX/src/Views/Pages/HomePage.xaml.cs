@@ -44,8 +44,8 @@ namespace FENLEDEX.Views.Pages
 
             HomeScrollView.DraggingStarted += (sender, args) =>
             {
-                // Iterates the bound source directly, so a drag before any items are set throws on
-                // null.
+                // Iterates the bound source directly; a drag before any items are set does nothing.
+                if (LayoutCategoryItemsSource == null) return;
                 foreach (var c in LayoutCategoryItemsSource)
                 {
                     (c as LayoutCategoryItem).TouchUpOutside.Execute();
@@ -55,6 +55,7 @@ namespace FENLEDEX.Views.Pages
 
             HomeScrollView.WillEndDragging += (sender, args) =>
             {
+                if (LayoutCategoryItemsSource == null) return;
                 foreach (var c in LayoutCategoryItemsSource)
                 {
                     (c as LayoutCategoryItem).TouchUpOutside.Execute();
