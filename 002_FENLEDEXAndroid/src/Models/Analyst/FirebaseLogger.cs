@@ -18,7 +18,7 @@ namespace FENLEDEX.Android.Models.Analyst
         public FirebaseLogger() : base()
         {
             // Analytics is only set up when an activity is current at construction; otherwise the
-            // other members work on a null instance.
+            // other members do nothing.
             global::Android.App.Activity activity = (global::Android.App.Application.Context as FENLEDEXApplication)?.CurrentActivity;
             if (activity != null)
             {
@@ -49,7 +49,7 @@ namespace FENLEDEX.Android.Models.Analyst
 
         public void SetCollectionEnabled(bool isEnable)
         {
-            _analytics.SetAnalyticsCollectionEnabled(isEnable);
+            _analytics?.SetAnalyticsCollectionEnabled(isEnable);
         }
 
         public void LogEvent(string name, Dictionary<string, object> parameter)
@@ -70,12 +70,12 @@ namespace FENLEDEX.Android.Models.Analyst
                 }
             }
 
-            _analytics.LogEvent(name, bundle);
+            _analytics?.LogEvent(name, bundle);
         }
 
         public void SetUserPropertyString(string name, string value)
         {
-            _analytics.SetUserProperty(name, value);
+            _analytics?.SetUserProperty(name, value);
         }
     }
 }
