@@ -46,6 +46,11 @@ namespace FENLEDEX.Android.Models.Messaging
         /// <param name="message"></param>
         private void SendNotification(RemoteMessage message)
         {
+            if (message.GetNotification() == null)
+            {
+                return;
+            }
+
             Intent intent = new Intent(this, typeof(MainActivity));
             intent.AddFlags(ActivityFlags.ClearTop);
             // Every data payload entry is copied into the launch intent as a string extra so
