@@ -347,7 +347,14 @@ namespace FENLEDEX.Android.Models.Network
                         _sWifiCallback.OnNetworkAvailable -= OnWifiAvailable;
                         _sWifiCallback.OnNetworkUnavailable -= OnWifiUnavailable;
                         _sWifiCallback.OnNetworkLost -= OnWifiLost;
-                        connectivityManager.UnregisterNetworkCallback(_sWifiCallback);
+                        try
+                        {
+                            connectivityManager.UnregisterNetworkCallback(_sWifiCallback);
+                        }
+                        catch (System.Exception e)
+                        {
+                            DebugLog.Error(this, e);
+                        }
                         _sWifiCallback = null;
                         ret = true;
                     }
