@@ -152,9 +152,13 @@ namespace FENLEDEX.Android.Models.Network
                     var isCompletion = false;
                     _completionSource = new TaskCompletionSource<bool>();
 
-                    // The result is not checked; ValidateHandoverInfo returns false when no
-                    // configuration was stored.
-                    SetWifiInfo2Device(wifiConnectToData);
+                    // The attempt ends here when the configuration could not be stored.
+                    if (!SetWifiInfo2Device(wifiConnectToData))
+                    {
+                        _isRequested = false;
+                        _completionSource = null;
+                        return false;
+                    }
 
                     if (cahcelToken.IsCancellationRequested)
                     {
