@@ -360,8 +360,12 @@ namespace FENLEDEX.Android.Models.Network
             bool isSucceed = false;
 
             // The caller must pass a MainActivity; any other activity leaves this null and the
-            // next line throws.
+            // panel cannot be opened.
             MainActivity mainActivity = activity as MainActivity;
+            if (mainActivity == null)
+            {
+                return false;
+            }
             // MainActivity is expected to complete this source when the panel returns with
             // RequestCodeWifiSettingPanel; until then the await blocks.
             mainActivity.WifiPanelCompletionSource = new TaskCompletionSource<bool>();
