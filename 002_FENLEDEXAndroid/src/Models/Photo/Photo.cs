@@ -411,7 +411,7 @@ namespace FENLEDEX.Android.Models.Photo
                 }
                 else
                 {
-                    stream = new FileStream(Path, FileMode.Open);
+                    stream = new FileStream(Path, FileMode.Open, System.IO.FileAccess.Read);
                 }
 
                 //PNGの場合、サイズの大きい画像は重いので、縮小サイズ出力する時の手間をケチって出力してる
