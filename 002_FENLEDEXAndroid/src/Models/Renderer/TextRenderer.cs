@@ -241,7 +241,7 @@ namespace FENLEDEX.Android.Models.Renderer
             string[] textArr = text.Split('\n');
             foreach (var t in textArr)
             {
-                int lineWidth = (int)paint.MeasureText(t);
+                int lineWidth = (int)Math.Ceiling(paint.MeasureText(t));
                 if (textWidthMax < lineWidth)
                 {
                     textWidthMax = lineWidth;
