@@ -159,7 +159,7 @@ public class DraggableItemViewRenderer : ViewRenderer
 				// spans 100..300 by 100..200.
 				if (!dragAreaRect.Equals(Rectangle.Zero))
 				{
-					Point parentCenter = parent.Bounds.Center;
+					Point parentCenter = new Point(parent.Width / 2.0, parent.Height / 2.0);
 					top = parentCenter.Y - dragAreaRect.Height / 2.0 + dragAreaRect.Y;
 					left = parentCenter.X - dragAreaRect.Width / 2.0 + dragAreaRect.X;
 					bottom = top + dragAreaRect.Height;
