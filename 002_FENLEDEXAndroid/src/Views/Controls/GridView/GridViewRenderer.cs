@@ -79,7 +79,7 @@ namespace FENLEDEX.Android.Views.Controls.GridView {
                         if (Element.IsScrollToBottom) {
                             var cnt = _adapter!.ItemCount;
                             if (cnt > 0)
-                                Control?.ScrollToPosition(cnt - 1);
+                                control.ScrollToPosition(cnt - 1);
                         }
                         Element.SortOrderChanged += GridView_SortOrderChanged;
                         SetNativeControl(control);
