@@ -11,9 +11,9 @@ namespace FENLEDEX.Android.Views.Controls.LabelEx {
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) {
             base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
-            // The raw MeasureSpec values are passed as the dimensions, so the encoded mode bits
-            // become part of the numbers.
-            base.SetMeasuredDimension(widthMeasureSpec, heightMeasureSpec);
+            // The MeasureSpec sizes are reported as the dimensions; an unspecified spec falls back
+            // to the size the text needs.
+            base.SetMeasuredDimension(GetDefaultSize(MeasuredWidth, widthMeasureSpec), GetDefaultSize(MeasuredHeight, heightMeasureSpec));
         }
     }
 }
