@@ -24,6 +24,8 @@ using Controls = FENLEDEX.Views.Effects.Controls;
 /// </summary>
 public class ControlEffect : PlatformEffect
 {
+	private EventHandler<global::Android.Views.View.TouchEventArgs> touchHandler;
+
 	protected override void OnAttached()
 	{
 		try
@@ -105,13 +107,18 @@ public class ControlEffect : PlatformEffect
 		ICommand touchDown = Controls.GetTouchDownCommand(base.Element);
 		ICommand touchUpInside = Controls.GetTouchUpInsideCommand(base.Element);
 		ICommand touchUpOutside = Controls.GetTouchUpOutsideCommand(base.Element);
+		if (touchHandler != null)
+		{
+			view.Touch -= touchHandler;
+			touchHandler = null;
+		}
 		// When no command is set, no Touch handler is added, so the native view keeps its default
 		// touch handling.
 		if (touchDown != null || touchUpInside != null || touchUpOutside != null)
 		{
-			// Each call adds another handler and none is removed, so after a command property
-			// changes the commands can run once per handler.
-			view.Touch += delegate(object _, global::Android.Views.View.TouchEventArgs args)
+			// The previous handler is removed before another is added, so the commands run once
+			// per event.
+			touchHandler = delegate(object _, global::Android.Views.View.TouchEventArgs args)
 			{
 				switch (args.Event.Action)
 				{
@@ -131,6 +138,7 @@ public class ControlEffect : PlatformEffect
 					break;
 				}
 			};
+			view.Touch += touchHandler;
 		}
 	}
 
@@ -172,6 +180,7 @@ public class ControlEffect : PlatformEffect
 		else if (args.PropertyName == Controls.HilightedProperty.PropertyName)
 		{
 			UpdateImageViewHilighted(imageView);
+			UpdateImageViewBackGround(imageView);
 		}
 		else if (args.PropertyName == "Height")
 		{
