@@ -67,6 +67,10 @@ namespace FENLEDEX.Android.Views.Pages
             // The cast assumes every page using this renderer is a BasePage. The handlers are
             // attached on each element change and are never removed.
             BasePage basePage = (BasePage)e.NewElement;
+            if (basePage == null)
+            {
+                return;
+            }
 
             /// <summary>
             /// 表示時にNavigationBarを設定する
@@ -115,7 +119,10 @@ namespace FENLEDEX.Android.Views.Pages
 
             basePage.BarButtonItemChangedEvent += delegate
             {
-                SetupNavigationBar();
+                if (IsCurrentPage())
+                {
+                    SetupNavigationBar();
+                }
             };
         }
 
@@ -508,8 +515,8 @@ namespace FENLEDEX.Android.Views.Pages
         /// </summary>
         private void TeardownNavigationBar()
         {
-            // Only unsubscribes the handlers. Visibility and stored actions are left in place for
-            // the next page's setup to overwrite.
+            // Unsubscribes the handlers and drops the references to the shared views. Visibility
+            // and stored actions are left in place for the next page's setup to overwrite.
             if (_backButton != null)
             {
                 _backButton.Click -= OnBackButtonClicked; 
@@ -549,6 +556,15 @@ namespace FENLEDEX.Android.Views.Pages
             {
                 _homeButton.Click -= OnHomeButtonClicked;
             }
+
+            _backButton = null;
+            _textLeftButton = null;
+            _iconLeftButton = null;
+            _textRightButton = null;
+            _iconRightButton = null;
+            _closeButton = null;
+            _infoButton = null;
+            _homeButton = null;
         }
 
         /// <summary>
@@ -629,8 +645,9 @@ namespace FENLEDEX.Android.Views.Pages
                 });
             }
 
-            // A new dialog replaces the field without dismissing any dialog already shown. Only
-            // the most recent one can be dismissed through DissmissIndicatorView.
+            // A new dialog replaces the field after dismissing any dialog already shown, so only
+            // one is on screen and it can be dismissed through DissmissIndicatorView.
+            _progressAlert?.Dismiss();
             _progressAlert = builder.Create();
             _progressAlert.SetCanceledOnTouchOutside(false);
             _progressAlert.Show();
