@@ -64,7 +64,7 @@ namespace FENLEDEX.Library.ColorAdjust
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Contrast ^ (Luminanse << 8) ^ (Saturation << 16);
         }
 
         /// <summary>
