@@ -288,8 +288,8 @@ namespace FENLEDEX.Library.ColorAdjust
             for (i = 0; i < area; i++)
             {
                 Y = yR[i];
-                Cr = uR[i] - 128;
-                Cb = vR[i] - 128;
+                Cb = uR[i] - 128;
+                Cr = vR[i] - 128;
                 R = ((Y << 8) + (Cr * 359) + 128) >> 8;
                 G = ((Y << 8) - (Cr * 183) - (Cb * 88) + 128) >> 8;
                 B = ((Y << 8) + (Cb * 454) + 128) >> 8;
@@ -376,8 +376,8 @@ namespace FENLEDEX.Library.ColorAdjust
                 if (Cb > 255) { Cb = 255; }
                 if (Cb < 0) { Cb = 0; }
                 yR[i] = (byte)Y;
-                uR[i] = (byte)Cr;
-                vR[i] = (byte)Cb;
+                uR[i] = (byte)Cb;
+                vR[i] = (byte)Cr;
             }
             gainHandle.Free();
         }
