@@ -32,21 +32,26 @@ namespace FENLEDEX.Library.Common
             // disposed in the continuation.
             var reg = optionToken.Register(tokenSource.Cancel);
 
-            _tokenSources.Add(tokenSource);
+            lock (_tokenSources)
+            {
+                _tokenSources.Add(tokenSource);
+            }
             var token = tokenSource.Token;
             // Passing the token to StartNew means a task cancelled before it starts never runs the
             // delegate and ends as Canceled.
             var task = Task.Factory.StartNew(input =>
                 cancellableDelegate(input, token),param, token);
             
-            // Cleanup runs however the task ends. The list is not locked, so adding, removing and
-            // CancelTask must not run on different threads at the same time.
+            // Cleanup runs however the task ends. Adding, removing and CancelTask lock the list.
             task.ContinueWith((__, input) =>
             {
                 var tuple = input as System.Tuple<CancellationTokenSource, CancellationTokenRegistration>;
                 if (tuple != null)
                 {
-                    _tokenSources.Remove(tuple.Item1);
+                    lock (_tokenSources)
+                    {
+                        _tokenSources.Remove(tuple.Item1);
+                    }
                     tuple.Item2.Dispose();
                     tuple.Item1.Dispose();
                 }
@@ -57,10 +62,13 @@ namespace FENLEDEX.Library.Common
 
         public void CancelTask()
         {
-            DebugLog.Info(this,"Cancel Task Count=" + _tokenSources.Count);
-            foreach (var source in _tokenSources)
+            lock (_tokenSources)
             {
-                source.Cancel();
+                DebugLog.Info(this,"Cancel Task Count=" + _tokenSources.Count);
+                foreach (var source in _tokenSources)
+                {
+                    source.Cancel();
+                }
             }
         }
 
