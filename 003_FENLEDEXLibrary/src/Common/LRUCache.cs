@@ -118,6 +118,8 @@ namespace FENLEDEX.Library.Common
             {
                 // 見つかったらリストを削除し先頭に追加する
                 _list.Remove(pair);
+                pair = new KeyValuePair<TKey, TValue>(key, value);
+                _dictionary[key] = pair;
                 _list.AddFirst(pair);
             }
             else
