@@ -49,7 +49,7 @@ namespace FENLEDEX.Library.Common
 				// removed here.
 				return pair.Key.TryGetTarget(out view) && predict(view) ? pair.Value : null;
 			})
-					   .Where(value => value != null);
+					   .Where(value => value != null).ToList();
 			foreach (var action in actions)
 				action(arg);
 		}
