@@ -200,14 +200,14 @@ namespace FENLEDEX.Library.Layout
                         if (maxVerticalWidth < maxVerticalHeight)
                         {
                             var scale = (double)displayHeight / displayWidth;
-                            maxVerticalWidth  = DrawImageMinRectSize;
-                            maxVerticalHeight = (int)(DrawImageMinRectSize * scale);
+                            maxVerticalWidth  = Math.Max(maxVerticalWidth, DrawImageMinRectSize);
+                            maxVerticalHeight = Math.Max(maxVerticalHeight, (int)(DrawImageMinRectSize * scale));
                         }
                         else
                         {
                             var scale = (double)displayWidth / displayHeight;
-                            maxVerticalWidth  = (int)(DrawImageMinRectSize * scale);
-                            maxVerticalHeight = DrawImageMinRectSize;
+                            maxVerticalWidth  = Math.Max(maxVerticalWidth, (int)(DrawImageMinRectSize * scale));
+                            maxVerticalHeight = Math.Max(maxVerticalHeight, DrawImageMinRectSize);
                         }
                     }
                     maxVerticalWidth  = Math.Max(maxVerticalWidth, displayWidth);
