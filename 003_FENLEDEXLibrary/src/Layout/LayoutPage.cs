@@ -144,7 +144,6 @@ namespace FENLEDEX.Library.Layout
 		/// <param name="source"></param>
 		public LayoutMap(LayoutMap source)
 		{
-			// BorderColor and FilterType are not copied, so the copy has default values for both;
 			// ImageSections and the draw arrays are shared with the source.
 			this.PaperSize = source.PaperSize;
 			this.PrintingRect = source.PrintingRect;
@@ -154,6 +153,8 @@ namespace FENLEDEX.Library.Layout
 			this.DotInfo = source.DotInfo;
 			this.PreDrawInfo = source.PreDrawInfo;
 			this.PostDrawInfo = source.PostDrawInfo;
+			this.BorderColor = source.BorderColor;
+			this.FilterType = source.FilterType;
 		}
 
 		/// <summary>
