@@ -488,8 +488,8 @@ namespace FENLEDEX.Library.Layout
 			if (state != null)
 			{
 				cancelToken.ThrowIfCancellationRequested();
-				// The MaskRect is used without pageMatrix, unlike in RenderImages.
-				canvas.FillRect(new List<RectangleF> { section.MaskRect }, page.LayoutMap.GetColor(FillColorType.Border));
+				// The MaskRect is mapped through pageMatrix, as in RenderImages.
+				canvas.FillRect(new List<RectangleF> { pageMatrix.MapRect(section.MaskRect) }, page.LayoutMap.GetColor(FillColorType.Border));
 				cancelToken.ThrowIfCancellationRequested();
 				canvas.DrawImage(new List<CanvasState> { state }, page.ImageForms[imageIndex].BaseImage, this.RenderOption.IsReflectScreenScale, page.ImageForms[imageIndex].ColorAdjustSettings);
 			}
