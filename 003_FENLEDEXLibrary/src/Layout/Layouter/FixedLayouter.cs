@@ -224,7 +224,7 @@ namespace FENLEDEX.Library.Layout.Layouter
             {
                 // C用紙のシングル・Nupの場合は、画像を反時計回りに90度回転させる。
                 // 縦横方向が同じ場合は回転させない。
-                angle = (!isSameMaxSide && imageForm == rectForm) ? 0 : -90;
+                angle = (isSameMaxSide || imageForm == rectForm) ? 0 : -90;
             }
             else
             {
