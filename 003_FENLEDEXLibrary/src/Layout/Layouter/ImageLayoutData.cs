@@ -95,9 +95,9 @@ namespace FENLEDEX.Library.Layout.Layouter
         public override string ToString()
         {
             var message = new StringBuilder();
-            // Image can be null once collected, or if it was never set, and then Image.Id here
-            // throws NullReferenceException.
-            message.Append("Image=(Id=" + Image.Id + ")");
+            // Image can be null once collected, or if it was never set, and then the Id here
+            // is left empty.
+            message.Append("Image=(Id=" + Image?.Id + ")");
             message.Append(string.Format("{0}=(Id={1})", "ImageIndex", ImageIndex));
             message.Append(", BoundRect=" + "rect2str(BoundRect)");
             message.Append(", ClipRect=" + "rect2str(ClipRect)");
