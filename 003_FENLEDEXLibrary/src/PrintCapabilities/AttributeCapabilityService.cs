@@ -190,8 +190,8 @@ namespace FENLEDEX.Library.PrintCapabilities
         /// </summary>
         private void CreateCapabilityCache(FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType printer)
         {
-            // Every cache key uses GlossyPrint. A PaperSetting with another finish will miss the
-            // lookup in GetKeys and GetValues, and those calls end in the logged empty result.
+            // Every cache key uses GlossyPrint. PaperSettingDictionaryKey ignores the finish, so a
+            // PaperSetting with another finish still finds its entry in GetKeys and GetValues.
             PrintFinishType finishType = PrintFinishType.GlossyPrint;
 
             List<LayoutCategory> categoryList;
@@ -553,10 +553,9 @@ namespace FENLEDEX.Library.PrintCapabilities
             {
                 foreach (KeyValuePair<PaperSettingDictionaryKey, Dictionary<AttributeKey, List<string>>> item in cache)
                 {
-                    // This throws KeyNotFoundException when any paper setting lacks the key, for
-                    // example LayoutOrientation on a layout that cannot rotate. The caller logs it
-                    // and returns an empty list.
-                    values.AddRange(item.Value[key]);
+                    // A paper setting may lack the key, for example LayoutOrientation on a layout
+                    // that cannot rotate; such settings add nothing.
+                    if (item.Value.ContainsKey(key)) values.AddRange(item.Value[key]);
                 }
                 values = values.Distinct().ToList();
             }
