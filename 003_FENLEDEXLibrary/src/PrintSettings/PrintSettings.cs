@@ -274,7 +274,9 @@ namespace FENLEDEX.Library.PrintSettings
             foreach (AttributeKey key in keys)
             {
                 //設定値がない場合は、選択肢の最初の値を設定
-                string value = currentDefaultSetting[key] ?? AttributeCapabilityService.Instance.GetValues(Printer, Category, DefaultPaper, key).First();
+                string defaultValue;
+                currentDefaultSetting.TryGetValue(key, out defaultValue);
+                string value = defaultValue ?? AttributeCapabilityService.Instance.GetValues(Printer, Category, DefaultPaper, key).First();
 
                 _attributes.Add(key, value);
             }
