@@ -219,10 +219,14 @@ namespace FENLEDEX.Models.Printer
         public async Task SearchAsync(PrinterTypeConstans.PrinterType printerType, string searchAddress, System.Action<PrinterData> OnFind)
         {
             // The field is non-null only while a search is running, so CancelSearch does nothing
-            // at other times. If the search throws, the field stays set.
-            _search = new PrinterSpec.Search();
-            await _search.SearchAsync(printerType, searchAddress, OnFind);
-            _search = null;
+            // at other times. If the search throws, the field stays set. A search started
+            // meanwhile keeps the field.
+            var search = _search = new PrinterSpec.Search();
+            await search.SearchAsync(printerType, searchAddress, OnFind);
+            if (_search == search)
+            {
+                _search = null;
+            }
         }
         
         /// <summary>
