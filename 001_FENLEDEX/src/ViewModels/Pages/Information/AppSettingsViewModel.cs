@@ -189,11 +189,18 @@ namespace FENLEDEX.ViewModels.Pages.Information
 
 			var taskId = AppInfo.BeginBackgroundTask();
 			AppInfo.SetKeepScreen(true);
-			await NavigationService.Instance.ShowProgressDialog(LocalizeStrings.ms_Connect_Printer);
 
 			ConnectToWifiResultType connectResult;
+			PrinterData currentPrinter = null;
+            // The default is Success, so the switch below can reach the change-result branch only
+            // after a successful connection.
+            var changeResult = PrinterConstants.ChangeSettingResultType.Success;
 
-			var currentPrinter = PrinterService.Instance.GetCurrentPrinter(this.ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType);
+			try
+			{
+			await NavigationService.Instance.ShowProgressDialog(LocalizeStrings.ms_Connect_Printer);
+
+			currentPrinter = PrinterService.Instance.GetCurrentPrinter(this.ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType);
 			// When already on the printer's network, the connection step is skipped and treated as
 			// successful.
 			if (network.NeedsConnect(currentPrinter.Ssid))
@@ -209,9 +216,6 @@ namespace FENLEDEX.ViewModels.Pages.Information
 			{
 				connectResult = ConnectToWifiResultType.Success;
 			}
-            // The default is Success, so the switch below can reach the change-result branch only
-            // after a successful connection.
-            var changeResult = PrinterConstants.ChangeSettingResultType.Success;
 
 			if(connectResult == ConnectToWifiResultType.Success)
             {
@@ -233,9 +237,15 @@ namespace FENLEDEX.ViewModels.Pages.Information
 						PrinterService.Instance.CancelChangePassword();
 					};
 					timer.Start();
+					try
+					{
 					changeResult = await PrinterService.Instance.ChangePasswordAsync(newPassword);
+					}
+					finally
+					{
 					timer.Stop();
 					timer.Dispose();
+					}
 				}
 				else
 				{
@@ -259,10 +269,13 @@ namespace FENLEDEX.ViewModels.Pages.Information
                     AnalystLogger.SendLogAnalystChangePassword(this.ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType);
                 }
             }
-
+			}
+			finally
+			{
             await NavigationService.Instance.DissmissProgressDialog();
 			AppInfo.SetKeepScreen(false);
             AppInfo.EndBackgroundTask(taskId);
+			}
 
             switch (connectResult)
             {
