@@ -49,11 +49,11 @@ namespace FENLEDEX.ViewModels.Pages
 			}
 			set 
 			{
-				// The bound lets value equal Count, one past the last index. Out-of-range values
+				// The bound accepts only existing pages. Out-of-range values
 				// are dropped silently, so decrementing from 0 leaves Position at 0. This getter
 				// dereferences PageItems, so setting Position before any mode has filled it
 				// throws.
-				if ((0 <= value) && (value <= this.PageItems.Count))
+				if ((0 <= value) && (value < this.PageItems.Count))
 				{
 					// IsLastPage is set before Position changes, so bindings reacting to Position
 					// already see the new flag. With 3 pages, Position 2 gives 3 <= 3, which is
