@@ -65,7 +65,7 @@ namespace FENLEDEX.Views.Pages.Base
 			{
 				this._barButtonItemVisible = value;
 				// Raised on every set, even when the value does not change.
-				this.BarButtonItemVisibleChenge(this, new EventArgs());
+				this.BarButtonItemVisibleChenge?.Invoke(this, new EventArgs());
 			}
 		}
 
@@ -203,14 +203,14 @@ namespace FENLEDEX.Views.Pages.Base
 		public void ShowProgressDialog(string message, Action cancelDelegate)
 		{
 			DebugLog.Start(this);
-			ShowProgressDialogEvent(this, new ProgressEventArgs(message, cancelDelegate));
+			ShowProgressDialogEvent?.Invoke(this, new ProgressEventArgs(message, cancelDelegate));
 		}
 
 		// 処理中画面解除
 		public void DissmissProgressDialog()
 		{
 			DebugLog.Start(this);
-			DismissProgressDialogEvent(this, new EventArgs());
+			DismissProgressDialogEvent?.Invoke(this, new EventArgs());
 		}
 
 
