@@ -373,8 +373,8 @@ namespace FENLEDEX.Library.Common
             }
 
             // Equality compares the formatted text, so it follows the current culture's float
-            // formatting and is true for any object whose ToString matches. GetHashCode stays the
-            // reference hash, so equal matrices can hash differently.
+            // formatting and is true for any object whose ToString matches. GetHashCode hashes the
+            // same text, so equal matrices hash alike.
             return this.ToString() == obj.ToString();
         }
 
@@ -405,7 +405,7 @@ namespace FENLEDEX.Library.Common
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ToString().GetHashCode();
         }
     }
 }
