@@ -150,12 +150,10 @@ namespace FENLEDEX.Library.Layout.Information
             sb.Append(Invariant($", {nameof(BorderWidthType)}={BorderWidthType}"));
             sb.Append(Invariant($", {nameof(BorderWidth)}={BorderWidth}"));
             sb.Append(Invariant($", {nameof(SaveImageClipInflate)}={SaveImageClipInflate}"));
-            // ImageRects and PostDrawInfo are read without a null check, unlike PreDrawInfo, so
-            // this throws if either array is missing from the data.
-            sb.Append(Invariant($", {nameof(ImageRects)}=(Length={ImageRects.Length})"));
+            sb.Append(Invariant($", {nameof(ImageRects)}=(Length={ImageRects?.Length})"));
             sb.Append(Invariant($", {nameof(ChangeableBorderColor)}={ChangeableBorderColor}"));
             sb.Append(Invariant($", {nameof(PreDrawInfo)}=(Length={PreDrawInfo?.Length})"));
-            sb.Append(Invariant($", {nameof(PostDrawInfo)}=(Length={PostDrawInfo.Length})"));
+            sb.Append(Invariant($", {nameof(PostDrawInfo)}=(Length={PostDrawInfo?.Length})"));
             return sb.ToString();
         }
 
