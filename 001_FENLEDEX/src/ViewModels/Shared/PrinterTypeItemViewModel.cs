@@ -18,6 +18,11 @@ namespace FENLEDEX.ViewModels.Shared
         #region field        
         bool _isSelected;
 
+        /// <summary>
+        /// Handler registered on the shared printer view model; it holds this item only weakly.
+        /// </summary>
+        PropertyChangedEventHandler _printerChangedHandler;
+
         PrinterType _printerType;
 
         string _printerTitle;
@@ -205,16 +210,31 @@ namespace FENLEDEX.ViewModels.Shared
             IsUseNewPrinterCP1500Visible = isUseNewPrinterVisible.Item2;
             // Subscribes to the shared printer view model so selection and description follow
             // later changes; the finalizer removes the handler.
-            ApplicationCurrentViewModel.PrinterViewModel.PropertyChanged += PrinterViewModelPropertyChanged;
+            var weakSelf = new WeakReference<PrinterTypeItemViewModel>(this);
+            var printerViewModel = ApplicationCurrentViewModel.PrinterViewModel;
+            PropertyChangedEventHandler handler = null;
+            handler = (s, e) =>
+            {
+                if (weakSelf.TryGetTarget(out var target))
+                {
+                    target.PrinterViewModelPropertyChanged(s, e);
+                }
+                else
+                {
+                    printerViewModel.PropertyChanged -= handler;
+                }
+            };
+            _printerChangedHandler = handler;
+            printerViewModel.PropertyChanged += handler;
         }
 
         /// <summary>
-        /// While the shared view model holds this handler it holds a reference to this item, so the
-        /// finalizer cannot run until that view model is itself collected.
+        /// The shared view model holds this item only through a weak reference, so the finalizer
+        /// can run while that view model is still alive.
         /// </summary>
         ~PrinterTypeItemViewModel()
         {
-            ApplicationCurrentViewModel.PrinterViewModel.PropertyChanged -= PrinterViewModelPropertyChanged;
+            ApplicationCurrentViewModel.PrinterViewModel.PropertyChanged -= _printerChangedHandler;
         }
 
         #region private method
