@@ -116,6 +116,34 @@ namespace FENLEDEX.Tests.AppTests
             }
         }
 
+        /// <summary>A reply with another header (the answer to another request) is passed over; the next one is read.</summary>
+        [Fact]
+        public async Task Search_reads_on_after_a_reply_with_another_header()
+        {
+            var first = true;
+            using (FakeSockets.Install(request =>
+            {
+                var reply = Printer(request);
+                if (first && (char)request[5] == 'M')
+                {
+                    first = false;
+                    reply[5] = (byte)'R';
+                }
+                return reply;
+            }))
+            {
+                var search = new Search();
+                PrinterData found = null;
+                var task = search.SearchAsync(PrinterType.MemoryPrinter, "127.0.0.1", p =>
+                {
+                    found = p;
+                    search.CancelSearch();
+                });
+                Assert.Same(task, await Task.WhenAny(task, Task.Delay(20000)));
+                Assert.Equal("00:1A:2B:3C:4D:5E", found?.MacAddress);
+            }
+        }
+
         [Fact]
         public void Status_block_fields_and_requests_are_read()
         {

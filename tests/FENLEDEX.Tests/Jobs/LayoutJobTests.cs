@@ -600,6 +600,9 @@ namespace FENLEDEX.Tests.Jobs
             Assert.Equal(OperationItemKey.SelectedImageList, OnMain(() => vm.LayoutSettingDataSource.CurrentListKey));
             Phone.Tap("Triming");
             Assert.IsType<LayoutTrimmingViewModel>(CurrentViewModel);
+            // Reset takes back the first turn, so the page shows one turn.
+            Phone.Tap(LocalizeStrings.gl_Trimming_Image_Rotation90);
+            Phone.Tap(LocalizeStrings.gl_Trimming_Image_Reset);
             Phone.Tap(LocalizeStrings.gl_Trimming_Image_Rotation90);
             Phone.Tap("OK");
             Assert.Same(vm, CurrentViewModel);

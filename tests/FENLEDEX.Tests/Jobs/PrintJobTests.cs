@@ -609,6 +609,9 @@ namespace FENLEDEX.Tests.Jobs
                 Directory.CreateDirectory(folder);
                 File.WriteAllBytes(Path.Combine(folder, "2026121400000000.jpg"), data);
                 FENLEDEX.Library.Common.JSonUtils.SerializeToFile(Path.Combine(folder, "2026121400000000.json"), new PrintAttributes(TestPhoto.Settings(PrinterType.QX10, LayoutType.Square_Single, PaperType.SB).Attributes, PrinterType.QX10));
+                // a later page whose settings file was left empty is passed over, not the whole list
+                File.WriteAllBytes(Path.Combine(folder, "2026121500000000.jpg"), data);
+                File.WriteAllBytes(Path.Combine(folder, "2026121500000000.json"), new byte[0]);
             }))
             {
                 phone.RegisterByQr("QX10", "SPLQR:1$QX10$A1B2C3$PWD");
