@@ -18,6 +18,11 @@ namespace FENLEDEX.ViewModels.Shared
         #region field        
         bool _isSelected;
 
+        /// <summary>
+        /// Handler registered on the shared printer view model; it holds this item only weakly.
+        /// </summary>
+        PropertyChangedEventHandler _printerChangedHandler;
+
         PrinterType _printerType;
 
         string _printerTitle;
@@ -157,8 +162,8 @@ namespace FENLEDEX.ViewModels.Shared
         }
 
         /// <summary>
-        /// Reads private flags that raise no change notification, so a binding is not told when
-        /// PrinterViewModelPropertyChanged sets a flag to false.
+        /// Reads private flags; PrinterViewModelPropertyChanged raises the change notification for
+        /// this property when it sets a flag to false.
         /// </summary>
         public bool IsUseNewPrinterVisible
         {
@@ -205,16 +210,31 @@ namespace FENLEDEX.ViewModels.Shared
             IsUseNewPrinterCP1500Visible = isUseNewPrinterVisible.Item2;
             // Subscribes to the shared printer view model so selection and description follow
             // later changes; the finalizer removes the handler.
-            ApplicationCurrentViewModel.PrinterViewModel.PropertyChanged += PrinterViewModelPropertyChanged;
+            var weakSelf = new WeakReference<PrinterTypeItemViewModel>(this);
+            var printerViewModel = ApplicationCurrentViewModel.PrinterViewModel;
+            PropertyChangedEventHandler handler = null;
+            handler = (s, e) =>
+            {
+                if (weakSelf.TryGetTarget(out var target))
+                {
+                    target.PrinterViewModelPropertyChanged(s, e);
+                }
+                else
+                {
+                    printerViewModel.PropertyChanged -= handler;
+                }
+            };
+            _printerChangedHandler = handler;
+            printerViewModel.PropertyChanged += handler;
         }
 
         /// <summary>
-        /// While the shared view model holds this handler it holds a reference to this item, so the
-        /// finalizer cannot run until that view model is itself collected.
+        /// The shared view model holds this item only through a weak reference, so the finalizer
+        /// can run while that view model is still alive.
         /// </summary>
         ~PrinterTypeItemViewModel()
         {
-            ApplicationCurrentViewModel.PrinterViewModel.PropertyChanged -= PrinterViewModelPropertyChanged;
+            ApplicationCurrentViewModel.PrinterViewModel.PropertyChanged -= _printerChangedHandler;
         }
 
         #region private method
@@ -428,7 +448,10 @@ namespace FENLEDEX.ViewModels.Shared
                         // being set again never shows it; it can only be turned off after
                         // construction.
                         if (printerViewModel.CurrentQX10Printer == null)
+                        {
                             IsUseNewPrinterQX10Visible = false;
+                            RaisePropertyChanged(nameof(IsUseNewPrinterVisible));
+                        }
 
                         // The description is rebuilt only for the item whose type matches the
                         // changed printer.
@@ -442,7 +465,10 @@ namespace FENLEDEX.ViewModels.Shared
                         // Same rule for CP1500: clearing the printer hides the option for good on
                         // this item.
                         if (printerViewModel.CurrentCP2ndGPrinter == null)
+                        {
                             IsUseNewPrinterCP1500Visible = false;
+                            RaisePropertyChanged(nameof(IsUseNewPrinterVisible));
+                        }
 
                         if (PrinterType == PrinterType.CP1500)
                             PrinterDescription = GetDescription();
