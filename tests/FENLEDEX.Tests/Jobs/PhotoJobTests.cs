@@ -17,7 +17,7 @@ using Xunit;
 namespace FENLEDEX.Tests.Jobs
 {
     /// <summary>
-    /// Issue 9, the photo jobs, each from the start on the phone host (its own process): photos of the
+    /// The photo jobs, each from the start on the phone host (its own process): photos of the
     /// phone's photos folder, photos of the web service (stubs/Servers) after its terms and sign-in, and a
     /// picture shared in from another app; each ends on the layout preview.
     /// </summary>

@@ -16,7 +16,7 @@ using Xunit;
 namespace FENLEDEX.Tests.Jobs
 {
     /// <summary>
-    /// Issue 8, the printer jobs, each from the start on the phone host with the printer stand-in:
+    /// The printer jobs, each from the start on the phone host with the printer stand-in:
     /// choosing and registering a printer (QR code, manual ID, not found), its battery level and the
     /// password change.
     /// </summary>

@@ -216,8 +216,8 @@ namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
             // Make Data
             lock (this)
             {
-                // Reads from the current position of the firmware stream, which the trailer read
-                // left near its end.
+                // The builder seeks the firmware stream to the offset the printer asked for, so
+                // where the trailer read left it does not matter.
                 sendLen = _makedata.MakeTransferFirmData(_wBuf, _wBuf.Length, extraReq, extraReq2, _fileStream);
             }
 
