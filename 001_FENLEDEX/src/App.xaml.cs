@@ -446,8 +446,8 @@ __ResourcesPage.Add("FontListCheckCellDataTemplate", FontListCheckCellDataTempla
 
             global::FENLEDEX.Models.CellItem.CellItemDataTemplateSelector CellItemDataTemplateSelector = new global::FENLEDEX.Models.CellItem.CellItemDataTemplateSelector ();
             // The list cells of CellItem rows (Title, AutomationId, FontFamily, IsOn) are built by
-            // the cell builders of App.2, App.4 and App.7; App.3's template is set once Resources exist.
-            // The switch row is App.2's CreateSwitchCellTemplate (title and switch bound to IsOn).
+            // the cell builders of App.TextSwitchCells, App.ExternalLinkCell and App.CheckCellAndState; App.InformationCell's template is set once Resources exist.
+            // The switch row is App.TextSwitchCells's CreateSwitchCellTemplate (title and switch bound to IsOn).
             CellItemDataTemplateSelector.TextCellTemplate = new global::Xamarin.Forms.DataTemplate(LoadViewCellTemplate);
             CellItemDataTemplateSelector.TextDisclosureNextCellTemplate = (global::Xamarin.Forms.DataTemplate)__ResourcesPage["TextDisclosureNextCellDataTemplate"];
             CellItemDataTemplateSelector.TextDisclosureExternalLinkCellTemplate = new global::Xamarin.Forms.DataTemplate(LoadDataTemplate);

@@ -42,7 +42,7 @@ namespace FENLEDEX.Views.Controls.Decoration {
 				return label;
 			});
 			Add("TextItemTemplate", TextItemTemplate);
-			// The photo slot lies over its section of the page (DecorationItemTemplate.8), so a tap on the photo selects it.
+			// The photo slot lies over its section of the page (DecorationItemTemplate.PhotoSlot), so a tap on the photo selects it.
 			global::Xamarin.Forms.DataTemplate LayoutPhotoItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadPhotoItemTemplate);
 			Add("LayoutPhotoItemTemplate", LayoutPhotoItemTemplate);
 			// The paint layer takes the pen's strokes while a pen is chosen (the XAML's "Painting" template).
@@ -73,10 +73,10 @@ namespace FENLEDEX.Views.Controls.Decoration {
 				return paintView;
 			});
 			Add("PaintItemTemplate", PaintItemTemplate);
-			// Fixed items drawn from their picture (a frame over the page): the picture of ImageName in the item's size (DecorationItemTemplate.4).
+			// Fixed items drawn from their picture (a frame over the page): the picture of ImageName in the item's size (DecorationItemTemplate.ImageDateItems).
 			global::Xamarin.Forms.DataTemplate StaticItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadImageItemTemplate);
 			Add("StaticItemTemplate", StaticItemTemplate);
-			// The date drawn in the page's corner from the item's text and bounds (DecorationItemTemplate.4).
+			// The date drawn in the page's corner from the item's text and bounds (DecorationItemTemplate.ImageDateItems).
 			global::Xamarin.Forms.DataTemplate DateItemTemplate = new global::Xamarin.Forms.DataTemplate(LoadDateItemTemplate);
 			Add("DateItemTemplate", DateItemTemplate);
 			global::Xamarin.Forms.DataTemplate QrCodeItemTemplate = new global::Xamarin.Forms.DataTemplate(() => {

@@ -582,7 +582,7 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
         }
 
         /// <summary>
-        /// 文字だけの設定項目 (QrCodeOperationView.2 の枠付き見出し) を作る。
+        /// 文字だけの設定項目 (QrCodeOperationView.TextItemTemplate の枠付き見出し) を作る。
         /// </summary>
         private object CreateTextTemplateContent()
         {
@@ -590,7 +590,7 @@ namespace FENLEDEX.Views.Controls.LayoutOperation
         }
 
         /// <summary>
-        /// アイコン付きの設定項目 (QrCodeOperationView.3 の ItemTemplateLoader) を作る。
+        /// アイコン付きの設定項目 (QrCodeOperationView.IconItemTemplate の ItemTemplateLoader) を作る。
         /// </summary>
         private object CreateNormalTemplateContent()
         {
