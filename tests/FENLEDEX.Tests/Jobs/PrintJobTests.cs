@@ -375,7 +375,7 @@ namespace FENLEDEX.Tests.Jobs
             return value;
         }
 
-        /// <summary>Job 2: a printed layout kept in the history is listed, zooms, reprints through the print screen and is deleted.</summary>
+        /// <summary>A printed layout kept in the history is listed, zooms, reprints through the print screen and is deleted.</summary>
         [Fact]
         public async Task History_lists_reprints_and_deletes_a_printed_layout()
         {
@@ -430,7 +430,7 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        /// <summary>Job 3: for the printer type the companion printing app prints for (CP), the history reprint hands
+        /// <summary>For the printer type the companion printing app prints for (CP), the history reprint hands
         /// the picture to that app: the phone gets its share intent with the history picture.</summary>
         [Fact]
         public async Task Companion_app_printer_gets_the_picture_by_share_intent()
@@ -488,7 +488,7 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        /// <summary>Job 1 from the start: a QX10 registered by its QR code, three photos of the phone chosen for the single
+        /// <summary>From the start: a QX10 registered by its QR code, three photos of the phone chosen for the single
         /// layout, the preview's print button right away (no page swiped): the printer gets the three pages with those
         /// photos, at the size of the pages kept in the print history, which lists them.</summary>
         [Fact]
@@ -594,7 +594,7 @@ namespace FENLEDEX.Tests.Jobs
             }
         }
 
-        /// <summary>Job 2 from the start: a layout printed earlier (in the phone's print history) is listed under
+        /// <summary>From the start: a layout printed earlier (in the phone's print history) is listed under
         /// Information > Print history, its zoom preview prints it again on the QX10.</summary>
         [Fact]
         public void History_page_from_the_start_reprints_on_the_printer()

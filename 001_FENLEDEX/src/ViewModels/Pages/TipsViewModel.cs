@@ -92,7 +92,7 @@ namespace FENLEDEX.ViewModels.Pages
             }
             set
             {
-                // Unlike the quick start guide, this accepts only positions of existing tips.
+                // Like the quick start guide, this accepts only positions of existing tips.
                 // Unlike that guide, there is no step header to update here.
                 if (!((0 <= value) && (value < PageItems.Count)))
                 {
