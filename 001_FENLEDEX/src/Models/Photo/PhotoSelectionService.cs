@@ -43,8 +43,7 @@ namespace FENLEDEX.Models.Photo
         public const long PhysicalMemory2G = 2000000000;
 
         /// <summary>
-        /// Panorama ratio limit; the panorama check in Check uses the literal 3 rather than this
-        /// constant.
+        /// Panorama ratio limit used by the panorama check in Check.
         /// </summary>
         private const int MaxAspect = 3;
 
@@ -333,7 +332,7 @@ namespace FENLEDEX.Models.Photo
                             {
                                 // Panorama photos must be no more than 3:1 either way. For
                                 // example, 3000x1000 passes and 3001x1000 fails.
-                                if (photo.Width > (3 * photo.Height) || (3 * photo.Width) < photo.Height)
+                                if (photo.Width > (MaxAspect * photo.Height) || (MaxAspect * photo.Width) < photo.Height)
                                 {
                                     return CheckResult.InvalidPhotoError;
                                 }

@@ -116,7 +116,7 @@ namespace FENLEDEX.Models.Printer
                     // Up to 5 attempts. The loop stops on the first 200 response, or after a
                     // failed attempt if the caller's token source has been cancelled. A
                     // timer-driven Cancel does not set that flag, so later attempts still run.
-                    for (var i = 0; i < 5 && !result; i++)
+                    for (var i = 0; i < RetryMaxCount && !result; i++)
                     {
                         using (var response = HttpUtils.HttpGetRequest(_httpClient, new Uri(uriString), null, token))
                         {

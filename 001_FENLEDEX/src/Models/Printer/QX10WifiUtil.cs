@@ -32,18 +32,18 @@ namespace FENLEDEX.Models.Printer
             }
 
             //Check scan QRCoed result prefix
-            if (qrcodeInformation[(int)QRCodeElement.Prefix].Length < 6)
+            if (qrcodeInformation[(int)QRCodeElement.Prefix].Length < QRCodePrefixLength)
             {
                 DebugLog.Info(null, string.Format("ScanResult Prefix invalid. " +
-                        "PrefixLength = {0}", qrcodeInformation[0].Length));
+                        "PrefixLength = {0}", qrcodeInformation[(int)QRCodeElement.Prefix].Length));
                 return null;
             }
             // Only the first six characters are compared; the prefix field may hold more after
             // them.
-            if (qrcodeInformation[(int)QRCodeElement.Prefix].Substring(0, 6) != QRCodePrefix)
+            if (qrcodeInformation[(int)QRCodeElement.Prefix].Substring(0, QRCodePrefixLength) != QRCodePrefix)
             {
                 DebugLog.Info(null, string.Format("ScanResult Prefix invalid. " +
-                        "Prefix = {0}", qrcodeInformation[(int)QRCodeElement.Prefix].Substring(0, 6)));
+                        "Prefix = {0}", qrcodeInformation[(int)QRCodeElement.Prefix].Substring(0, QRCodePrefixLength)));
                 return null;
             }
 
@@ -122,7 +122,7 @@ namespace FENLEDEX.Models.Printer
                 return false;
             }
 
-            if (password.Length < 8 || password.Length > 16)
+            if (password.Length < PasswordMinLength || password.Length > PasswordMaxLength)
             {
                 return false;
             }

@@ -859,7 +859,7 @@ namespace FENLEDEX.ViewModels.Pages
             var currentRoatate = Rotation;
             Translation = new PointF();
             Rotation = 0;
-            Scale = 1;
+            Scale = DefaultScale;
             SkiaMatrix = SKMatrix.CreateIdentity();
             Rotation = currentRoatate;
 
@@ -951,7 +951,7 @@ namespace FENLEDEX.ViewModels.Pages
             var currentRoatate = Rotation;
             Translation = new PointF();
             Rotation = 0;
-            Scale = 1;
+            Scale = DefaultScale;
             SkiaMatrix = SKMatrix.CreateIdentity();
             Rotation = currentRoatate;
             var rotate = Math.Round(Rotation < 0 ? 360 + Rotation : Rotation, 7);

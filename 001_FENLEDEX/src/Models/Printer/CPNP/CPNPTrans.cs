@@ -56,7 +56,7 @@ namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 		{
 			// A reply shorter than 512 bytes, or a failed read returning -1, is treated as no
 			// printer info; the buffer is then passed whole, not trimmed to the read length.
-			if (_udp.Read(ipaddr, _rBuf, _rBuf.Length) < 512)
+			if (_udp.Read(ipaddr, _rBuf, _rBuf.Length) < CPNPConnectless.Size)
 			{
 				return null;
 			}

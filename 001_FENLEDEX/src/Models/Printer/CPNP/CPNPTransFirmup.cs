@@ -32,7 +32,7 @@ namespace FENLEDEX.Models.Printer.PrinterProtocol.CPNP
 		/// <returns>Connectless information</returns>
 		public CPNPConnectless GetConnectlessInfo(string ipaddr)
         {
-            if (_udp.Read(ipaddr, _rBuf, _rBuf.Length) < 512)
+            if (_udp.Read(ipaddr, _rBuf, _rBuf.Length) < CPNPConnectless.Size)
             {
                 return null;
             }
