@@ -6,8 +6,7 @@ namespace FENLEDEX.Views.Controls.Decoration
     using FENLEDEX.Library.Common;
     using SkiaSharp;
     using Xamarin.Forms;
-    using WinColor = System.Drawing.Color;
-    using SkColor = SkiaSharp.SKColor;
+    using DrawingColor = System.Drawing.Color;
 
     public static class CornerRenderer
     {
@@ -17,7 +16,7 @@ namespace FENLEDEX.Views.Controls.Decoration
             SKCanvas canvas,
             float cornerRatio,
             IEnumerable<Rectangle> photoRects,
-            WinColor color,
+            DrawingColor color,
             AffineMatrix matrix,
             Size outerMarginSize = default)
         {
@@ -53,7 +52,7 @@ namespace FENLEDEX.Views.Controls.Decoration
             {
                 paint.Style = SKPaintStyle.Fill;
                 // Alpha is dropped, so the frame is always opaque.
-                paint.Color = new SkColor(color.R, color.G, color.B);
+                paint.Color = new SKColor(color.R, color.G, color.B);
 
                 canvas.DrawPaint(paint);
             }
