@@ -385,9 +385,8 @@ namespace FENLEDEX.Models.Photo
             }
 
             cancelToken.ThrowIfCancellationRequested();
-            var cloudPhotos2 = cloudPhotos;
 
-            foreach (var photo in cloudPhotos2)
+            foreach (var photo in cloudPhotos)
             {
                 
                 // Recheck after download, because real dimensions are known only once the file is

@@ -153,8 +153,7 @@ namespace FENLEDEX.Models.Printer
         public static PrintResult GeneralError()
         {
             // Only Result is set; NotReturnableError and PrintedPage keep their default values.
-            PrintResult ret = new PrintResult { Result = PrintResultType.GeneralError };
-            return ret;
+            return new PrintResult { Result = PrintResultType.GeneralError };
         }
     }
 

@@ -418,8 +418,7 @@ namespace FENLEDEX.Models.Printer
         /// <returns></returns>
         public async Task<PrinterFirmupServiceConstants.FirmupDownloadStatus> DownloadFirmAsync(FirmwareDetail firmwareDetail, Action<double> progressCallback)
         {
-            PrinterFirmupServiceConstants.FirmupDownloadStatus result = await PrinterFirmupService.Instance.DownloadFirmwareAsync(firmwareDetail, progressCallback);
-            return result;
+            return await PrinterFirmupService.Instance.DownloadFirmwareAsync(firmwareDetail, progressCallback);
         }
 
         /// <summary>
@@ -436,8 +435,7 @@ namespace FENLEDEX.Models.Printer
         /// <returns></returns>
         public async Task<PrinterConstants.FirmupResultType> FirmupAsync(string firmupFilePath, Action<double> progressCallback)
         {
-            PrinterConstants.FirmupResultType result = await PrinterFirmupService.Instance.FirmupAsync(firmupFilePath, progressCallback);
-            return result;
+            return await PrinterFirmupService.Instance.FirmupAsync(firmupFilePath, progressCallback);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace FENLEDEX.Views.Converter
                             {
                                 // The read is deferred until the image is loaded, so ReadFile runs
                                 // then and not during conversion.
-                                imageSource = ImageSource.FromStream(() => Models.FileAccess.FileEx.ReadFile((string)resourceString));
+                                imageSource = ImageSource.FromStream(() => Models.FileAccess.FileEx.ReadFile(resourceString));
                             }
                         }
                     }

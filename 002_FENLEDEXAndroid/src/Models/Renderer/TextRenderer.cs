@@ -32,8 +32,7 @@ namespace FENLEDEX.Android.Models.Renderer
         public Size GetTextSize(string text, float fontSize, TextAttribute attribute)
         {
             var info = GetTextInfo(text, fontSize, attribute);
-            var size = new Size(info.size.Width, info.size.Height);
-            return size;
+            return new Size(info.size.Width, info.size.Height);
         }
 
         /// <summary>

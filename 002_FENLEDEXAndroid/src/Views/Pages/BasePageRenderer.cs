@@ -573,9 +573,8 @@ namespace FENLEDEX.Android.Views.Pages
         /// <returns></returns>
         private bool IsCurrentPage()
         {
-            var element = this.Element;
             // Compares by reference with the page the navigation service reports as current.
-            return NavigationService.Instance.CurrentPage == element;
+            return NavigationService.Instance.CurrentPage == this.Element;
         }
 
         /// <summary>

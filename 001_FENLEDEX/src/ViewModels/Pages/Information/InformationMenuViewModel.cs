@@ -585,9 +585,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 							try
 							{
 							// プリンタから情報を取得する
-							var updated = await PrinterService.Instance.UpdateAsync();
-
-							isUpdated = updated;
+							isUpdated = await PrinterService.Instance.UpdateAsync();
 							}
 							finally
 							{

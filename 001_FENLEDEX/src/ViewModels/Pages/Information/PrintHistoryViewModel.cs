@@ -398,8 +398,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 				_allHistoryImages = PrintHistoryService.Instance.EnumHistoryImages(cancelToken);
 			}
 
-			var applicationCurrentViewModel = ApplicationCurrentViewModel;
-			PrinterType type = applicationCurrentViewModel.PrinterViewModel.CurrentPrinterType;
+			PrinterType type = ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType;
 			switch (type)
 			{
 				case PrinterType.InkjetCameraPrinter:
@@ -500,8 +499,7 @@ namespace FENLEDEX.ViewModels.Pages.Information
 			}
 			else
 			{
-				var applicationCurrentViewModel = ApplicationCurrentViewModel;
-				PrinterType type = applicationCurrentViewModel.PrinterViewModel.CurrentPrinterType;
+				PrinterType type = ApplicationCurrentViewModel.PrinterViewModel.CurrentPrinterType;
 				var previewActionText = LocalizeStrings.gl_PrintHistory_Print_Preview;
 				// These printer types print directly from the preview; the others show a
 				// print-preview action label.

@@ -367,9 +367,7 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
 
             try
             {
-                var status = await DownloadFirmware(firmwareDetail, progressCallback, cancelToken);
-
-                return status;
+                return await DownloadFirmware(firmwareDetail, progressCallback, cancelToken);
             }
             finally
             {
