@@ -81,27 +81,27 @@ namespace FENLEDEX.Android.Common
             }
             // For example, a 4000x3000 source with a bounding scale of 0.25 gives floor(1/0.25) =
             // 4. The result is never below 1.
-            var n2 = n > 0.0 ? (int)System.Math.Max(System.Math.Floor(1.0 / n), 1.0) : 1;
+            var sampleSize = n > 0.0 ? (int)System.Math.Max(System.Math.Floor(1.0 / n), 1.0) : 1;
             // ListPrinter等プリントすると汚くなるので補正
-            if (n2 > 1 && sourceWidth / n2 < ThresholdPixel && sourceHeight / n2 < ThresholdPixel)
+            if (sampleSize > 1 && sourceWidth / sampleSize < ThresholdPixel && sourceHeight / sampleSize < ThresholdPixel)
             {
-                // For example, a 1800x1500 source at n2 = 4 would give 450x375, which is under 500
+                // For example, a 1800x1500 source at sampleSize = 4 would give 450x375, which is under 500
                 // on both sides, so 3 is used instead.
-                --n2;
+                --sampleSize;
             }
             // 注意：QuickLabは圧縮に２の乗数が必要だった
             if (App.ApplicationCurrentDataModel.PrinterDataModel.CurrentPrinterType != FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP1200
                 && App.ApplicationCurrentDataModel.PrinterDataModel.CurrentPrinterType != FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP1500
                 && App.ApplicationCurrentDataModel.PrinterDataModel.CurrentPrinterType != FENLEDEX.Library.Constants.PrinterTypeConstans.PrinterType.CP1300
-                && n2 > 1)
+                && sampleSize > 1)
             {
                 // Steps down to the nearest power of two; for example 6 becomes 4 and 3 becomes 2.
-                while ((n2 & (n2 - 1)) != 0)
+                while ((sampleSize & (sampleSize - 1)) != 0)
                 {
-                    --n2;
+                    --sampleSize;
                 }
             }
-            return n2;
+            return sampleSize;
         }
 
         /// <summary>

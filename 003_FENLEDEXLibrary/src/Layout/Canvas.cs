@@ -176,7 +176,7 @@ namespace FENLEDEX.Library.Layout
                 int maxVerticalWidth   = 0;
                 int maxVerticalHeight  = 0;
                 // This is true for portrait sources.
-                bool isDifferenceOrientation = baseImage.Width < baseImage.Height;
+                bool isSourcePortrait = baseImage.Width < baseImage.Height;
                 foreach (var state in states)
                 {
                     // MapRect gives the axis-aligned bounding box, so a 90-degree rotation swaps
@@ -185,8 +185,8 @@ namespace FENLEDEX.Library.Layout
                     int displayWidth = (int)Math.Ceiling(drawRect.Size.Width);
                     int displayHeight = (int)Math.Ceiling(drawRect.Size.Height);
 
-                    var draw = displayWidth < displayHeight;
-                    if (isDifferenceOrientation != draw)
+                    var isDrawnPortrait = displayWidth < displayHeight;
+                    if (isSourcePortrait != isDrawnPortrait)
                     {
                         int swapTmp = displayWidth;
                         displayWidth  = displayHeight;

@@ -16,7 +16,7 @@ namespace FENLEDEX.Library.Layout
 	/// <summary>
 	/// レイアウトページを生成するクラス。
 	/// 
-	/// LayoutCreator laybaotCreator = new LayoutCreator();
+	/// LayoutCreator layoutCreator = new LayoutCreator();
 	/// layoutCreator.Initialize(<レイアウトタイプ>, <用紙タイプ>, <画像リスト>, <空き枠候補画像>);
 	/// 
 	/// // プレビュー

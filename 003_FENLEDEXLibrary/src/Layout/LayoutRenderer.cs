@@ -187,11 +187,11 @@ namespace FENLEDEX.Library.Layout
 			}
 
 			// Floored so the output size never exceeds the limit after scaling.
-			var outpuSize = pageMatrix.MapRect(pageRect).Size;
-			outpuSize.Width = (float)outpuSize.Width.ToFloor();
-			outpuSize.Height = (float)outpuSize.Height.ToFloor();
+			var outputSize = pageMatrix.MapRect(pageRect).Size;
+			outputSize.Width = (float)outputSize.Width.ToFloor();
+			outputSize.Height = (float)outputSize.Height.ToFloor();
 
-			return new Tuple<SizeF, AffineMatrix>(outpuSize, pageMatrix);
+			return new Tuple<SizeF, AffineMatrix>(outputSize, pageMatrix);
 		}
 
 		public static RectangleF GetRenderingClipRect(AffineMatrix pageMatrix, RectangleF clipRect)

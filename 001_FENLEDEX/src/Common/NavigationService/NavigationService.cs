@@ -206,8 +206,8 @@ namespace FENLEDEX.Common.NavigationService
 
                 if (pages != null && pages.Any())
                 {
-                    var modalPageIndex = pages.First();
-                    if (modalPageIndex != null && modalPageIndex.Equals(CurrentPage))
+                    var modalRootPage = pages.First();
+                    if (modalRootPage != null && modalRootPage.Equals(CurrentPage))
                     {
                         isPopAsync = false;
                     }

@@ -540,7 +540,7 @@ namespace FENLEDEX.Models.Layout
         /// <returns></returns>
         public LayoutOperationItem GetItem(OperationItemKey listKey, string itemKey)
         {
-            LayoutOperationItem re = default(LayoutOperationItem);
+            LayoutOperationItem result = default(LayoutOperationItem);
             try
             {
                 // This fetches a new list for the key and never releases it or installs it as the
@@ -550,14 +550,14 @@ namespace FENLEDEX.Models.Layout
                 {
                     // First throws when no item has the key; the exception is logged and null is
                     // returned, the same as for an empty list.
-                    re = items.First((n => n.ItemKey == itemKey));
+                    result = items.First((n => n.ItemKey == itemKey));
                 }
             }
             catch (Exception e)
             {
                 DebugLog.Error(this, e);
             }
-            return re;
+            return result;
         }
 
     }

@@ -635,8 +635,8 @@ namespace FENLEDEX.ViewModels.Pages
                 // アンドロイドであれば、ストレージ書き込みの権限を許可しているかチェックする
                 if (Device.RuntimePlatform == Device.Android)
                 {
-                    var android = await AccessStorage();
-                    if (android == false)
+                    var isStorageAllowed = await AccessStorage();
+                    if (isStorageAllowed == false)
                     {
                         return;
                     }
@@ -653,8 +653,8 @@ namespace FENLEDEX.ViewModels.Pages
                     linkManager = DependencyService.Get<IApplicationLinkManager>();
 
                     // CPIS使用可能か
-                    var yesno = await ApplicationLink.CanOpenCPISAsync(linkManager);
-                    if (yesno == false)
+                    var canOpenCpis = await ApplicationLink.CanOpenCPISAsync(linkManager);
+                    if (canOpenCpis == false)
                     {
                         return;
                     }

@@ -206,10 +206,10 @@ namespace FENLEDEX.Views.Controls
                 {
                     // The sender is the cell, so both SelectedItem and the command parameter are
                     // the data item, not the view.
-                    var cmd = ((View)s).BindingContext;
-                    SelectedItem = cmd;
-                    if (Command != null && Command.CanExecute(cmd))
-                        Command.Execute(cmd);
+                    var tappedItem = ((View)s).BindingContext;
+                    SelectedItem = tappedItem;
+                    if (Command != null && Command.CanExecute(tappedItem))
+                        Command.Execute(tappedItem);
                 };
                 // A new row starts at the first cell and after every ColomnNum cells. With
                 // ColomnNum 3, items 0 to 2 fill row 0 and item 3 starts row 1. ColomnNum must be

@@ -201,9 +201,9 @@ namespace FENLEDEX.Views.Controls
         private static void OnRunningProperyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var progressView = bindable as PrintProgressView;
-            var isFlag = (bool)newValue;
+            var isRunning = (bool)newValue;
 
-            if (!isFlag)
+            if (!isRunning)
             {
                 progressView.FlashingTimer?.Stop();
                 progressView.FlashingTimer?.Dispose();

@@ -149,12 +149,12 @@ namespace FENLEDEX.Android.Models.AppInfo {
             // ウィンドウ上とキーボード上のサイズの差を意味する。
             view.GetWindowVisibleDisplayFrame(rect);
             // ビューとウィンドウのサイズの差を意味する、ただしキーボードだけのサイズではなくアクションバー等のサイズも入る。
-            var kh = view.Height - rect.Height();
+            var obscuredHeight = view.Height - rect.Height();
             // アクションバーの高さを取得してリアルなキーボードの高さを取得する。
             var actionBarHeight = activity.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar).Height;
             // Example: a view 2000 px tall with a visible frame of 1200 px and a 150 px toolbar
             // gives 650. A result below 200 px is reported as 0, meaning the keyboard is hidden.
-            var height = kh-actionBarHeight;
+            var height = obscuredHeight-actionBarHeight;
             if(height < SOFTKEYBOARD_THRESHOLD) {
                 height = 0;
             }

@@ -286,9 +286,9 @@ namespace FENLEDEX.Android.Models.Network
 
                     // Resolved by Available (true only if the SSID is confirmed),
                     // Unavailable/timeout (false) or cancellation (false).
-                    var rest = await _sCompletionSource.Task;
+                    var isConnected = await _sCompletionSource.Task;
                     _sCompletionSource = null;
-                    return rest;
+                    return isConnected;
                 }
                 finally
                 {

@@ -310,13 +310,13 @@ namespace FENLEDEX.Android.Models.Photo
 
                         using var collection = MediaStore.Images.Media.GetContentUri(MediaStore.VolumeExternal);
                         using var media = ContentUris.WithAppendedId(collection, System.Convert.ToInt64(Id));
-                        using var threshnail = resolver.LoadThumbnail(media, size, null);
-                        stream = ImageUtils.CreateJpegStream(threshnail, exifMatrix, true, cancelToken);
+                        using var thumbnail = resolver.LoadThumbnail(media, size, null);
+                        stream = ImageUtils.CreateJpegStream(thumbnail, exifMatrix, true, cancelToken);
                     }
                     else
                     {
-                        using Bitmap thr = MediaStore.Images.Thumbnails.GetThumbnail(resolver, System.Convert.ToInt64(Id), thumbnailKind, null);
-                        stream = ImageUtils.CreateJpegStream(thr, exifMatrix, true, cancelToken);
+                        using Bitmap thumbnail = MediaStore.Images.Thumbnails.GetThumbnail(resolver, System.Convert.ToInt64(Id), thumbnailKind, null);
+                        stream = ImageUtils.CreateJpegStream(thumbnail, exifMatrix, true, cancelToken);
                     }
 
                     // A null stream means no usable thumbnail was produced. The image itself is

@@ -56,15 +56,15 @@ namespace FENLEDEX.Android.Views.Controls.GridView
         public void SetRendererSpace(int columnSpacing, int rowSpacing, int padding)
         {
             var cellColumnSpace = UIUtils.DpToPixels(columnSpacing);
-            var cellLowSpace = UIUtils.DpToPixels(rowSpacing);
+            var cellRowSpace = UIUtils.DpToPixels(rowSpacing);
             var rendererPadding = UIUtils.DpToPixels(padding);
 
             // Half the spacing goes on each side of a cell; odd pixel counts give the spare pixel
             // to the "rest" side, e.g. 5 px gives 2 and 3.
             var halfColumnSpace = cellColumnSpace / 2;
             var restColumnSpace = cellColumnSpace - halfColumnSpace;
-            var halfRowSpace = cellLowSpace / 2;
-            var restRowSpace = cellLowSpace - halfRowSpace;
+            var halfRowSpace = cellRowSpace / 2;
+            var restRowSpace = cellRowSpace - halfRowSpace;
 
             // The outer padding is reduced by the cell offsets, so the edge cells still end up
             // exactly padding away from the border.

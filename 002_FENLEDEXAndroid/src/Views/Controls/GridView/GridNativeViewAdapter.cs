@@ -115,7 +115,7 @@ namespace FENLEDEX.Android.Views.Controls.GridView {
                         Debug.WriteLine($"NativeView:{position} {item.Id}/{(item as IPhoto)?.LocationId}");
                         // The previous drawable is disposed at the end of this scope after it is
                         // detached, so the recycled view drops the old thumbnail.
-                        using var disbmap = layer.AImageView.Drawable;
+                        using var oldDrawable = layer.AImageView.Drawable;
                         layer.AImageView.SetImageDrawable(null);
                         // Every cell state is reset before the item-specific setup, because
                         // recycled cells keep values from the item they showed last.
@@ -123,9 +123,9 @@ namespace FENLEDEX.Android.Views.Controls.GridView {
                         layer.Checked = false;
                         layer.ZoomVisibility = false;
                         layer.LabelText = null;
-                        var IsPrintRequested = false;
+                        var isPrintRequested = false;
                         if (item is Photo photo) {
-                            IsPrintRequested = UpdateViewFromPhoto(layer.AImageView, photo);
+                            isPrintRequested = UpdateViewFromPhoto(layer.AImageView, photo);
                             // Directory entries show their name label and no zoom button.
                             if (photo.MimeType == "text/directory") {
                                 layer.LabelText = photo.Name ?? string.Empty;
@@ -139,11 +139,11 @@ namespace FENLEDEX.Android.Views.Controls.GridView {
                                 layer.ZoomAction = ZoomButtonPrssed;
                             }
                         }
-                        else if (item is HistoryImage ant_image) {
-                            IsPrintRequested = UpdateViewFromHistory(layer.AImageView, ant_image);
+                        else if (item is HistoryImage historyImage) {
+                            isPrintRequested = UpdateViewFromHistory(layer.AImageView, historyImage);
                             layer.ZoomVisibility = false;
                         }
-                        layer.Checked = IsPrintRequested;
+                        layer.Checked = isPrintRequested;
                     }
                     holder.ItemView.Visibility = ViewStates.Visible;
                     _element?.InvokeItemAppearingEvent(this, item, position);

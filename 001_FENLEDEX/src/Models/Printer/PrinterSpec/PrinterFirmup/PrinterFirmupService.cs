@@ -899,9 +899,9 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
                     if (FileEx.Exists(directoryPath))
                     {
                         // プリンターフォルダ以下を走査する。
-                        string[] smbExt = new[] { ".cnn" };
+                        string[] firmwareExtensions = new[] { ".cnn" };
 
-                        var files = FileEx.EnumFilesInfo(directoryPath, SearchOption.TopDirectoryOnly, smbExt, OrderBy.FileNameAsc);
+                        var files = FileEx.EnumFilesInfo(directoryPath, SearchOption.TopDirectoryOnly, firmwareExtensions, OrderBy.FileNameAsc);
 
                         // 取得データがnullでなければ追加していく。
                         if(files != null)
@@ -1021,12 +1021,12 @@ namespace FENLEDEX.Models.Printer.PrinterSpec.PrinterFirmup
             }
 
             //フォームアップファイルのダウンロードパス
-            string downloadDirPath = string.Format(
+            string downloadFileName = string.Format(
                 "{0}_{1}.cnn", 
                 firmwareDetail.Id, 
                 firmwareDetail.ExtVersion);
 
-            downloadSavePath = Path.Combine(directoryPath, downloadDirPath);
+            downloadSavePath = Path.Combine(directoryPath, downloadFileName);
 
             long packetSize = (long)Math.Ceiling((double)firmwareDetail.FileSize / 10);
 
