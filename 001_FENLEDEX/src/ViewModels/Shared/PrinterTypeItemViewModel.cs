@@ -211,21 +211,14 @@ namespace FENLEDEX.ViewModels.Shared
             // Subscribes to the shared printer view model so selection and description follow
             // later changes; the finalizer removes the handler.
             var weakSelf = new WeakReference<PrinterTypeItemViewModel>(this);
-            var printerViewModel = ApplicationCurrentViewModel.PrinterViewModel;
-            PropertyChangedEventHandler handler = null;
-            handler = (s, e) =>
+            _printerChangedHandler = (s, e) =>
             {
                 if (weakSelf.TryGetTarget(out var target))
                 {
                     target.PrinterViewModelPropertyChanged(s, e);
                 }
-                else
-                {
-                    printerViewModel.PropertyChanged -= handler;
-                }
             };
-            _printerChangedHandler = handler;
-            printerViewModel.PropertyChanged += handler;
+            ApplicationCurrentViewModel.PrinterViewModel.PropertyChanged += _printerChangedHandler;
         }
 
         /// <summary>
