@@ -84,19 +84,27 @@ namespace FENLEDEX.Tests.AppTests
             return block;
         }
 
+        /// <summary>Searches 127.0.0.1 with the test playing the printer; the printer found (the search is
+        /// cancelled on it), or null.</summary>
+        private static async Task<PrinterData> FindPrinter()
+        {
+            var search = new Search();
+            PrinterData found = null;
+            var task = search.SearchAsync(PrinterType.MemoryPrinter, "127.0.0.1", p =>
+            {
+                found = p;
+                search.CancelSearch();
+            });
+            Assert.Same(task, await Task.WhenAny(task, Task.Delay(20000)));
+            return found;
+        }
+
         [Fact]
         public async Task Search_finds_the_printer_and_reads_its_details()
         {
             using (FakeSockets.Install(Printer))
             {
-                var search = new Search();
-                PrinterData found = null;
-                var task = search.SearchAsync(PrinterType.MemoryPrinter, "127.0.0.1", p =>
-                {
-                    found = p;
-                    search.CancelSearch();
-                });
-                Assert.Same(task, await Task.WhenAny(task, Task.Delay(20000)));
+                var found = await FindPrinter();
 
                 Assert.NotNull(found);
                 var first = FakeSockets.Sent[0];
@@ -132,14 +140,7 @@ namespace FENLEDEX.Tests.AppTests
                 return reply;
             }))
             {
-                var search = new Search();
-                PrinterData found = null;
-                var task = search.SearchAsync(PrinterType.MemoryPrinter, "127.0.0.1", p =>
-                {
-                    found = p;
-                    search.CancelSearch();
-                });
-                Assert.Same(task, await Task.WhenAny(task, Task.Delay(20000)));
+                var found = await FindPrinter();
                 Assert.Equal("00:1A:2B:3C:4D:5E", found?.MacAddress);
             }
         }
