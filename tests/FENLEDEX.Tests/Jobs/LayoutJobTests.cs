@@ -17,6 +17,7 @@ using FENLEDEX.ViewModels.Pages;
 using FENLEDEX.Views.Controls;
 using Phone;
 using SkiaSharp;
+using Xamarin.Forms;
 using Xunit;
 using StubHost = Android.StubHost;
 
@@ -199,6 +200,13 @@ namespace FENLEDEX.Tests.Jobs
         [Fact]
         public void TileOpensPaperSettingsAndTheChoiceIsKeptForTheNextVisit()
         {
+            // A tile is not opened while the list is dragged.
+            var scroll = OnMain(() => NavigationService.Instance.CurrentPage.FindByName<ScrollViewEx>("HomeScrollView"));
+            StubHost.Invoke(scroll.DraggingStartedEvent);
+            Phone.Tap("Square single");
+            Assert.Contains("page HomePage", Phone.Screen());
+            StubHost.Invoke(scroll.WillEndDraggingEvent);
+
             Phone.Tap("Square single");
             Assert.Contains("Auto correction", WaitFor("Auto correction"));
             Phone.Tap("On");

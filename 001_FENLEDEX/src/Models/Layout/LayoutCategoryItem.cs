@@ -450,8 +450,7 @@ namespace FENLEDEX.Models.Layout
 
 		private void TouchDownCommand()
 		{
-			// When touch is disabled the item is not highlighted, but touch-up-inside still calls
-			// Selected.
+			// When touch is disabled the item is neither highlighted nor selected.
 			if (TouchEnabled)
 			{
 				Highlighted = true;
@@ -463,7 +462,10 @@ namespace FENLEDEX.Models.Layout
 		{
 			Highlighted = false;
 			// Selected must be set; a null callback throws here.
-			Selected.Invoke(this);
+			if (TouchEnabled)
+			{
+				Selected.Invoke(this);
+			}
 		}
 
 

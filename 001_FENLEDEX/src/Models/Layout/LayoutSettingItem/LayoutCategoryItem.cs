@@ -394,12 +394,15 @@ namespace FENLEDEX.Models.Layout.LayoutSettingItem
 
 		/// <summary>
 		/// The highlight is cleared before the callback so the tile is no longer pressed-looking if
-		/// the callback navigates away.
+		/// the callback navigates away. A tile whose touch is disabled is not selected.
 		/// </summary>
 		protected override void TouchUpInsideCommand()
 		{
 			Highlighted = false;
-			SelectedAction?.Invoke(this);
+			if(TouchEnabled == true)
+			{
+				SelectedAction?.Invoke(this);
+			}
 		}
 	}
 }
