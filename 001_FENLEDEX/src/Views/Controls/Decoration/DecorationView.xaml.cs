@@ -168,21 +168,26 @@ namespace FENLEDEX.Views.Controls.Decoration
                         layerModel.UpdateDataSource();
                     }
                 }
+                else if (args.Action == NotifyCollectionChangedAction.Reset)
+                {
+                    Children.Clear();
+                }
                 else
                 {
-                    // Additions go in at the event's start index; a removal is skipped when its
-                    // index is past the last child.
+                    // A removal (skipped when its index is past the last child) comes before the
+                    // additions, which go in at the event's start index, so a replaced item's view
+                    // is the one taken out.
+                    if (args.OldItems != null && args.OldStartingIndex < Children.Count)
+                    {
+                        Children.RemoveAt(args.OldStartingIndex);
+                    }
+
                     if (args.NewItems != null)
                     {
                         foreach (var item in args.NewItems)
                         {
                             InsertNewItemView(item, args.NewStartingIndex);
                         }
-                    }
-
-                    if (args.OldItems != null && args.OldStartingIndex < Children.Count)
-                    {
-                        Children.RemoveAt(args.OldStartingIndex);
                     }
                 }
             });
